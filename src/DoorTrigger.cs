@@ -1,0 +1,51 @@
+using UnityEngine;
+/// <summary>
+/// Tracks a single player inside the trigger, and the most recent one to enter replaces any earlier
+/// one.
+/// </summary>
+public class DoorTrigger : MonoBehaviour
+{
+    [SerializeField]
+    private Transform playerInteractPosition;
+
+    private Character nearbyPlayer;
+
+    public Transform PlayerInteractPosition
+    {
+        get
+        {
+            return playerInteractPosition;
+        }
+    }
+
+    public Character NearbyPlayer
+    {
+        get
+        {
+            return nearbyPlayer;
+        }
+    }
+
+    private void OnTriggerEnter(Collider other)
+    {
+        if (other.CompareTag("Player"))
+        {
+            Character component = other.GetComponent<Character>();
+            nearbyPlayer = component;
+        }
+    }
+
+    private void OnTriggerExit(Collider other)
+    {
+        if (other.CompareTag("Player"))
+        {
+            Character component = other.GetComponent<Character>();
+            // The slot is cleared only when the stored player leaves. If two players are inside
+            // and the stored one leaves, NearbyPlayer becomes null while the other player remains.
+            if ((bool)nearbyPlayer && nearbyPlayer == component)
+            {
+                nearbyPlayer = null;
+            }
+        }
+    }
+}
