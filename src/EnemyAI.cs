@@ -21,7 +21,7 @@ public class EnemyAI : MonoBehaviourPun
     [SerializeField, EventRef, FoldoutGroup("Audio")]
     string plagueSFX = default;
 
-    public Cockroach.Mutations mutation = Cockroach.Mutations.Base;
+    public Cockroach.Mutations mutation = Cockroach.Mutations.None;
 
     public bool _encouraged = false;
     public bool waterBuffed = false;

@@ -363,7 +363,7 @@ public class Floomba : Character, IPunInstantiateMagicCallback
 
     public enum FloombaType
     {
-        Water,
+        Cleaner,
         Food
     }
 }

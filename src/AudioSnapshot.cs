@@ -1,0 +1,9 @@
+/// <summary>
+/// Mixer snapshots set with AudioManager.ChangeSnapshot.
+/// </summary>
+public enum AudioSnapshot
+{
+    MainMenu,
+    Loading,
+    Gameplay
+}

@@ -1,0 +1,35 @@
+using UnityEngine;
+
+/// <summary>
+/// The lobby scenery's effects: the loading glow, the warp opening and closing, the jump.
+/// </summary>
+public class CharacterSelectionVFXManager : MonoBehaviour
+{
+    public GameObject loadingFX;
+    public GameObject warpFX;
+    public GameObject jumpFX;
+
+    public void AnimateLoading(bool animate)
+    {
+        if (loadingFX)
+            loadingFX.SetActive(animate);
+    }
+
+    public void OpenWarpStart()
+    {
+        if (warpFX)
+            warpFX.SetActive(true);
+    }
+
+    public void CloseWarpStart()
+    {
+        if (warpFX)
+            warpFX.SetActive(false);
+    }
+
+    public void JumpShipStart()
+    {
+        if (jumpFX)
+            jumpFX.SetActive(true);
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Station that holds buckets.
+/// </summary>
+public class ModuleCleaner : Module
+{
+}

@@ -1,0 +1,80 @@
+using System.Collections.Generic;
+using Photon.Pun;
+using UnityEngine;
+
+/// <summary>
+/// The players of the match: the lobby lists this client's players (LocalPlayerDatas); the match
+/// spawns a character for each of them, and every character, local or remote, adds itself to
+/// playerCharacters when it is network-instantiated. Lives across scenes.
+/// </summary>
+public class MultiplayerManager : MonoBehaviour
+{
+    public static MultiplayerManager instance;
+
+    public const string PlayerPrefabName = "PlayerCharacter";
+
+    public List<PlayerCharacter> playerCharacters = new List<PlayerCharacter>();
+    public List<PlayerCharacter> localPlayerCharacters = new List<PlayerCharacter>();
+    public List<PlayerData> LocalPlayerDatas = new List<PlayerData>();
+
+    public delegate void PlayerAdded(int playerIDLocal);
+    /// <summary>Raised by each player character once it is added, with its local player id.</summary>
+    public PlayerAdded OnPlayerAdded;
+
+    /// <summary>Players in the match, on every client.</summary>
+    public int playerCount
+    {
+        get { return playerCharacters.Count; }
+    }
+
+    /// <summary>Players in the match that play on this client.</summary>
+    public int localPlayersCount
+    {
+        get { return localPlayerCharacters.Count; }
+    }
+
+    /// <summary>True when every player of the match plays on this client.</summary>
+    public bool IsLocal
+    {
+        get { return playerCount == localPlayersCount; }
+    }
+
+    void Awake()
+    {
+        if (instance != null && instance != this)
+        {
+            Destroy(gameObject);
+            return;
+        }
+
+        instance = this;
+        DontDestroyOnLoad(gameObject);
+    }
+
+    /// <summary>
+    /// Network-instantiates one character per local player, at the spawn point of its local index.
+    /// The instantiation data carries the PlayerData first, then that index.
+    /// </summary>
+    public void InstantiateLocalPlayers()
+    {
+        Transform[] spawnPoints = PlayerSpawner.Instance != null ? PlayerSpawner.Instance.playerInstantiatePos : null;
+
+        for (int i = 0; i < LocalPlayerDatas.Count; i++)
+        {
+            Vector3 position = spawnPoints != null && spawnPoints.Length > 0 ? spawnPoints[i % spawnPoints.Length].position : Vector3.zero;
+            GameObject character = PhotonNetwork.Instantiate(PlayerPrefabName, position, Quaternion.identity, 0, new object[] { LocalPlayerDatas[i], i });
+            character.GetComponent<PlayerCharacter>().playerIDLocal = i;
+        }
+    }
+
+    /// <summary>
+    /// Forgets the match's characters; with resetPlayerData also the lobby's local players.
+    /// </summary>
+    public void Reset(bool resetPlayerData)
+    {
+        playerCharacters.Clear();
+        localPlayerCharacters.Clear();
+        if (resetPlayerData)
+            LocalPlayerDatas.Clear();
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Shop tab an item is sorted under.
+/// </summary>
+public enum ShopCategoryType
+{
+    Workstation
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Per-player statistics counted by PlayerStatsManager.
+/// </summary>
+public enum StatType
+{
+    ItemsGrabbed,
+    TimeRested,
+    TimesFainted
+}
