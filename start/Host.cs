@@ -115,10 +115,13 @@ namespace Start
             return output.ToString();
         }
 
-        // A screen is the child of a root object that holds the text (or the root itself).
+        // A screen is the child of a root object that holds the text; a text right under a root
+        // (a player's label) belongs to that root.
         private static string ScreenOf(Transform t)
         {
-            while (t.parent != null && t.parent.parent != null)
+            if (t.parent == null || t.parent.parent == null)
+                return t.root.name;
+            while (t.parent.parent != null)
                 t = t.parent;
             return t.name;
         }

@@ -101,10 +101,31 @@ namespace UnityEngine
         {
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
             if (typeof(Delegate).IsAssignableFrom(t) || t == typeof(object) || t.IsInterface) return false;
-            if (t.IsArray) return Serializable(t.GetElementType());
+            if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType());
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
             if (typeof(IDictionary).IsAssignableFrom(t)) return true;
             return t.Assembly == s_stubs || t.IsSerializable && !t.IsAbstract;
+        }
+
+        /// <summary>As Unity's serializer does for a new script: serialized strings, lists, arrays and
+        /// [Serializable] classes left null start empty.</summary>
+        internal static void InitSerialized(object o, int depth = 0)
+        {
+            if (o.GetType().Assembly == s_stubs || depth > 3) return;
+            for (Type k = o.GetType(); !IsCore(k); k = k.BaseType)
+                foreach (FieldInfo f in k.GetFields(Flags))
+                {
+                    Type t = f.FieldType;
+                    if (!ShouldCopy(f) || f.GetValue(o) != null || typeof(Object).IsAssignableFrom(t) || typeof(IDictionary).IsAssignableFrom(t)) continue;
+                    if (t == typeof(string)) f.SetValue(o, "");
+                    else if (t.IsArray) f.SetValue(o, Array.CreateInstance(t.GetElementType(), 0));
+                    else if (t.IsClass)
+                    {
+                        object v = NewInstance(t);
+                        if (!(v is IList)) InitSerialized(v, depth + 1);
+                        f.SetValue(o, v);
+                    }
+                }
         }
 
         internal static void CopyFields(object src, object dst, Dictionary<object, object> map)

@@ -62,6 +62,7 @@ namespace UnityEngine
                 foreach (Type r in new[] { req.m_Type0, req.m_Type1 })
                     if (r != null && GetComponent(r) == null) AddComponent(r);
             Component c = (Component)Activator.CreateInstance(type, true);
+            Cloner.InitSerialized(c);
             c.m_gameObject = this;
             m_components.Add(c);
             if (m_live)

@@ -69,6 +69,7 @@ namespace UnityEngine
                 Type type = FindType(typeName.GetString(), typeof(Object));
                 if (type == null) { Debug.LogError("Resources: unknown type '" + typeName.GetString() + "' in " + path); return null; }
                 Object asset = (Object)Activator.CreateInstance(type, true);
+                Cloner.InitSerialized(asset);
                 asset.name = name;
                 s_cache[path] = asset;
                 if (json.TryGetProperty("fields", out JsonElement fields)) SetFields(asset, fields, null, path);
