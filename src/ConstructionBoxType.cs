@@ -6,5 +6,6 @@ public enum ConstructionBoxType
 {
     Small,
     Medium,
-    Large
+    Large,
+    Pet
 }

@@ -218,6 +218,11 @@ public class Module : Constructable
         else DestroyStoredItems();
         HideAllBalloons();
         if (ModuleManager.Instance) ModuleManager.Instance.Modules.Remove(this);
+        if (needPowerOutlet && powerOutlet != null)
+        {
+            powerOutlet.isBeingUsed = false;
+            powerOutlet = null;
+        }
         base.Pack();
     }
 
@@ -227,7 +232,26 @@ public class Module : Constructable
         {
             ModuleManager.Instance.Modules.Add(this);
         }
+        if (needPowerOutlet) PlugIn();
         Initialize();
+    }
+
+    /// <summary>
+    /// Takes a free outlet of its room on its own cell or a cell next to it.
+    /// </summary>
+    void PlugIn()
+    {
+        if (currentRoom == null || currentRoom.outlets == null) return;
+        Cell cell = ConstructionGrid.WorldToGrid(transform.position);
+        foreach (PowerOutlet outlet in currentRoom.outlets)
+        {
+            if (outlet != null && !outlet.isBeingUsed && Mathf.Abs(outlet.gridPos.x - cell.x) + Mathf.Abs(outlet.gridPos.y - cell.y) <= 1)
+            {
+                powerOutlet = outlet;
+                outlet.isBeingUsed = true;
+                return;
+            }
+        }
     }
 
     public void OnPhotonSerializeView(PhotonStream stream, PhotonMessageInfo info)

@@ -3,5 +3,6 @@
 /// </summary>
 public enum ShopCategoryType
 {
-    Workstation
+    Workstation,
+    Furniture
 }

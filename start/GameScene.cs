@@ -50,7 +50,7 @@ namespace Start
             var stain = Resources.Load<Texture>("Brushes/Stain");
             paint.brushes = new Dictionary<DirtType, Brush>
             {
-                { DirtType.Alien, new Brush(stain, 0.5f, new Color(0.3f, 0.6f, 0.1f)) },
+                { DirtType.Alien, new Brush(stain, 0.5f, new Color(1f, 0.6f, 0.1f)) },
                 { DirtType.Water, new Brush(stain, 0.5f, new Color(0.4f, 0.6f, 1f)) },
             };
 

@@ -69,7 +69,7 @@ namespace Start
                     Engine.Frame();
                     break;
                 case "click":
-                    Click(w[1]);
+                    Click(string.Join(" ", w.Skip(1)));
                     Engine.Frame();
                     break;
                 case "screen":
@@ -81,10 +81,12 @@ namespace Start
             }
         }
 
-        /// <summary>Runs a visible button's onClick; false when no such button is shown.</summary>
+        /// <summary>Runs the onClick of a visible, interactable button found by name or label text (a
+        /// dialog's buttons are told apart by their labels); false when no such button is shown.</summary>
         public static bool Click(string name)
         {
-            Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name && b.isActiveAndEnabled);
+            var shown = UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.isActiveAndEnabled && b.IsInteractable()).ToList();
+            Button button = shown.FirstOrDefault(b => b.name == name) ?? shown.FirstOrDefault(b => b.GetComponentInChildren<TextMeshProUGUI>()?.text == name);
             if (button == null)
             {
                 Console.WriteLine("no button to click: " + name);

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Reflection;
 using Photon.Pun;
+using Rewired.Integration.UnityUI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -35,6 +36,7 @@ namespace Start
             mainMenu.compendiumUI = compendium.gameObject;
             mainMenu.settingsUI = settings.gameObject;
             mainMenu.gameCreditsUI = credits.gameObject;
+            mainMenu.rewiredInputModule = Object.FindObjectOfType<RewiredStandaloneInputModule>();
             Label("Title", mainMenu.transform, "Main Menu");
             Btn("Play", mainMenu.transform, mainMenu.Play, null, "Play");
             Btn("Compendium", mainMenu.transform, mainMenu.OpenCompendium, null, "Compendium");
@@ -57,7 +59,7 @@ namespace Start
             Add<FriendInviteListener>("FriendInviteListener", managers.transform);
             Add<ScreenFadeManager>("ScreenFadeManager", managers.transform).gameObject.AddComponent<CanvasGroup>();
             Add<ChallengeManager>("ChallengeManager", managers.transform);
-            Add<EventSystem>("EventSystem", managers.transform);
+            Add<EventSystem>("EventSystem", managers.transform).gameObject.AddComponent<RewiredStandaloneInputModule>();
             Add<InitializeInputSettings>("InputSettings", managers.transform);
             foreach (Transform child in managers.transform)
                 child.gameObject.SetActive(true);
@@ -69,13 +71,13 @@ namespace Start
             var settings = Add<SettingsTabs>("Settings", parent);
             settings.settingsTab = Obj("SettingsTab", settings.transform);
             settings.settingsText = Label("SettingsText", settings.transform, "Settings");
-            settings.settingsFirstItem = Btn("AccessibilityMode", settings.settingsTab.transform);
+            settings.settingsFirstItem = Btn("AccessibilityMode", settings.settingsTab.transform, null, null, "Accessibility mode");
             settings.controlsTab = Obj("ControlsTab", settings.transform, false);
             settings.controlsText = Label("ControlsText", settings.transform, "Controls");
-            settings.controlsFirstItem = Btn("Remap", settings.controlsTab.transform, settings.OpenMapper);
+            settings.controlsFirstItem = Btn("Remap", settings.controlsTab.transform, settings.OpenMapper, null, "Remap controls");
             settings.mapperPrefab = Resources.Load<GameObject>("UI/InputMapper");
-            Btn("SettingsTabButton", settings.transform, settings.SettingsTab);
-            Btn("ControlsTabButton", settings.transform, settings.ControlsTab);
+            Btn("SettingsTabButton", settings.transform, settings.SettingsTab, null, "Settings tab");
+            Btn("ControlsTabButton", settings.transform, settings.ControlsTab, null, "Controls tab");
             return settings;
         }
 
@@ -87,8 +89,8 @@ namespace Start
             compendium.uiBulletPointPrefab = Resources.Load<GameObject>("UI/BulletPoint");
             compendium.bulletParent = Obj("Bullets", compendium.transform).transform;
             compendium.offsetAmountPerUIItem = -400;
-            compendium.creditsButton = Btn("CreditsButton", compendium.transform, compendium.ShowCredits).gameObject;
-            Btn("Close", compendium.transform, compendium.CloseWindow);
+            compendium.creditsButton = Btn("CreditsButton", compendium.transform, compendium.ShowCredits, null, "Credits").gameObject;
+            Btn("Close", compendium.transform, compendium.CloseWindow, null, "Back");
             return compendium;
         }
     }

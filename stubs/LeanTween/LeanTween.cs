@@ -19,7 +19,9 @@ public static class LeanTween
     {
         foreach (LTDescr tween in tweens.ToArray())
         {
-            if (!tween.done) tween.Tick(dt);
+            // Like a script's Update, one failing tween does not stop the others.
+            try { if (!tween.done) tween.Tick(dt); }
+            catch (Exception e) { Debug.LogException(e); }
         }
         tweens.RemoveAll(t => t.done);
     }

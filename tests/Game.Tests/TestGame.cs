@@ -20,6 +20,13 @@ namespace Game.Tests
             return dataPath;
         }
 
+        /// <summary>Boots and plays the lobby script up to a running solo match (pad 0).</summary>
+        public static void StartSoloMatch()
+        {
+            Boot();
+            Play("press 0 Interact", "click Play", "wait 1", "click StartMatch", "wait 14");
+        }
+
         /// <summary>Runs script lines through the host.</summary>
         public static void Play(params string[] lines)
         {

@@ -292,10 +292,14 @@ namespace Photon.Pun
             StandIn.Engine.LoadScene(levelName);
         }
 
-        // Only the master may kick; there is never anybody else to kick here.
+        // Only the master may kick; the kicked player disconnects, and the only player here is this client.
         public static bool CloseConnection(Player kickPlayer)
         {
-            return IsMasterClient && kickPlayer != null;
+            if (!IsMasterClient || kickPlayer == null)
+                return false;
+            if (kickPlayer.IsLocal)
+                Disconnect();
+            return true;
         }
 
         // Reaches this client's IOnEventCallback targets for All and MasterClient, nobody for Others.

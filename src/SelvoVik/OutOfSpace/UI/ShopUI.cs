@@ -148,6 +148,13 @@ namespace SelvoVik.OutOfSpace.UI
             }
 
             itemNameText.text = Localization.Instance.Get(button.ItemID);
+            // The preview's skin: the catalogue prefab's texture index among its materials.
+            var skins = button.ItemData.Item.GetComponentInChildren<RandomMaterial>();
+            var constructable = button.ItemData.Item.GetComponent<Constructable>();
+            if (skins && constructable && skins.materials.Count > 1)
+            {
+                itemNameText.text += "  skin " + (constructable.textureIndex + 1) + "/" + skins.materials.Count;
+            }
             itemCostText.text = "$ " + button.Cost;
             itemDescriptionText.text = Localization.Instance.Get(button.ItemID + "-Description");
         }

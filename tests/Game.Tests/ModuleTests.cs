@@ -1,0 +1,278 @@
+using System.Linq;
+using Photon.Pun;
+using Start;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The modules (J37-J50): placed in a solo match's entrance room, used by player 0.</summary>
+    public class ModuleTests
+    {
+        static ShipRoom room;
+        static PlayerCharacter player;
+
+        static void Solo()
+        {
+            TestGame.Boot();
+            TestGame.Play("press 0 Interact", "click Play", "wait 1", "click StartMatch", "wait 14");
+            room = RoomManager.Instance.entranceRoom;
+            player = MultiplayerManager.instance.playerCharacters[0];
+        }
+
+        static T Spawn<T>(string prefab, Vector3 position) where T : Component
+        {
+            return PhotonNetwork.InstantiateSceneObject(prefab, position, Quaternion.identity).GetComponent<T>();
+        }
+
+        /// <summary>The shop's way: a construction box holding the prefab, built at the position.</summary>
+        static T Build<T>(string prefab, Vector3 position) where T : Constructable
+        {
+            var boxType = Resources.Load<GameObject>(prefab).GetComponent<Constructable>().boxType;
+            var box = Spawn<ConstructionBox>("GrabObject_ConstructionBox_" + boxType, position);
+            box.photonView.RPC("SetPrefabName", RpcTarget.All, prefab);
+            var built = (T)box.constructable;
+            box.photonView.RPC("Build", RpcTarget.All, position, 0f);
+            TestGame.Play("wait 1.2");
+            return built;
+        }
+
+        static void Store(Module module, string item)
+        {
+            var grab = Spawn<GrabObject>(item, module.transform.position);
+            module.photonView.RPC("StoreItem", RpcTarget.All, grab.photonView.ViewID);
+        }
+
+        /// <summary>Stands player 0 just south of the target, facing it.</summary>
+        static void StandAt(Component target)
+        {
+            player.transform.position = target.transform.position - Vector3.forward * 1.2f;
+            player.transform.rotation = Quaternion.identity;
+            TestGame.Play("wait 0.3");
+        }
+
+        [Fact]
+        public void J37_ABatteryInTheCorePowersTheRoomAndItsDoors()
+        {
+            Solo();
+            var battery = Spawn<GrabObject>("GrabObject_Battery", player.transform.position + Vector3.forward * 0.8f);
+            TestGame.Play("wait 0.3", "press 0 Interact", "wait 0.3");
+            StandAt(room.roomCore);
+            TestGame.Play("press 0 Interact", "wait 0.5");
+
+            Assert.Same(battery, room.roomCore.StoredItem);
+            Assert.True(room.roomCore.isOn);
+            Assert.True(room.entranceDoor.isActivated);
+            Assert.Contains("RoomsOn: 1", Host.Screen());
+        }
+
+        [Fact]
+        public void J38_HoldingAtADoorOpensItAndWakesTheNextRoom()
+        {
+            Solo();
+            var door = room.spaceshipDoors.First(d => d != room.entranceDoor);
+            var next = door.ConnectedRooms.First(r => r != room);
+            next.SetInactive(true);
+            player.transform.position = door.transform.position + (room.centeredPosition - door.transform.position).normalized * 1.5f;
+            player.transform.LookAt(door.transform);
+            TestGame.Play("wait 0.3", "hold 0 Interact 0.5");
+
+            Assert.True(door.IsOpened);
+            Assert.False(next.inactive);
+        }
+
+        [Fact]
+        public void J39_SittingOnACouchLowersFatigue()
+        {
+            Solo();
+            int bonus = LoopManager.Instance.bonusMaxFatigue;
+            var couch = Build<ModuleCouch>("Workstation_Couch", new Vector3(14, 0, 18));
+            player.playerStamina.UpdateFatigue(50, true, false);
+            StandAt(couch);
+            TestGame.Play("press 0 Interact", "wait 3.1");
+
+            Assert.Same(player, couch.WhoIsUsing);
+            Assert.Equal(50 - 3 * 8, player.playerStamina.currentFatigue);
+            Assert.Equal(bonus + 10, LoopManager.Instance.bonusMaxFatigue);
+            Assert.True(LoopManager.Instance.hasSleeped);
+        }
+
+        [Fact]
+        public void J40_TheFaucetFillsABucket()
+        {
+            Solo();
+            Store(room.roomCore, "GrabObject_Battery");
+            var faucet = Build<ModuleFaucet>("Workstation_Faucet", new Vector3(14, 0, 18));
+            Store(faucet, "GrabObject_Bucket");
+            TestGame.Play("wait 3.5");
+
+            var bucket = (Bucket)faucet.StoredItem;
+            Assert.True(bucket.IsFull);
+            Assert.Equal("Bucket-Full", bucket.ObjectId);
+            Assert.Equal("Done", faucet.tooltipBalloon.currentId);
+        }
+
+        [Fact]
+        public void J41_TheHeaterCooks()
+        {
+            Solo();
+            Store(room.roomCore, "GrabObject_Battery");
+            var heater = Build<ModuleHeater>("Workstation_Heater", new Vector3(14, 0, 18));
+            Store(heater, "GrabObject_Chicken_Raw");
+            TestGame.Play("wait 5.5");
+
+            Assert.Equal("Chicken", heater.StoredItem.ObjectId);
+            Assert.True(LoopManager.Instance.hasCooked);
+            Assert.Equal("Done", heater.tooltipBalloon.currentId);
+        }
+
+        [Fact]
+        public void J42_TheMixerMakesADrinkFromItsInputs()
+        {
+            Solo();
+            Store(room.roomCore, "GrabObject_Battery");
+            var mixer = Build<ModuleMixer>("Workstation_Mixer", new Vector3(14, 0, 18));
+            for (int i = 0; i < 3; i++)
+            {
+                Store(mixer, "GrabObject_Fruit");
+                TestGame.Play("wait 3.5");
+                Assert.Equal(i + 1, mixer.mixerAnimation.inputCount);
+            }
+            TestGame.Play("wait 10");
+
+            Assert.Equal("Drink", mixer.StoredItem.ObjectId);
+            Assert.Equal("Done", mixer.tooltipBalloon.currentId);
+        }
+
+        [Fact]
+        public void J43_TheHortaGrowsFruitAndNeedsWater()
+        {
+            Solo();
+            Store(room.roomCore, "GrabObject_Battery");
+            var horta = Build<ModuleHorta>("Workstation_Horta", new Vector3(14, 0, 18));
+            TestGame.Play("wait 21");
+            Assert.Equal("Fruit", horta.StoredItem.ObjectId);
+
+            TestGame.Play("wait 60");
+            Assert.True(horta.NeedsWater);
+            Assert.Equal("NeedsWater", horta.tooltipBalloon.currentId);
+            horta.photonView.RPC("CleanRPC", RpcTarget.All, true, true);
+            Assert.False(horta.NeedsWater);
+        }
+
+        [Fact]
+        public void J44_ALitLampSlowsTheAliensInItsRoom()
+        {
+            Solo();
+            Store(room.roomCore, "GrabObject_Battery");
+            var lamp = Build<ModuleLamp>("Workstation_Lamp", new Vector3(14, 0, 18));
+            var alien = Spawn<EnemyAI>("Alien", new Vector3(16, 0, 12));
+            TestGame.Play("wait 1");
+
+            Assert.Same(lamp, alien.tauntedBy);
+            Assert.Equal(GameValues.Instance.alienMoveSpeed * 0.5f, alien.alienMoveSpeed, 3);
+            Assert.True(lamp.GetComponentInChildren<Light>().enabled);
+        }
+
+        [Fact]
+        public void J45_APlantRestsThePlayersInItsRoom()
+        {
+            Solo();
+            Build<ModulePlant>("Workstation_Plant", new Vector3(14, 0, 18));
+            player.playerStamina.UpdateFatigue(50, true, false);
+            TestGame.Play("wait 3");
+
+            Assert.InRange(player.playerStamina.currentFatigue, 47, 48);
+        }
+
+        [Fact]
+        public void J46_ANightstandBoostsTheCouchNextToIt()
+        {
+            Solo();
+            var couch = Build<ModuleCouch>("Workstation_Couch", new Vector3(14, 0, 18));
+            var nightstand = Build<ModuleNightstand>("Workstation_Nightstand", new Vector3(18, 0, 14));
+            player.playerStamina.UpdateFatigue(50, true, false);
+            StandAt(couch);
+            TestGame.Play("press 0 Interact", "wait 1.1");
+
+            Assert.Equal(50 - 12, player.playerStamina.currentFatigue);
+            Assert.NotNull(nightstand.modelReference.Find("FX_Passive_RestBoost_Nightstand(Clone)"));
+        }
+
+        [Fact]
+        public void J47_EatingBesidePortraitsRecoversMore()
+        {
+            Solo();
+            Build<ModulePortraits>("Workstation_Portraits", new Vector3(14, 0, 18));
+            player.playerStamina.UpdateHunger(60, true);
+            Spawn<Fruit>("GrabObject_Fruit", player.transform.position + player.transform.forward * 0.8f);
+            TestGame.Play("wait 0.3", "press 0 Interact", "wait 0.3", "hold 0 UseItem 6");
+
+            int recovery = GameValues.Instance.FruitHungerRecovery;
+            Assert.Equal(60 - 2 * recovery, player.playerStamina.currentHunger);
+        }
+
+        [Fact]
+        public void J48_ThePetsBedSpawnsTheDog()
+        {
+            Solo();
+            TestGame.Play("wait 12");
+            var box = Object.FindObjectsOfType<ConstructionBox>().Single();
+            Assert.IsType<ModulePets>(box.constructable);
+            player.transform.position = box.transform.position - Vector3.forward * 0.8f;
+            player.transform.rotation = Quaternion.identity;
+            TestGame.Play("wait 0.3", "press 0 Interact", "wait 0.3");
+            player.transform.position = new Vector3(15, 0, 13);
+            TestGame.Play("wait 0.1", "press 0 UseItem", "wait 1.5");
+
+            var bed = Object.FindObjectOfType<ModulePets>();
+            Assert.NotNull(bed.pet);
+            Assert.Contains(bed.pet, Pet.pets);
+            Assert.Equal(bed.bedCenter.position, bed.pet.transform.position);
+        }
+
+        [Fact]
+        public void J49_TheRobotDockSpawnsAndChargesItsRobot()
+        {
+            Solo();
+            Store(room.roomCore, "GrabObject_Battery");
+            var dock = Build<ModuleFlobotics>("Workstation_FloombaWater", new Vector3(14, 0, 18));
+            TestGame.Play("wait 0.5");
+
+            var robot = Object.FindObjectOfType<Floomba>();
+            Assert.NotNull(robot);
+            Assert.Same(robot, dock.floomba);
+        }
+
+        [Fact]
+        public void J50_AnOutletExtensionJoinsThePowerNetwork()
+        {
+            Solo();
+            var extension = Build<ModuleOutletExtension>("Workstation_OutletExtension", new Vector3(14, 0, 18));
+            var faucet = Build<ModuleFaucet>("Workstation_Faucet", new Vector3(16, 0, 18));
+            Store(room.roomCore, "GrabObject_Battery");
+            TestGame.Play("wait 0.2");
+
+            Assert.Contains(extension.outlet, room.outlets);
+            Assert.Same(extension.outlet, faucet.powerOutlet);
+            Assert.True(faucet.isPowered);
+            Assert.True(extension.upWire.isOn);
+        }
+
+        [Fact]
+        public void ADirtyModuleRefusesWorkUntilCleaned()
+        {
+            Solo();
+            var couch = Build<ModuleCouch>("Workstation_Couch", new Vector3(14, 0, 18));
+            couch.photonView.RPC("CleanRPC", RpcTarget.All, false);
+            StandAt(couch);
+            TestGame.Play("press 0 Interact", "wait 0.5");
+            Assert.Null(couch.WhoIsUsing);
+            Assert.Equal("Dirty", couch.tooltipBalloon.currentId);
+
+            couch.photonView.RPC("CleanRPC", RpcTarget.All, true);
+            TestGame.Play("press 0 Interact", "wait 0.5");
+            Assert.Same(player, couch.WhoIsUsing);
+        }
+    }
+}
