@@ -59,6 +59,7 @@ public class Bucket : GrabObject
         }
     }
 
+    [PunRPC]
     public override void StartUse(Vector3 direction, PhotonMessageInfo info)
     {
         base.StartUse(direction, info);

@@ -61,8 +61,13 @@ public class Character : MonoBehaviourPun
     public virtual void FixedUpdate()
     {
         // Items change between loose, held and stored without trigger messages, so the item in
-        // reach is chosen again every physics step.
-        if (grabTrigger) ChooseInReach();
+        // reach is chosen again every physics step; a cleared constructable (PlayerCharacter drops
+        // it on a refused deconstruct press) comes back from the trigger the same way.
+        if (grabTrigger)
+        {
+            if (!constructableInReach) ChooseModuleFromTrigger();
+            ChooseInReach();
+        }
     }
 
     /// <summary>

@@ -34,6 +34,7 @@ public class ConstructionBox : GrabObject
         constructable.Pack();
     }
 
+    [PunRPC]
     public override void StartUse(Vector3 direction, PhotonMessageInfo info)
     {
         base.StartUse(direction, info);

@@ -108,12 +108,20 @@ public class Module : Constructable
 
     public override void OnClean(bool clean)
     {
-        if (clean)
-        {
-            ShowDirtBalloon(false);
-        }
+        ShowDirtBalloon(!clean);
     }
     #endregion
+
+    /// <summary>
+    /// A dirty module takes no work from a character until it is cleaned, and shows why. Doors
+    /// are the exception: using one cleans it.
+    /// </summary>
+    bool RefusedForDirt()
+    {
+        if (!isDirty || this is ModuleDoor) return false;
+        ShowDirtBalloon(true);
+        return true;
+    }
 
     #region Lifecycle
     protected virtual void Awake()
@@ -350,6 +358,7 @@ public class Module : Constructable
         if (stillHolding || !startProcessingOnActivate || !cooldownAvailable || isHologramMode || isConstructing || IsDeconstructing) return;
         if (needsPowerToInteract && !isPowered) return;
         if (InQuarantine && !canBeUsedWhileInQuarantine) return;
+        if (RefusedForDirt()) return;
 
         whoIsUsing = player;
         StartProcessing();
@@ -366,6 +375,7 @@ public class Module : Constructable
     {
         GrabObject item = FindItem(itemViewID);
         if (item == null) return;
+        if (item.whoIsGrabbing != null && RefusedForDirt()) return;
 
         Character holder = item.whoIsGrabbing;
         int playerViewId = holder != null ? holder.photonView.ViewID : -1;
@@ -400,6 +410,7 @@ public class Module : Constructable
         Character character = FindCharacter(characterViewID);
         GrabObject incoming = FindItem(itemViewID);
         if (character == null || incoming == null) return;
+        if (RefusedForDirt()) return;
 
         GrabObject outgoing = storedItem;
         if (outgoing != null)

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Photon.Pun;
+using SelvoVik.OutOfSpace.UI;
 using UnityEngine;
 
 /// <summary>
@@ -49,6 +50,20 @@ public class MultiplayerManager : MonoBehaviour
 
         instance = this;
         DontDestroyOnLoad(gameObject);
+        OnPlayerAdded += HandSecondPlayerToBubbles;
+    }
+
+    /// <summary>
+    /// The game screen's player bubble starts once a second local player is added: that player is
+    /// its localPlayer, and it shows the first player while the two are 15+ apart.
+    /// </summary>
+    void HandSecondPlayerToBubbles(int playerIDLocal)
+    {
+        Bubbles bubbles = UIManager.Instance != null ? UIManager.Instance.GetComponentInChildren<Bubbles>(true) : null;
+        if (bubbles == null || localPlayerCharacters.Count != 2)
+            return;
+        bubbles.localPlayer = localPlayerCharacters[1];
+        bubbles.gameObject.SetActive(true);
     }
 
     /// <summary>

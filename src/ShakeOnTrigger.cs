@@ -9,7 +9,7 @@ public class ShakeOnTrigger : MonoBehaviour
         _shakeInstance = CameraShaker.Instance.StartShake(2, 15, 2);
         // Fades out instantly so the shake is silent until a player enters.
         _shakeInstance.StartFadeOut(0);
-        _shakeInstance.DeleteOnInactive = true;
+        _shakeInstance.DeleteOnInactive = false;
     }
     private void OnTriggerEnter(Collider c)
     {

@@ -33,6 +33,10 @@ namespace Start
             var camera = Add<CameraManager>("CameraManager", t);
             camera.camera = Obj("Main Camera", camera.transform).AddComponent<Camera>();
             camera.camera.tag = "MainCamera";
+            // The camera effects: shakes, LeftShift's test shake, the scan pulse image effect.
+            camera.camera.gameObject.AddComponent<EZCameraShake.CameraShaker>();
+            camera.camera.gameObject.AddComponent<ShakeOnKeyPress>();
+            camera.camera.gameObject.AddComponent<ScannerEffectSystem>().EffectMaterial = Resources.Load<Material>("Materials/ScannerEffect");
             camera.virtualCamera = Obj("VirtualCamera", camera.transform).AddComponent<CinemachineVirtualCamera>();
             camera.targetGroup = Obj("TargetGroup", camera.transform).AddComponent<CinemachineTargetGroup>();
 
@@ -110,6 +114,12 @@ namespace Start
             overlay.AddComponent<DebugOverlayUI>().labelText = Obj("DebugText", overlay.transform).AddComponent<Text>();
             overlay.AddComponent<DifficultyOverlayUI>().labelText = Obj("DifficultyText", overlay.transform).AddComponent<Text>();
             Obj("ControllerOverlay", t).AddComponent<ActivateControllerOverlay>().controllerOverlayObject = overlay;
+
+            // The player bubble wakes when MultiplayerManager hands it a second local player.
+            var bubbles = Add<Bubbles>("Bubbles", t);
+            bubbles.backgroundImage = Img("Background", bubbles.transform);
+            bubbles.maskImage = Img("Mask", bubbles.transform);
+            bubbles.bubbleCamera = Obj("BubbleCamera", bubbles.transform, false).AddComponent<Camera>();
 
             var shop = Obj("Shop", t).AddComponent<ShopUI>();
             shop.playerColors = new[] { new Color(1, 0.3f, 0.3f), new Color(0.3f, 0.5f, 1), new Color(0.3f, 1, 0.4f), new Color(1, 0.9f, 0.3f) };

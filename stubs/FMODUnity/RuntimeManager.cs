@@ -9,12 +9,15 @@ namespace FMODUnity
 
         static RuntimeManager()
         {
-            StandIn.Engine.OnReset += () => System.Array.Clear(HasListener, 0, HasListener.Length);
+            StandIn.Engine.OnReset += () => { System.Array.Clear(HasListener, 0, HasListener.Length); OneShots.Clear(); };
         }
 
-        // No sound device here: a one-shot is fire and forget.
+        /// <summary>The one-shots played since the last reset: no sound device here, so they are only listed.</summary>
+        public static readonly System.Collections.Generic.List<string> OneShots = new System.Collections.Generic.List<string>();
+
         public static void PlayOneShot(string path, Vector3 position)
         {
+            OneShots.Add(path);
         }
     }
 }

@@ -1,23 +1,24 @@
-using System;
+using System.IO;
 using System.Linq;
 using Photon.Pun;
 using Photon.Realtime;
 using SelvoVik.OutOfSpace.UI;
 using Start;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
 {
     public class MatchTests
     {
-        static void Solo()
+        static readonly string[] Lobby = { "press 0 Interact", "click Play", "wait 1", "click StartMatch", "wait 14" };
+
+        static bool InMainMenu()
         {
-            TestGame.Boot();
-            TestGame.Play("press 0 Interact", "click Play", "wait 1", "click StartMatch", "wait 14");
+            return Object.FindObjectOfType<MainMenu>() != null && LoopManager.Instance == null;
         }
 
+        /// <summary>Turns a room's core on the way a player does: a battery stored in it.</summary>
         static void PowerRoom(ShipRoom room)
         {
             var battery = PhotonNetwork.Instantiate("GrabObject_Battery", room.roomCore.transform.position, Quaternion.identity);
@@ -25,89 +26,229 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ProbeWin()
+        public void J9_J84_SoloMatchStartsWithMutationsTheFreeDogAndCreditsOnTheHud()
         {
-            Solo();
-            foreach (var r in RoomManager.Instance.Rooms) PowerRoom(r);
-            TestGame.Play("wait 0.5");
-            Console.WriteLine("on " + RoomManager.Instance.RoomOnCount + " paused " + LoopManager.Instance.GamePaused);
-            Console.WriteLine(Host.Screen());
-            TestGame.Play("press 0 Interact", "wait 0.5");
-            Console.WriteLine(Host.Screen());
-            TestGame.Play("wait 10");
-            Console.WriteLine(Host.Screen());
-            TestGame.Play("press 0 Interact", "wait 2");
-            Console.WriteLine((UnityEngine.Object.FindObjectOfType<MainMenu>() != null) + Host.Screen());
+            TestGame.Boot();
+            AchievementsManager.Instance.UnlocksAllAchievement();
+            TestGame.Play(Lobby);
+
+            var loop = LoopManager.Instance;
+            Assert.True(loop.gameStarted);
+            Assert.False(loop.gameOver);
+            Assert.True(loop.matchTime < 5);
+            Assert.Equal(2, loop.matchMutations.Distinct().Count());
+            Assert.DoesNotContain(ShopManager.Instance.shopData, d => d.ItemID.Contains("Dog"));
+            string hud = Host.Screen();
+            Assert.Contains("Credits: $ 200", hud);
+            Assert.Contains("RoomsAll: 5", hud);
+            Assert.Contains("RoomsOn: 0", hud);
+
+            TestGame.Play("wait 25");
+            Assert.Contains("Delivered", Host.Screen());
         }
 
         [Fact]
-        public void ProbeLose()
+        public void J10_TensionAndDifficultyFollowTheMatchTime()
         {
-            Solo();
-            MultiplayerManager.instance.playerCharacters[0].playerStamina.UpdateHunger(100);
+            TestGame.StartSoloMatch();
+            var loop = LoopManager.Instance;
+            float difficulty = loop.difficultyAdjustment;
+
+            TestGame.Play("wait 60");
+
+            Assert.True(loop.realTension > 0);
+            Assert.NotEqual(difficulty, loop.difficultyAdjustment);
+            Assert.Equal(loop.tension.GetNormalizedTension(loop.realTension), AudioManager.GetMusicParameter("Tension Level"));
+        }
+
+        [Fact]
+        public void J11_OpeningAnAreaSeedsEggsInInactiveRoomsNextToReachableOnes()
+        {
+            TestGame.StartSoloMatch();
+            // Rooms fog over, go inactive and gather dirt; powering the far rooms keeps enough
+            // rooms awake for a positive push-back force.
+            TestGame.Play("wait 70");
+            ShipRoom entrance = RoomManager.Instance.entranceRoom;
+            var distance = entrance.DistanceFromOtherRooms();
+            foreach (ShipRoom room in RoomManager.Instance.Rooms.Where(r => distance[r] >= 2))
+                PowerRoom(room);
             TestGame.Play("wait 1");
-            Console.WriteLine("over " + LoopManager.Instance.gameOver + " " + UIManager.Instance.IsUIActive<GameOverUI>());
+            var nextToCrew = RoomManager.Instance.Rooms.Where(r => distance[r] == 1 && r.inactive).ToList();
+            Assert.NotEmpty(nextToCrew);
+            Assert.True(LoopManager.Instance.pushBackForce > 0);
+            int before = nextToCrew.Sum(r => r.eggsInside.Count + r.enemies.Count);
+
+            for (int i = 0; i < 3; i++)
+            {
+                RoomManager.Instance.RoomOpened(entrance);
+                TestGame.Play("wait 2");
+            }
+
+            Assert.True(nextToCrew.Sum(r => r.eggsInside.Count + r.enemies.Count) > before);
+        }
+
+        [Fact]
+        public void J12_PoweringEveryRoomWinsAndSavesTheVictory()
+        {
+            string data = TestGame.Boot();
+            TestGame.Play(Lobby);
+
+            foreach (ShipRoom room in RoomManager.Instance.Rooms)
+                PowerRoom(room);
+            TestGame.Play("wait 0.5");
+
+            Assert.Contains("Victory!", Host.Screen());
+            Assert.True(LoopManager.Instance.GamePaused);
+            Assert.Contains(AchievementsManager.Instance.achievements, a => a.id == "WinSmallShip" && a.currValue > 0);
+            Assert.Contains("WinSmallShip", File.ReadAllText(Path.Combine(data, "progression-data.oos")));
+        }
+
+        [Fact]
+        public void J13_EveryPlayerFaintingLosesTwoSecondsLater()
+        {
+            TestGame.StartSoloMatch();
+            MultiplayerManager.instance.playerCharacters[0].playerStamina.UpdateHunger(100);
+
+            TestGame.Play("wait 1");
+            Assert.True(LoopManager.Instance.gameOver);
+            Assert.False(UIManager.Instance.IsUIActive<GameOverUI>());
+
             TestGame.Play("wait 1.5");
-            Console.WriteLine("over " + LoopManager.Instance.gameOver + " " + UIManager.Instance.IsUIActive<GameOverUI>());
-            Console.WriteLine(Host.Screen());
+            Assert.Contains("Game over", Host.Screen());
+            Assert.True(LoopManager.Instance.GamePaused);
         }
 
         [Fact]
-        public void ProbePause()
+        public void J14_EscapePausesAndThePauseScreenResumes()
         {
-            Solo();
+            TestGame.StartSoloMatch();
+
             TestGame.Play("key Escape", "wait 0.2");
-            Console.WriteLine("paused " + LoopManager.Instance.GamePaused + " " + UIManager.Instance.IsUIActive<PauseUI>());
-            TestGame.Play("key Escape", "wait 0.2");
-            Console.WriteLine("paused " + LoopManager.Instance.GamePaused + " " + UIManager.Instance.IsUIActive<PauseUI>());
-            TestGame.Play("press 0 7", "wait 0.2");
-            Console.WriteLine("paused " + LoopManager.Instance.GamePaused + " " + UIManager.Instance.IsUIActive<PauseUI>());
+            Assert.True(LoopManager.Instance.GamePaused);
+            Assert.Contains("Paused", Host.Screen());
+
             TestGame.Play("press 0 Start", "wait 0.2");
-            Console.WriteLine("paused " + LoopManager.Instance.GamePaused + " " + UIManager.Instance.IsUIActive<PauseUI>());
+            Assert.False(LoopManager.Instance.GamePaused);
+            Assert.False(UIManager.Instance.IsUIActive<PauseUI>());
         }
 
         [Fact]
-        public void ProbeDisconnect()
+        public void J15_J79_ThePostMatchScreenReturnsToTheMainMenu()
         {
-            Solo();
+            TestGame.StartSoloMatch();
+            TestGame.Play("key Alpha0", "key F4", "key Alpha0", "wait 0.5", "press 0 Interact", "wait 0.5");
+            Assert.True(UIManager.Instance.IsUIActive<AchievementsUpdateUI>());
+            Assert.Contains("Small Ship Cleaned", Host.Screen());
+
+            for (int i = 0; i < 15 && !InMainMenu(); i++)
+                TestGame.Play("press 0 Interact", "wait 3");
+
+            Assert.True(InMainMenu());
+            Assert.Empty(MultiplayerManager.instance.LocalPlayerDatas);
+        }
+
+        [Fact]
+        public void J16_ALostConnectionShowsADialogThenTheMainMenu()
+        {
+            TestGame.StartSoloMatch();
             LoopManager.Instance.OnDisconnected(DisconnectCause.ClientTimeout);
             TestGame.Play("wait 1");
-            Console.WriteLine(Host.Screen());
+            Assert.True(LoopManager.Instance.GamePaused);
+            Assert.Contains("The connection was lost: ClientTimeout", Host.Screen());
+
             TestGame.Play("click OK", "wait 1");
-            Console.WriteLine((UnityEngine.Object.FindObjectOfType<MainMenu>() != null) + " " + MultiplayerManager.instance.LocalPlayerDatas.Count);
+            Assert.True(InMainMenu());
         }
 
         [Fact]
-        public void ProbePush()
+        public void J68_RoomsKnowTheirReachableNeighboursDistancesAndEggs()
         {
-            Solo();
-            TestGame.Play("wait 40");
-            var entrance = RoomManager.Instance.entranceRoom;
-            var d = entrance.DistanceFromOtherRooms();
-            foreach (var r in RoomManager.Instance.Rooms.Where(r => d[r] >= 2)) PowerRoom(r);
-            TestGame.Play("wait 2");
-            Console.WriteLine("push " + LoopManager.Instance.pushBackForce);
-            RoomManager.Instance.RoomOpened(entrance);
-            TestGame.Play("wait 2");
-            foreach (var r in RoomManager.Instance.Rooms)
-                Console.WriteLine(r.name + " d " + d[r] + " inactive " + r.inactive + " eggs " + r.eggsInside.Count + " enemies " + r.enemies.Count);
+            TestGame.StartSoloMatch();
+            ShipRoom entrance = RoomManager.Instance.entranceRoom;
+            Assert.True(entrance.isSpaceshipEntrance);
+            Assert.NotEmpty(entrance.dirtGrid);
+            Assert.Single(entrance.outlets);
+
+            // Doors are closed: only the room itself is reachable, yet every room has a distance.
+            Assert.Equal(new[] { entrance }, entrance.ReachableRooms());
+            var distance = entrance.DistanceFromOtherRooms();
+            Assert.Equal(RoomManager.Instance.Rooms.Count, distance.Count);
+            Assert.Equal(0, distance[entrance]);
+            Assert.Contains(distance.Values, d => d == 1);
+
+            entrance.RandomizeDirt(4);
+            TestGame.Play("wait 1");
+            SpawnManager.Instance.StartCoroutine(SpawnManager.Instance.SpawnEgg(entrance));
+            TestGame.Play("wait 0.5");
+            Assert.NotEmpty(entrance.eggsInside);
+            entrance.HatchAllEggs();
+            TestGame.Play("wait 3");
+            Assert.NotEmpty(entrance.enemies);
         }
 
         [Fact]
-        public void ProbeUI()
+        public void J85_ScreensStartHiddenAndShowByTypeAndInfoById()
         {
-            Solo();
-            var ui = UIManager.Instance;
-            Console.WriteLine("info " + ui.IsUIActive<InfoUI>() + " pause " + ui.IsUIActive<PauseUI>() + " victory " + ui.IsUIActive<VictoryUI>());
-            ui.ShowInfo("Battery");
-            TestGame.Play("wait 0.1");
-            Console.WriteLine(Host.Screen());
+            TestGame.StartSoloMatch();
+            UIManager ui = UIManager.Instance;
+            Assert.False(ui.IsUIActive<PauseUI>());
+            Assert.False(ui.IsUIActive<VictoryUI>());
+            Assert.False(ui.IsUIActive<DebugOverlayUI>());
+
+            PauseUI pause = ui.SetUIActive<PauseUI>(true);
+            Assert.Same(pause, ui.GetUI<PauseUI>());
+            Assert.True(pause.gameObject.activeSelf);
+
+            ui.ShowInfo("Furniture-Dog");
+            string screen = Host.Screen();
+            Assert.Contains("Title: Dog Bed", screen);
+            Assert.Contains("A home for the ship's dog.", screen);
+        }
+
+        [Fact]
+        public void J86_KeyZeroShowsTheDebugOverlayAndItsCheatsWork()
+        {
+            TestGame.StartSoloMatch();
+            Assert.DoesNotContain("Level Seed", Host.Screen());
+
             TestGame.Play("key Alpha0", "wait 0.1", "key Alpha6", "wait 0.1");
-            Console.WriteLine("credits " + LoopManager.Instance.Credits);
-            TestGame.Play("holdkey LeftShift 0.1");
+            string screen = Host.Screen();
+            Assert.Contains("fps", screen);
+            Assert.Contains("Level Seed: " + Spaceship.Instance.generator.seed, screen);
+            Assert.Contains("Room Count: 5", screen);
+            Assert.Contains("Credits: $ 300", screen);
+
+            TestGame.Play("key Alpha0", "wait 0.1");
+            Assert.DoesNotContain("Level Seed", Host.Screen());
+        }
+
+        [Fact]
+        public void J87_ShiftPLogsTheDifficultyOverlay()
+        {
+            TestGame.StartSoloMatch();
+            TestGame.Play("key Alpha0", "wait 1");
+            Assert.Contains("Difficulty: " + LoopManager.Instance.difficultyAdjustment, Host.Screen());
+
+            var log = new StringWriter();
+            var console = System.Console.Out;
+            System.Console.SetOut(log);
             StandIn.Keys.Set(KeyCode.LeftShift, true);
             TestGame.Play("key P");
             StandIn.Keys.Set(KeyCode.LeftShift, false);
+            System.Console.SetOut(console);
+            Assert.Contains("PushBack: ", log.ToString());
+        }
+
+        [Fact]
+        public void J97_AccessibilityModeUsesTheEasyValueForTheCrewSize()
+        {
+            TestGame.Boot();
+            PlayerPrefs.SetInt("accessibilityMode", 1);
+            TestGame.Play(Lobby);
+
+            Assert.True(LoopManager.Instance.accessibilityMode);
+            Assert.Equal(GameValues.Instance.InitialCredits.EZ1, (float)GameValues.Instance.InitialCredits);
+            Assert.Contains("Credits: $ 300", Host.Screen());
         }
     }
 }

@@ -1,119 +1,267 @@
-using System;
 using System.Linq;
 using Photon.Pun;
+using StandIn;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
+    /// <summary>The player in a solo match (issue 6: jobs J17-J31, J96), driven through the host.</summary>
     public class PlayerTests
     {
-        static GrabObject Spawn(string prefab, PlayerCharacter p)
+        static PlayerCharacter P1 { get { return MultiplayerManager.instance.playerCharacters[0]; } }
+
+        static GrabObject SpawnInFront(string prefab, PlayerCharacter p)
         {
             return PhotonNetwork.Instantiate(prefab, p.transform.position + p.transform.forward * 0.8f, Quaternion.identity).GetComponent<GrabObject>();
         }
 
-        [Fact]
-        public void ProbeModule()
+        static GrabObject GrabNew(string prefab, PlayerCharacter p)
         {
-            TestGame.Boot();
-            TestGame.Play("press 0 Interact", "click Play", "wait 1", "click StartMatch", "wait 14");
-            var p = MultiplayerManager.instance.playerCharacters[0];
-            var bat = Spawn("GrabObject_Battery", p);
+            GrabObject item = SpawnInFront(prefab, p);
             TestGame.Play("wait 0.2", "press 0 Interact", "wait 0.3");
-            var core = ModuleManager.Instance.Modules.OfType<ModuleEnergyCore>().OrderBy(m => Vector3.Distance(m.transform.position, p.transform.position)).First();
-            p.transform.position = core.transform.position - Vector3.forward * 1.5f;
+            return item;
+        }
+
+        static T Nearest<T>(PlayerCharacter p) where T : Module
+        {
+            return ModuleManager.Instance.Modules.OfType<T>().OrderBy(m => Vector3.Distance(m.transform.position, p.transform.position)).First();
+        }
+
+        static void StandBefore(PlayerCharacter p, Component target)
+        {
+            p.transform.position = target.transform.position - Vector3.forward * 1.5f;
             TestGame.Play("wait 0.3");
-            Console.WriteLine("mod " + p.moduleInReach + " con " + p.constructableInReach + " grabbing " + p.grabbing);
-            TestGame.Play("press 0 Info", "wait 0.3");
-            Console.WriteLine(Start.Host.Screen());
-            TestGame.Play("press 0 Interact", "wait 0.5");
-            Console.WriteLine("stored " + bat.whatIsStoring + " grabbing " + p.grabbing + " powered " + core.isPowered);
-            TestGame.Play("press 0 Drop", "wait 0.1");
-            Console.WriteLine("decon " + core.IsDeconstructing);
-            TestGame.Play("hold 0 Ping 0.2", "wait 0.3");
-            var door = ModuleManager.Instance.Modules.OfType<ModuleDoor>().OrderBy(m => Vector3.Distance(m.transform.position, p.transform.position)).First();
-            p.transform.position = door.transform.position - Vector3.forward * 1.5f;
-            TestGame.Play("wait 0.3");
-            Console.WriteLine("mod " + p.moduleInReach + " con " + p.constructableInReach + " decon " + door.IsDeconstructing + " CannotBe " + door.CannotBeDeconstructed);
-            door.InQuarantine = true;
-            TestGame.Play("press 0 Drop", "wait 0.1");
-            Console.WriteLine("decon q " + door.IsDeconstructing);
-            door.InQuarantine = false;
-            TestGame.Play("wait 0.5", "press 0 Drop", "wait 0.1");
-            Console.WriteLine("decon " + door.IsDeconstructing);
         }
 
         [Fact]
-        public void ProbeTwo()
+        public void J17_Spawn_ListsPlayerWithLabelHeadAndColour()
+        {
+            TestGame.StartSoloMatch();
+            PlayerCharacter p = P1;
+            Assert.Single(MultiplayerManager.instance.playerCharacters);
+            Assert.Contains(CameraManager.Instance.targetGroup.m_Targets, t => t.target == p.transform);
+            Assert.Equal("P1", p.playerIdLabel.text);
+            Assert.Equal(p.playerIdColors[p.playerData.ColorId], p.playerIdLabel.color);
+            Transform heads = p.transform.Find("Model/Heads");
+            Assert.True(heads.Find(p.playerData.HeadId).gameObject.activeSelf);
+            Assert.Equal(1, heads.Cast<Transform>().Count(h => h.name != "Character" && h.gameObject.activeSelf));
+        }
+
+        [Fact]
+        public void J18_MoveAxis_MovesPlayer()
+        {
+            TestGame.StartSoloMatch();
+            Vector3 start = P1.transform.position;
+            TestGame.Play("axis 0 0 1 1");
+            Assert.True(Vector3.Distance(start, P1.transform.position) > 2f);
+            Assert.True(P1.transform.position.x > start.x);
+        }
+
+        [Fact]
+        public void J19_Grab_HoldsItem_AndRefusesASecondOne()
+        {
+            TestGame.StartSoloMatch();
+            GrabObject battery = GrabNew("GrabObject_Battery", P1);
+            Assert.Same(battery, P1.grabbing);
+            Assert.Same(P1.grabTrigger.transform, battery.transform.parent);
+            Assert.Null(battery.GetComponent<Rigidbody>());
+            Assert.Equal(1, PlayerStatsManager.Instance.GetTracking(0, StatType.ItemsGrabbed));
+
+            GrabObject second = GrabNew("GrabObject_Battery", P1);
+            Assert.Same(battery, P1.grabbing);
+            Assert.False(second.isBeingGrabbed);
+        }
+
+        [Fact]
+        public void J20_Give_BetweenLocalPlayers_ThenDrop()
         {
             TestGame.Boot();
             TestGame.Play("press 0 Interact", "click Play", "wait 1", "press 1 Interact", "wait 0.5", "click StartMatch", "wait 14");
-            Console.WriteLine("players " + MultiplayerManager.instance.playerCharacters.Count);
-            var p = MultiplayerManager.instance.playerCharacters[0];
-            var q = MultiplayerManager.instance.playerCharacters[1];
-            Console.WriteLine("p " + p.transform.position + " q " + q.transform.position + " labels " + p.playerIdLabel.text + q.playerIdLabel.text + " group " + CameraManager.Instance.targetGroup.m_Targets.Count);
-            var bat = Spawn("GrabObject_Battery", p);
-            TestGame.Play("wait 0.2", "press 0 Interact", "wait 0.3");
-            q.transform.position = p.transform.position + p.transform.forward * 1f;
+            PlayerCharacter p = P1, q = MultiplayerManager.instance.playerCharacters[1];
+            Assert.Equal("P2", q.playerIdLabel.text);
+            GrabObject battery = GrabNew("GrabObject_Battery", p);
+            q.transform.position = p.transform.position + p.transform.forward;
+            TestGame.Play("wait 0.3", "press 0 Drop", "wait 0.3");
+            Assert.Null(p.grabbing);
+            Assert.Same(battery, q.grabbing);
+
+            TestGame.Play("press 1 Drop", "wait 0.3");
+            Assert.Null(q.grabbing);
+            Assert.Null(battery.transform.parent);
+            Assert.NotNull(battery.GetComponent<Rigidbody>());
+        }
+
+        [Fact]
+        public void J21_UseHeldItem_WhileUseIsHeld()
+        {
+            TestGame.StartSoloMatch();
+            GrabObject battery = GrabNew("GrabObject_Battery", P1);
+            Pads.SetButton(0, "UseItem", true);
             TestGame.Play("wait 0.3");
-            Console.WriteLine("charInReach " + p.characterInReach + " hl " + q.outlineHighlight);
-            TestGame.Play("press 0 Drop", "wait 0.3");
-            Console.WriteLine("p grabbing " + p.grabbing + " q grabbing " + q.grabbing);
+            Assert.True(battery.isBeingUsed);
+            Pads.SetButton(0, "UseItem", false);
+            TestGame.Play("wait 0.3");
+            Assert.False(battery.isBeingUsed);
         }
 
         [Fact]
-        public void ProbeFaint()
+        public void J22_EatFruit_UntilGone_LowersHunger()
         {
-            TestGame.Boot();
-            TestGame.Play("press 0 Interact", "click Play", "wait 1", "click StartMatch", "wait 14");
-            var p = MultiplayerManager.instance.playerCharacters[0];
-            p.playerStamina.UpdateHunger(99, true);
-            TestGame.Play("wait 4");
-            Console.WriteLine("passed " + p.isPassedOut + " hungry " + p.charAnimator.GetBool("isHungry"));
-            Console.WriteLine(Start.Host.Screen());
-            TestGame.Play("wait 2");
-            Console.WriteLine(Start.Host.Screen());
+            TestGame.StartSoloMatch();
+            P1.playerStamina.UpdateHunger(50, true);
+            GrabObject fruit = GrabNew("GrabObject_Fruit", P1);
+            TestGame.Play("hold 0 UseItem 6");
+            Assert.True(fruit == null);
+            Assert.Null(P1.grabbing);
+            Assert.True(P1.playerStamina.currentHunger < 35f);
         }
 
         [Fact]
-        public void ProbeDie()
+        public void J23_Interact_StoresHeldBatteryInEnergyCore()
         {
-            TestGame.Boot();
-            TestGame.Play("press 0 Interact", "click Play", "wait 1", "click StartMatch", "wait 14");
-            var p = MultiplayerManager.instance.playerCharacters[0];
-            p.playerStamina.UpdateDirt(100, false, true);
+            TestGame.StartSoloMatch();
+            GrabObject battery = GrabNew("GrabObject_Battery", P1);
+            ModuleEnergyCore core = Nearest<ModuleEnergyCore>(P1);
+            StandBefore(P1, core);
+            Assert.Same(core, P1.moduleInReach);
+            TestGame.Play("press 0 Interact", "wait 0.3");
+            Assert.Same(core, battery.whatIsStoring);
+            Assert.Null(P1.grabbing);
+        }
+
+        [Fact]
+        public void J24_Deconstruct_RefusedInQuarantine_StartsOtherwise()
+        {
+            TestGame.StartSoloMatch();
+            ModuleDoor door = Nearest<ModuleDoor>(P1);
+            door.CannotBeDeconstructed = false;
+            door.InQuarantine = true;
+            StandBefore(P1, door);
+            Pads.SetButton(0, "Drop", true);
+            TestGame.Play("wait 0.4");
+            Assert.False(door.IsDeconstructing);
+            Pads.SetButton(0, "Drop", false);
+
+            door.InQuarantine = false;
+            TestGame.Play("wait 0.3");
+            Pads.SetButton(0, "Drop", true);
+            TestGame.Play("wait 0.4");
+            Assert.Same(P1, door.WhoIsDeconstructing);
+        }
+
+        [Fact]
+        public void J25_InfoWindow_AndPingEveryPointSevenSeconds()
+        {
+            TestGame.StartSoloMatch();
+            StandBefore(P1, Nearest<ModuleEnergyCore>(P1));
+            TestGame.Play("press 0 Info", "wait 0.2");
+            Assert.Contains("Furniture-EnergyCore", Start.Host.Screen());
+            TestGame.Play("hold 0 Ping 1");
+            Assert.Equal(2, Object.FindObjectsOfType<Transform>().Count(t => t.name == "FX_Ping(Clone)"));
+        }
+
+        [Fact]
+        public void J26_Quarantine_ClearsAfterItsTime()
+        {
+            TestGame.StartSoloMatch();
+            P1.photonView.RPC("SetQuarantine", RpcTarget.All, true);
             TestGame.Play("wait 1");
-            Console.WriteLine("dead " + p.dead + " active " + p.gameObject.activeSelf + " body " + GameObject.Find("GrabObject_PlayerDead(Clone)") + " fainted " + PlayerStatsManager.Instance.GetTracking(0, StatType.TimesFainted));
+            Assert.True(P1.InQuarantine);
+            TestGame.Play("wait 7");
+            Assert.False(P1.InQuarantine);
+        }
+
+        [Fact]
+        public void J27_HungerAtMax_PlayerFaints_AndTheMatchIsLost()
+        {
+            TestGame.StartSoloMatch();
+            P1.playerStamina.UpdateHunger(99, true);
             TestGame.Play("wait 3");
-            Console.WriteLine(Start.Host.Screen());
+            Assert.True(P1.isPassedOut);
+            TestGame.Play("wait 3");
+            Assert.True(LoopManager.Instance.gameOver);
+            Assert.Contains("[GameOver]", Start.Host.Screen());
         }
 
         [Fact]
-        public void ProbeCloudDogQuarantine()
+        public void J27_DirtAtMax_PlayerDies_LeavingABody()
         {
-            TestGame.Boot();
-            TestGame.Play("press 0 Interact", "click Play", "wait 1", "click StartMatch", "wait 14");
-            var p = MultiplayerManager.instance.playerCharacters[0];
-            var cloud = new GameObject("Cloud");
-            cloud.tag = "Cloud";
-            var bc = cloud.AddComponent<BoxCollider>(); bc.isTrigger = true; bc.size = Vector3.one * 2;
-            var sc = cloud.AddComponent<SleepCloud>(); sc.room = p.GetCurrentRoom();
-            cloud.transform.position = p.transform.position;
-            float f0 = p.playerStamina.currentFatigue;
+            TestGame.StartSoloMatch();
+            GrabObject battery = GrabNew("GrabObject_Battery", P1);
+            P1.playerStamina.UpdateDirt(100, false, true);
             TestGame.Play("wait 1");
-            Console.WriteLine("fatigue " + f0 + " -> " + p.playerStamina.currentFatigue + " debuff " + p.debuffEffect.isPlaying);
-            var dog = PhotonNetwork.Instantiate("Pet_Dog", p.transform.position + p.transform.forward * 1f, Quaternion.identity).GetComponent<Dog>();
+            Assert.True(P1.dead);
+            Assert.False(P1.gameObject.activeSelf);
+            Assert.False(battery.isBeingGrabbed);
+            Assert.NotNull(GameObject.Find("GrabObject_PlayerDead(Clone)"));
+            Assert.Equal(1, PlayerStatsManager.Instance.GetTracking(0, StatType.TimesFainted));
+        }
+
+        [Fact]
+        public void J28_PetTheDog()
+        {
+            TestGame.StartSoloMatch();
+            Dog dog = PhotonNetwork.Instantiate("Pet_Dog", P1.transform.position + P1.transform.forward, Quaternion.identity).GetComponent<Dog>();
             TestGame.Play("wait 0.3");
-            Console.WriteLine("dog " + p.dogInReach + " hl " + dog.outlineHighlight);
+            Assert.Same(dog, P1.dogInReach);
             TestGame.Play("press 0 Interact", "wait 1");
-            Console.WriteLine("petting " + p.isPetting + " dist " + Vector3.Distance(p.transform.position, dog.transform.position) + " happy " + dog.GetComponentInChildren<Animator>().GetBool("isHappy"));
+            Assert.True(P1.isPetting);
+            Assert.True(dog.GetComponentInChildren<Animator>().GetBool("isHappy"));
             TestGame.Play("wait 3");
-            Console.WriteLine("petting " + p.isPetting);
-            p.photonView.RPC("SetQuarantine", RpcTarget.All, true);
-            Console.WriteLine("q " + p.InQuarantine);
-            TestGame.Play("wait 8");
-            Console.WriteLine("q " + p.InQuarantine);
+            Assert.False(P1.isPetting);
+        }
+
+        [Fact]
+        public void J29_SleepCloud_InSameRoom_RaisesFatigue()
+        {
+            TestGame.StartSoloMatch();
+            float before = P1.playerStamina.currentFatigue;
+            GameObject cloud = Object.Instantiate(Resources.Load<GameObject>("SleepCloud"), P1.transform.position, Quaternion.identity);
+            cloud.GetComponent<SleepCloud>().room = P1.GetCurrentRoom();
+            TestGame.Play("wait 0.5");
+            Assert.True(P1.playerStamina.currentFatigue >= before + 16f);
+            Assert.True(P1.debuffEffect.isPlaying);
+            Assert.True(P1.playerStamina.fatigueUI.activeSelf);
+        }
+
+        [Fact]
+        public void J30_Upkeep_ClaimsAnAudioListenerSlot()
+        {
+            TestGame.StartSoloMatch();
+            FMODUnity.StudioListener listener = P1.GetComponent<FMODUnity.StudioListener>();
+            Assert.True(listener.enabled);
+            Assert.Equal(1, listener.ListenerNumber);
+        }
+
+        [Fact]
+        public void J31_ItemLostInSpace_ReturnsNearThePlayer()
+        {
+            TestGame.StartSoloMatch();
+            GrabObject battery = SpawnInFront("GrabObject_Battery", P1);
+            battery.transform.position = P1.transform.position + Vector3.down * 20f;
+            TestGame.Play("wait 2");
+            Assert.True(Vector3.Distance(battery.transform.position, P1.transform.position) < 2f);
+        }
+
+        [Fact]
+        public void J96_ActivationTriggerTagsModule_DoorTriggerKeepsNearbyPlayer()
+        {
+            TestGame.StartSoloMatch();
+            ModuleEnergyCore core = Nearest<ModuleEnergyCore>(P1);
+            ActivationTrigger activation = core.GetComponentInChildren<ActivationTrigger>();
+            Assert.Equal("Module", activation.tag);
+            Assert.Same(core, activation.constructable);
+
+            GameObject doorway = new GameObject("Doorway");
+            doorway.AddComponent<BoxCollider>().isTrigger = true;
+            DoorTrigger trigger = doorway.AddComponent<DoorTrigger>();
+            doorway.transform.position = P1.transform.position;
+            TestGame.Play("wait 0.2");
+            Assert.Same(P1, trigger.NearbyPlayer);
+            P1.transform.position += Vector3.right * 5f;
+            TestGame.Play("wait 0.2");
+            Assert.Null(trigger.NearbyPlayer);
         }
     }
 }

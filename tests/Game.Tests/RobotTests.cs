@@ -1,23 +1,26 @@
-using System;
-using System.Linq;
 using Photon.Pun;
+using Start;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
+    /// <summary>
+    /// The cleaning robot (J69-J75), the pets bed (J48) and petting the dog (J28) in a solo match.
+    /// Modules and items are placed as room objects in the player's room (centre 15,0,15), which a
+    /// battery powers; the entrance room's porch sink is placed too.
+    /// </summary>
     public class RobotTests
     {
         static PlayerCharacter Solo()
         {
-            TestGame.Boot();
-            TestGame.Play("press 0 Interact", "click Play", "wait 1", "click StartMatch", "wait 14");
-            var p = MultiplayerManager.instance.playerCharacters[0];
-            var core = p.GetCurrentRoom().roomCore;
-            var battery = PhotonNetwork.InstantiateSceneObject("GrabObject_Battery", core.transform.position, Quaternion.identity);
-            core.photonView.RPC("StoreItem", RpcTarget.All, battery.GetComponent<PhotonView>().ViewID);
+            TestGame.StartSoloMatch();
+            var player = MultiplayerManager.instance.playerCharacters[0];
+            var core = player.GetCurrentRoom().roomCore;
+            var battery = Place<GrabObject>("GrabObject_Battery", core.transform.position);
+            core.photonView.RPC("StoreItem", RpcTarget.All, battery.photonView.ViewID);
             Place<ModuleFaucet>("Workstation_PorchSink", new Vector3(11, 0, 11));
-            return p;
+            return player;
         }
 
         static T Place<T>(string prefab, Vector3 position)
@@ -32,70 +35,152 @@ namespace Game.Tests
             return home.floomba;
         }
 
-        static void Log(Floomba f)
+        static Bucket BucketFor(Floomba robot, bool full)
         {
-            Console.WriteLine("t " + Time.time + " state " + f.stateMachine.currentState + " pos " + f.transform.position + " e " + f.currentEnergy + " grab " + f.grabbing + " tgt " + f.targetGrabobject + " mod " + f.targetModule + " chr " + f.targetCharacter);
+            var bucket = Place<Bucket>("GrabObject_Bucket", robot.transform.position);
+            TestGame.Play("wait 0.1");
+            bucket.FillBucket(full, false);
+            bucket.photonView.RPC("Grab", RpcTarget.All, robot.photonView.ViewID);
+            return bucket;
+        }
+
+        static Dog BuildDogBed(PlayerCharacter player)
+        {
+            TestGame.Play("wait 26");
+            var box = Object.FindObjectOfType<ConstructionBox>();
+            box.photonView.RPC("Build", RpcTarget.All, new Vector3(17, 0, 14), 0f);
+            TestGame.Play("wait 1.5");
+            return Object.FindObjectOfType<Dog>();
         }
 
         [Fact]
-        public void ProbeEnergy()
+        public void RobotLinkedToItsDockDrainsAndShowsNoEnergy()
         {
-            var p = Solo();
-            var f = Robot("Workstation_FloombaWater");
-            Console.WriteLine("home " + f.homeBase + " dock " + ((ModuleFlobotics)f.homeBase).floomba + " powered " + f.homeBase.isPowered + " ms " + ModuleFaucet.Instance.currentRoom + " entrance " + RoomManager.Instance.entranceRoom + " p " + p.GetCurrentRoom());
-            f.currentEnergy = 1;
-            f.transform.position = new Vector3(13, 0, 16);
-            for (int i = 0; i < 8; i++) { TestGame.Play("wait 0.5"); Log(f); Console.WriteLine("balloon " + f.tooltipBalloon.isShowing + " " + f.tooltipBalloon.currentId + " rech " + f.IsRecharging); }
-            TestGame.Play("wait 10"); Log(f); Console.WriteLine("balloon " + f.tooltipBalloon.isShowing + " " + f.tooltipBalloon.currentId + " rech " + f.IsRecharging);
+            Solo();
+            var robot = Robot("Workstation_FloombaWater");
+            Assert.Equal(robot, ((ModuleFlobotics)robot.homeBase).floomba);
+
+            robot.currentEnergy = 1;
+            robot.transform.position = new Vector3(13, 0, 16);
+            TestGame.Play("wait 1.5");
+
+            Assert.Equal(0, robot.currentEnergy);
+            Assert.True(robot.charAnimator.GetBool("isLowBattery"));
+            Assert.Contains("NoEnergy", Host.Screen());
         }
 
         [Fact]
-        public void ProbeCleaner()
+        public void RobotOutOfEnergyGoesHomeAndChargesFull()
         {
-            var p = Solo();
-            var table = Place<ModuleTable>("Workstation_Table", new Vector3(18, 0, 18));
+            Solo();
+            var robot = Robot("Workstation_FloombaWater");
+            robot.currentEnergy = 0;
+            robot.transform.position = new Vector3(13, 0, 16);
+            TestGame.Play("wait 14");
+
+            Assert.True(Vector3.Distance(robot.transform.position, robot.homeBase.transform.position) < 1f);
+            Assert.Equal(robot.MaxEnergy, robot.CurrentEnergy);
+            Assert.False(robot.tooltipBalloon.isShowing);
+        }
+
+        [Fact]
+        public void CleanerRobotPicksBucketForDirtyPlayer()
+        {
+            var player = Solo();
             var bucket = Place<Bucket>("GrabObject_Bucket", new Vector3(12, 0, 17));
-            TestGame.Play("wait 0.2");
-            table.photonView.RPC("CleanRPC", RpcTarget.All, false);
-            var f = Robot("Workstation_FloombaWater");
-            for (int i = 0; i < 30; i++) { TestGame.Play("wait 0.5"); Log(f); Console.WriteLine(" bucket full " + bucket.isFull + " stored " + bucket.whatIsStoring + " table dirty " + table.IsDirty); }
+            player.playerStamina.UpdateDirt(30, true, false);
+            var robot = Robot("Workstation_FloombaWater");
+
+            Assert.IsType<FloombaStateGrabObject>(robot.stateMachine.currentState);
+            Assert.Equal(player, robot.targetCharacter);
+            Assert.Equal(bucket, robot.targetGrabobject);
         }
 
         [Fact]
-        public void ProbeFood()
+        public void RobotFetchesBucketFromTheFloor()
         {
-            var p = Solo();
+            Solo();
+            var bucket = Place<Bucket>("GrabObject_Bucket", new Vector3(12, 0, 17));
+            var robot = Robot("Workstation_FloombaWater");
+            TestGame.Play("wait 5");
+
+            Assert.Equal(bucket, robot.grabbing);
+            Assert.True(robot.charAnimator.GetBool("isGrabbing"));
+        }
+
+        [Fact]
+        public void RobotFillsBucketAtFaucet()
+        {
+            Solo();
+            var robot = Robot("Workstation_FloombaWater");
+            var bucket = BucketFor(robot, false);
+            TestGame.Play("wait 6");
+
+            Assert.True(bucket.isFull);
+            Assert.Equal(ModuleFaucet.Instance, bucket.whatIsStoring);
+        }
+
+        [Fact]
+        public void RobotThrowsWaterOnDirtyPlayerAndDirtyModule()
+        {
+            var player = Solo();
             var table = Place<ModuleTable>("Workstation_Table", new Vector3(18, 0, 18));
-            var food = Place<Fruit>("GrabObject_Chicken", new Vector3(18, 0, 18));
-            TestGame.Play("wait 0.2");
-            table.photonView.RPC("StoreItem", RpcTarget.All, food.photonView.ViewID);
-            p.playerStamina.UpdateHunger(50, true);
-            var f = Robot("Workstation_FloombaFood");
-            for (int i = 0; i < 20; i++) { TestGame.Play("wait 0.5"); Log(f); Console.WriteLine(" hunger " + p.playerStamina.currentHunger + " dist " + Vector3.Distance(f.transform.position, p.transform.position)); }
+            TestGame.Play("wait 0.1");
+            table.photonView.RPC("CleanRPC", RpcTarget.All, false);
+            player.playerStamina.UpdateDirt(30, true, false);
+            var robot = Robot("Workstation_FloombaWater");
+            BucketFor(robot, true);
+            TestGame.Play("wait 25");
+
+            Assert.Equal(0f, player.playerStamina.currentDirtiness);
+            Assert.False(table.IsDirty);
         }
 
         [Fact]
-        public void ProbeDog()
+        public void FoodRobotTakesFoodToHungryPlayer()
         {
-            TestGame.Boot();
-            TestGame.Play("press 0 Interact", "click Play", "wait 1", "click StartMatch", "wait 40");
-            var p = MultiplayerManager.instance.playerCharacters[0];
-            var box = UnityEngine.Object.FindObjectOfType<ConstructionBox>();
-            Console.WriteLine("box " + box + " at " + box.transform.position + " player " + p.transform.position + " room " + p.GetCurrentRoom());
-            box.photonView.RPC("Build", RpcTarget.All, p.transform.position + new Vector3(3, 0, 0), 0f);
-            TestGame.Play("wait 2");
-            var dog = UnityEngine.Object.FindObjectOfType<Dog>();
-            Console.WriteLine("dog " + dog + " at " + dog.transform.position + " pets " + Pet.pets.Count);
-            p.transform.position = dog.transform.position + new Vector3(-1.5f, 0, 0);
-            p.transform.rotation = Quaternion.LookRotation(Vector3.right);
-            TestGame.Play("wait 0.2");
-            Console.WriteLine("dogInReach " + p.dogInReach + " hl " + dog.outlineHighlight);
-            TestGame.Play("press 0 Interact", "wait 1");
-            Console.WriteLine("petting " + p.isPetting + " happy " + dog.GetComponentInChildren<Animator>().GetBool("isHappy"));
+            var player = Solo();
+            var table = Place<ModuleTable>("Workstation_Table", new Vector3(18, 0, 18));
+            var chicken = Place<Fruit>("GrabObject_Chicken", new Vector3(18, 0, 18));
+            TestGame.Play("wait 0.1");
+            table.photonView.RPC("StoreItem", RpcTarget.All, chicken.photonView.ViewID);
+            player.playerStamina.UpdateHunger(50, true);
+            var robot = Robot("Workstation_FloombaFood");
+            TestGame.Play("wait 7");
+
+            Assert.IsType<FloombaStateDeliverToPlayer>(robot.stateMachine.currentState);
+            Assert.Equal(chicken, robot.grabbing);
+            Assert.True(Vector3.Distance(robot.transform.position, player.transform.position) < 2f);
+        }
+
+        [Fact]
+        public void PetRestsOnItsBed()
+        {
+            var player = Solo();
+            var dog = BuildDogBed(player);
+            Assert.Contains(dog, Pet.pets);
+
             dog.currentEnergy = 0.5f;
-            TestGame.Play("wait 10");
-            Console.WriteLine("resting " + dog.isResting + " at " + dog.transform.position);
-            Console.WriteLine(Start.Host.Screen());
+            TestGame.Play("wait 6");
+
+            Assert.True(dog.isResting);
+            Assert.True(Vector3.Distance(dog.transform.position, new Vector3(17, 0, 14)) < 0.5f);
+            Assert.Contains("Object-Fruit", Host.Screen());
+        }
+
+        [Fact]
+        public void PlayerPetsTheDog()
+        {
+            var player = Solo();
+            var dog = BuildDogBed(player);
+            player.transform.position = dog.transform.position - new Vector3(1.5f, 0, 0);
+            player.transform.rotation = Quaternion.LookRotation(Vector3.right);
+            TestGame.Play("wait 0.1", "press 0 Interact", "wait 0.5");
+
+            Assert.True(player.isPetting);
+            Assert.True(dog.GetComponentInChildren<Animator>().GetBool("isHappy"));
+            TestGame.Play("wait 3.5");
+            Assert.False(player.isPetting);
         }
     }
 }

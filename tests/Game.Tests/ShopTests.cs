@@ -10,8 +10,7 @@ namespace Game.Tests
     {
         static ShopManager StartMatch()
         {
-            TestGame.Boot();
-            TestGame.Play("press 0 Interact", "click Play", "wait 1", "click StartMatch", "wait 14");
+            TestGame.StartSoloMatch();
             return ShopManager.Instance;
         }
 
@@ -44,7 +43,7 @@ namespace Game.Tests
         public void BuyingTwoItemsTakesTheirCostsAndListsThePurchases()
         {
             StartMatch();
-            TestGame.Play("press 0 Shop", "wait 0.2", "press 0 Interact", "wait 0.2", "press 0 CategoryRight", "wait 0.2", "press 0 Interact", "wait 1");
+            TestGame.Play("press 0 Shop", "wait 0.2", "press 0 Interact", "wait 0.2", "press 0 CategoryRight", "wait 0.2", "press 0 Interact", "wait 1.5");
             Assert.Equal(200 - 40 - 60, LoopManager.Instance.Credits);
             string screen = Host.Screen();
             Assert.Contains("Cleaning Station  9s", screen);
@@ -77,7 +76,7 @@ namespace Game.Tests
         {
             var shop = StartMatch();
             Assert.DoesNotContain(shop.UnlockedShopData, d => d.ItemID == "Furniture-Portraits");
-            AchievementsManager.Instance.photonView.RPC("SetAwardMask", RpcTarget.MasterClient, 1 << (int)AwardType.FurniturePortraits);
+            AchievementsManager.Instance.GetComponent<PhotonView>().RPC("SetAwardMask", RpcTarget.MasterClient, 1 << (int)AwardType.FurniturePortraits);
             TestGame.Play("wait 0.1", "press 0 Shop", "wait 0.2", "press 0 CategoryRight", "wait 0.2", "press 0 NavigateRight", "wait 0.2");
             Assert.Contains("ItemName: Portraits", Host.Screen());
         }
@@ -86,7 +85,7 @@ namespace Game.Tests
         public void ItemCostAndCategoryOfDeliveredBoxes()
         {
             var shop = StartMatch();
-            TestGame.Play("press 0 Shop", "wait 0.2", "press 0 CategoryRight", "wait 0.2", "press 0 Interact", "wait 17");
+            TestGame.Play("press 0 Shop", "wait 0.2", "press 0 CategoryRight", "wait 0.2", "press 0 Interact", "wait 25");
             var bed = DeliveredBox("Workstation_Bed");
             var dog = DeliveredBox("Workstation_Dog");
             Assert.Equal(60, shop.ItemCost(bed));

@@ -3,7 +3,7 @@ using UnityEngine;
 namespace SelvoVik.OutOfSpace.UI
 {
     /// <summary>
-    /// The pause screen: Start or Cancel resumes the match, Exit leaves it.
+    /// The pause screen: Start, Cancel or Escape resumes the match.
     /// </summary>
     public class PauseUI : MonoBehaviour
     {
@@ -41,12 +41,6 @@ namespace SelvoVik.OutOfSpace.UI
         public void Resume()
         {
             LoopManager.Instance.PauseGame(false);
-            gameObject.SetActive(false);
-        }
-
-        public void ExitToMainMenu()
-        {
-            LoopManager.Instance.StartCoroutine(LoopManager.Instance.ExitToMainMenuRoutine(true));
             gameObject.SetActive(false);
         }
     }

@@ -1,0 +1,132 @@
+using System.Linq;
+using Dragoon.AnimationHelper;
+using EZCameraShake;
+using FMODUnity;
+using Photon.Pun;
+using UnityEngine;
+using UnityEngine.AI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Effects and helpers in a match (issue 11: jobs J88-J95), driven through the host.</summary>
+    public class EffectTests
+    {
+        static PlayerCharacter P1 { get { return MultiplayerManager.instance.playerCharacters[0]; } }
+
+        [Fact]
+        public void J88_LeftShift_ShakesTheCameraOnceThenFades()
+        {
+            TestGame.StartSoloMatch();
+            TestGame.Play("key LeftShift", "wait 0.1");
+            CameraShakeInstance shake = CameraShaker.Instance.ShakeInstances.Single();
+            Assert.True(shake.CurrentMagnitude > 1.5f);
+            TestGame.Play("wait 5.5");
+            Assert.Empty(CameraShaker.Instance.ShakeInstances);
+        }
+
+        /// <summary>The silent shake must outlive its instant fade-out until a player walks in.</summary>
+        [Fact]
+        public void J88_ShakeOnTrigger_ShakesWhileAPlayerIsInside()
+        {
+            TestGame.StartSoloMatch();
+            var zone = new GameObject("Zone");
+            zone.transform.position = P1.transform.position + new Vector3(10, 0, 0);
+            zone.AddComponent<BoxCollider>().isTrigger = true;
+            zone.AddComponent<ShakeOnTrigger>();
+            TestGame.Play("wait 0.2");
+            P1.transform.position = zone.transform.position;
+            TestGame.Play("wait 1.2");
+            Assert.Equal(2f, CameraShaker.Instance.ShakeInstances.Single().CurrentMagnitude);
+        }
+
+        [Fact]
+        public void J89_SecondPlayerWalksAway_BubbleShowsTheFirst()
+        {
+            TestGame.Boot();
+            TestGame.Play("press 0 Interact", "click Play", "wait 1", "press 1 Interact", "wait 0.5", "click StartMatch", "wait 14");
+            Bubbles bubbles = Object.FindObjectOfType<Bubbles>();
+            Assert.Same(MultiplayerManager.instance.localPlayerCharacters[1], bubbles.localPlayer);
+            Assert.False(bubbles.backgroundImage.gameObject.activeSelf);
+            TestGame.Play("axis 1 0 1 4", "wait 0.2");
+            Assert.True(bubbles.backgroundImage.gameObject.activeSelf);
+            Assert.Equal(P1.playerIdColors[P1.playerData.ColorId], bubbles.backgroundImage.color);
+        }
+
+        [Fact]
+        public void J90_StartScanner_RingGrowsFiveUnitsPerSecond()
+        {
+            TestGame.StartSoloMatch();
+            ScannerEffectSystem.Instance.StartScanner(P1.transform.position);
+            TestGame.Play("wait 2");
+            Assert.InRange(ScannerEffectSystem.Instance.ScanDistance, 9.5f, 10.5f);
+        }
+
+        [Fact]
+        public void J91_KeyZero_FlipsTheOverlayAndRemembersIt()
+        {
+            TestGame.StartSoloMatch();
+            GameObject overlay = Object.FindObjectOfType<ActivateControllerOverlay>().controllerOverlayObject;
+            TestGame.Play("key Alpha0", "wait 0.1");
+            Assert.True(overlay.activeSelf);
+            Assert.Equal(1, PlayerPrefs.GetInt("ShowControllerOverlay", 0));
+            TestGame.Play("key Alpha0", "wait 0.1");
+            Assert.False(overlay.activeSelf);
+        }
+
+        [Fact]
+        public void J92_InstantiateObject_SpawnsAStainThatDestroysItself()
+        {
+            TestGame.StartSoloMatch();
+            var helper = new GameObject("Helper").AddComponent<InstantiationHelper>();
+            helper.obj = new[] { Resources.Load<GameObject>("ExplosionDirt-Micro") };
+            helper.InstantiateObject();
+            TestGame.Play("wait 0.5");
+            Assert.NotNull(Object.FindObjectOfType<DestroySelf>());
+            TestGame.Play("wait 1");
+            Assert.Null(Object.FindObjectOfType<DestroySelf>());
+        }
+
+        [Fact]
+        public void J93_RecyclerParticles_TakeTheStoredItemsTexture()
+        {
+            TestGame.StartSoloMatch();
+            var recycler = PhotonNetwork.InstantiateSceneObject("Workstation_Robotics", new Vector3(14, 0, 18), Quaternion.identity).GetComponent<Module>();
+            var item = PhotonNetwork.InstantiateSceneObject("GrabObject_Fruit", recycler.transform.position, Quaternion.identity).GetComponent<GrabObject>();
+            recycler.photonView.RPC("StoreItem", RpcTarget.All, item.photonView.ViewID);
+            var texture = new Texture2D(1, 1);
+            item.GetComponentInChildren<MeshRenderer>().sharedMaterial = new Material((Shader)null) { mainTexture = texture };
+            var particles = recycler.GetComponentInChildren<RecyclerTextureGrabParticle>();
+            particles.GetComponent<ParticleSystemRenderer>().sharedMaterial.mainTexture = new Texture2D(1, 1);
+            particles.activated = true;
+            TestGame.Play("wait 0.1");
+            Assert.Same(texture, particles.GetComponent<ParticleSystemRenderer>().sharedMaterial.mainTexture);
+            Assert.False(particles.activated);
+        }
+
+        [Fact]
+        public void J94_FollowPlayer_AgentChasesThePlayer()
+        {
+            TestGame.StartSoloMatch();
+            var follower = new GameObject("Follower");
+            follower.transform.position = P1.transform.position + new Vector3(6, 0, 0);
+            follower.AddComponent<NavMeshAgent>().speed = 3;
+            follower.AddComponent<FollowPlayer>();
+            TestGame.Play("wait 1");
+            Assert.True(Vector3.Distance(follower.transform.position, P1.transform.position) < 4f);
+        }
+
+        [Fact]
+        public void J95_Bark_PlaysTheBarkTwiceQuarterSecondApart()
+        {
+            TestGame.StartSoloMatch();
+            const string bark = "event:/06_Items/03_Minor_Items/05_Dog/dog_alien";
+            var dog = PhotonNetwork.InstantiateSceneObject("Pet_Dog", new Vector3(14, 0, 18), Quaternion.identity);
+            RuntimeManager.OneShots.Clear();
+            dog.GetComponentInChildren<DogBarkTrigger>().Bark();
+            Assert.Single(RuntimeManager.OneShots, bark);
+            TestGame.Play("wait 0.3");
+            Assert.Equal(2, RuntimeManager.OneShots.Count(s => s == bark));
+        }
+    }
+}
