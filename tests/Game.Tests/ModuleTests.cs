@@ -234,7 +234,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J49_TheRobotDockSpawnsAndChargesItsRobot()
+        public void J49_TheRobotDockSpawnsItsRobot()
         {
             Solo();
             Store(room.roomCore, "GrabObject_Battery");

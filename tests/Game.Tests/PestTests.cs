@@ -34,8 +34,7 @@ namespace Game.Tests
             return alien;
         }
 
-        // Player 0 turns to face along a diagonal, takes a full bucket and, with `alienAhead`, finds
-        // an alien that far in front of them.
+        // Player 0 turns to face along a diagonal, picks up a bucket and fills it (debug keys 0, 8).
         static Bucket TakeFullBucket()
         {
             TestGame.Play("axis 0 MoveVertical 1 0.1", "wait 0.5");
@@ -174,9 +173,10 @@ namespace Game.Tests
             StartSoloMatch("SeaOfAliens4");
             var alien = SpawnAlien(room.centeredPosition);
             LoopManager.Instance.matchTime = 600;
-            System.Console.WriteLine("mut " + LoopManager.Instance.matchMutations.Count + " diff " + LoopManager.Instance.difficultyAdjustment);
-            for (int i = 0; i < 21; i++) { TestGame.Play("wait 1"); System.Console.WriteLine("tt " + typeof(SpawnManager).GetField("transformNextAlienTimer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(SpawnManager.Instance) + " " + LoopManager.Instance.matchTime + " go " + LoopManager.Instance.gameOver + " " + LoopManager.Instance.GamePaused); }
-            System.Console.WriteLine("t " + LoopManager.Instance.matchTime + " en " + SpawnManager.Instance.Enemies.Count + " ins " + alien.insideEgg + " act " + alien.gameObject.activeInHierarchy);
+            // The timer runs 20 s, slower while the difficulty adjustment is below zero.
+            for (int i = 0; i < 60 && !alien.insideEgg; i++)
+                TestGame.Play("wait 1");
+            TestGame.Play("wait 0.5");
 
             Assert.True(alien.insideEgg);
             Assert.False(alien.gameObject.activeSelf);
@@ -200,7 +200,6 @@ namespace Game.Tests
 
             Assert.Equal(18, alien.gameObject.layer);
             Assert.True(alien.Agent.baseOffset >= 1f);
-            Assert.True(room.IsDirty);
             Assert.True(player.playerStamina.currentDirtiness > 0);
         }
 

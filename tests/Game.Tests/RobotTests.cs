@@ -44,7 +44,7 @@ namespace Game.Tests
             return bucket;
         }
 
-        static Dog BuildDogBed(PlayerCharacter player)
+        static Dog BuildDogBed()
         {
             TestGame.Play("wait 26");
             var box = Object.FindObjectOfType<ConstructionBox>();
@@ -156,8 +156,8 @@ namespace Game.Tests
         [Fact]
         public void PetRestsOnItsBed()
         {
-            var player = Solo();
-            var dog = BuildDogBed(player);
+            Solo();
+            var dog = BuildDogBed();
             Assert.Contains(dog, Pet.pets);
 
             dog.currentEnergy = 0.5f;
@@ -172,7 +172,7 @@ namespace Game.Tests
         public void PlayerPetsTheDog()
         {
             var player = Solo();
-            var dog = BuildDogBed(player);
+            var dog = BuildDogBed();
             player.transform.position = dog.transform.position - new Vector3(1.5f, 0, 0);
             player.transform.rotation = Quaternion.LookRotation(Vector3.right);
             TestGame.Play("wait 0.1", "press 0 Interact", "wait 0.5");
