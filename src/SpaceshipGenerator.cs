@@ -27,6 +27,7 @@ public class SpaceshipGenerator : MonoBehaviour
     public const string DoorPrefabName = "Module_Door";
     public const string EnergyCorePrefabName = "Module_EnergyCore";
     public const string DeliveryPrefabName = "Delivery";
+    public const string PorchSinkPrefabName = "Workstation_PorchSink";
 
     /// <summary>Construction cells along each side of a room, walls included.</summary>
     public const int ROOM_CELLS = 6;
@@ -122,8 +123,10 @@ public class SpaceshipGenerator : MonoBehaviour
         if (master)
         {
             Vector3 entrancePosition = CellCorner(entranceMin.x + ROOM_CELLS / 2, entranceMin.y);
-            GameObject entranceDoor = PhotonNetwork.InstantiateSceneObject(DoorPrefabName, entrancePosition, Quaternion.identity);
+            GameObject entranceDoor = PhotonNetwork.InstantiateSceneObject(DoorPrefabName, entrancePosition, Quaternion.Euler(0f, -90f, 0f));
             entranceDoor.GetComponent<PhotonView>().RPC("InitializeEntranceDoor", RpcTarget.AllBuffered);
+            // The porch sink beside the delivery point, which the cleaning robots count on.
+            PhotonNetwork.InstantiateSceneObject(PorchSinkPrefabName, ConstructionGrid.GridToWorld(new Cell(entranceMin.x + 2, entranceMin.y + ROOM_CELLS - 2)), Quaternion.identity);
         }
 
         // The delivery point in the entrance room, in the corner across from the core.
@@ -188,7 +191,8 @@ public class SpaceshipGenerator : MonoBehaviour
 
     /// <summary>
     /// Door position and rotation between two neighbouring rooms; also marks the doorway cells of
-    /// both rooms. The door's local z axis points from one room to the other.
+    /// both rooms. The door's local x axis points from one room to the other (ModuleDoor tells the
+    /// player's side by it).
     /// </summary>
     Vector3 DoorBetween(RoomNode a, RoomNode b, out Quaternion rotation)
     {
@@ -207,13 +211,13 @@ public class SpaceshipGenerator : MonoBehaviour
             // Side by side along x: the doorway is in the middle of the shared walls.
             AddDoorCells(a, new Cell(aMin.x + ROOM_CELLS - 1, aMin.y + middle - 1), new Cell(aMin.x + ROOM_CELLS - 1, aMin.y + middle));
             AddDoorCells(b, new Cell(bMin.x, bMin.y + middle - 1), new Cell(bMin.x, bMin.y + middle));
-            rotation = Quaternion.Euler(0f, 90f, 0f);
+            rotation = Quaternion.identity;
             return CellCorner(bMin.x, aMin.y + middle);
         }
 
         AddDoorCells(a, new Cell(aMin.x + middle - 1, aMin.y + ROOM_CELLS - 1), new Cell(aMin.x + middle, aMin.y + ROOM_CELLS - 1));
         AddDoorCells(b, new Cell(bMin.x + middle - 1, bMin.y), new Cell(bMin.x + middle, bMin.y));
-        rotation = Quaternion.identity;
+        rotation = Quaternion.Euler(0f, -90f, 0f);
         return CellCorner(aMin.x + middle, bMin.y);
     }
 

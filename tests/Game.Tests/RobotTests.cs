@@ -8,7 +8,7 @@ namespace Game.Tests
     /// <summary>
     /// The cleaning robot (J69-J75), the pets bed (J48) and petting the dog (J28) in a solo match.
     /// Modules and items are placed as room objects in the player's room (centre 15,0,15), which a
-    /// battery powers; the entrance room's porch sink is placed too.
+    /// battery powers.
     /// </summary>
     public class RobotTests
     {
@@ -19,7 +19,6 @@ namespace Game.Tests
             var core = player.GetCurrentRoom().roomCore;
             var battery = Place<GrabObject>("GrabObject_Battery", core.transform.position);
             core.photonView.RPC("StoreItem", RpcTarget.All, battery.photonView.ViewID);
-            Place<ModuleFaucet>("Workstation_PorchSink", new Vector3(11, 0, 11));
             return player;
         }
 
