@@ -5,47 +5,9 @@ using Photon.Pun;
 /// Keeps up to maxItems items. A user opens the HUD, browses the stored items with the recipe
 /// navigation and takes the selected one by activating.
 /// </summary>
-public class ModuleRefrigerator : Module
+public class ModuleRefrigerator : StorageModule
 {
-    public int maxItems = 4;
-    public List<GrabObject> storedItems = new List<GrabObject>();
-
-    public override bool canStoreItem { get { return storedItems.Count < maxItems && !IsDeconstructing && !isHologramMode; } }
-
-    /// <summary>
-    /// With no recipes listed the fridge takes any item.
-    /// </summary>
-    public override bool HasRecipe(GrabObject item)
-    {
-        return item != null && (recipes.Count == 0 || base.HasRecipe(item));
-    }
-
-    protected override void Update()
-    {
-        // Items eaten or destroyed while inside drop out of the list.
-        if (storedItems.RemoveAll(i => i == null) > 0)
-        {
-            storedItem = storedItems.Count > 0 ? storedItems[storedItems.Count - 1] : null;
-        }
-        base.Update();
-    }
-
-    protected override void AddItem(GrabObject item)
-    {
-        if (!storedItems.Contains(item)) storedItems.Add(item);
-        storedItem = item;
-    }
-
-    protected override void RemoveItem(GrabObject item)
-    {
-        storedItems.Remove(item);
-        storedItem = storedItems.Count > 0 ? storedItems[storedItems.Count - 1] : null;
-    }
-
-    protected override List<GrabObject> GetStoredItems()
-    {
-        return new List<GrabObject>(storedItems);
-    }
+    public List<GrabObject> storedItems { get { return items; } }
 
     protected override int HUDEntryCount()
     {
