@@ -118,7 +118,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J23_Interact_StoresHeldBatteryInEnergyCore()
+        public void J23_Interact_StoresThenPicksTheBatteryOfTheEnergyCore()
         {
             TestGame.StartSoloMatch();
             GrabObject battery = GrabNew("GrabObject_Battery", P1);
@@ -128,6 +128,9 @@ namespace Game.Tests
             TestGame.Play("press 0 Interact", "wait 0.3");
             Assert.Same(core, battery.whatIsStoring);
             Assert.Null(P1.grabbing);
+            TestGame.Play("press 0 Interact", "wait 0.3");
+            Assert.Same(battery, P1.grabbing);
+            Assert.Null(core.StoredItem);
         }
 
         [Fact]

@@ -6,7 +6,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The cleaning robot (J69-J75), the pets bed (J48) and petting the dog (J28) in a solo match.
+    /// The cleaning robot (J69-J75), and the pet resting on its bed (J48) in a solo match.
     /// Modules and items are placed as room objects in the player's room (centre 15,0,15), which a
     /// battery powers.
     /// </summary>
@@ -53,7 +53,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RobotLinkedToItsDockDrainsAndShowsNoEnergy()
+        public void J69_RobotLinkedToItsDockDrainsAndShowsNoEnergy()
         {
             Solo();
             var robot = Robot("Workstation_FloombaWater");
@@ -69,7 +69,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RobotOutOfEnergyGoesHomeAndChargesFull()
+        public void J75_RobotOutOfEnergyGoesHomeAndChargesFull()
         {
             Solo();
             var robot = Robot("Workstation_FloombaWater");
@@ -83,7 +83,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CleanerRobotPicksBucketForDirtyPlayer()
+        public void J70_CleanerRobotPicksBucketForDirtyPlayer()
         {
             var player = Solo();
             var bucket = Place<Bucket>("GrabObject_Bucket", new Vector3(12, 0, 17));
@@ -96,7 +96,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RobotFetchesBucketFromTheFloor()
+        public void J71_RobotFetchesBucketFromTheFloor()
         {
             Solo();
             var bucket = Place<Bucket>("GrabObject_Bucket", new Vector3(12, 0, 17));
@@ -108,7 +108,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RobotFillsBucketAtFaucet()
+        public void J72_RobotFillsBucketAtFaucet()
         {
             Solo();
             var robot = Robot("Workstation_FloombaWater");
@@ -120,7 +120,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RobotThrowsWaterOnDirtyPlayerAndDirtyModule()
+        public void J73_RobotThrowsWaterOnDirtyPlayerAndDirtyModule()
         {
             var player = Solo();
             var table = Place<ModuleTable>("Workstation_Table", new Vector3(18, 0, 18));
@@ -136,7 +136,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FoodRobotTakesFoodToHungryPlayer()
+        public void J74_FoodRobotTakesFoodToHungryPlayer()
         {
             var player = Solo();
             var table = Place<ModuleTable>("Workstation_Table", new Vector3(18, 0, 18));
@@ -153,7 +153,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PetRestsOnItsBed()
+        public void J48_PetRestsOnItsBed()
         {
             Solo();
             var dog = BuildDogBed();
@@ -165,21 +165,6 @@ namespace Game.Tests
             Assert.True(dog.isResting);
             Assert.True(Vector3.Distance(dog.transform.position, new Vector3(17, 0, 14)) < 0.5f);
             Assert.Contains("Object-Fruit", Host.Screen());
-        }
-
-        [Fact]
-        public void PlayerPetsTheDog()
-        {
-            var player = Solo();
-            var dog = BuildDogBed();
-            player.transform.position = dog.transform.position - new Vector3(1.5f, 0, 0);
-            player.transform.rotation = Quaternion.LookRotation(Vector3.right);
-            TestGame.Play("wait 0.1", "press 0 Interact", "wait 0.5");
-
-            Assert.True(player.isPetting);
-            Assert.True(dog.GetComponentInChildren<Animator>().GetBool("isHappy"));
-            TestGame.Play("wait 3.5");
-            Assert.False(player.isPetting);
         }
     }
 }

@@ -20,7 +20,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ShopOpensBrowsesTabsAndChangesSkin()
+        public void J32_ShopOpensBrowsesTabsAndChangesSkin()
         {
             StartMatch();
             TestGame.Play("press 0 Shop", "wait 0.2", "press 0 NavigateRight", "wait 0.2");
@@ -40,7 +40,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void BuyingTwoItemsTakesTheirCostsAndListsThePurchases()
+        public void J33_BuyingTwoItemsTakesTheirCostsAndListsThePurchases()
         {
             StartMatch();
             TestGame.Play("press 0 Shop", "wait 0.2", "press 0 Interact", "wait 0.2", "press 0 CategoryRight", "wait 0.2", "press 0 Interact", "wait 1.5");
@@ -51,7 +51,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void BuyingWithTooFewCreditsIsRefused()
+        public void J33_BuyingWithTooFewCreditsIsRefused()
         {
             var shop = StartMatch();
             LoopManager.Instance.Credits = 20;
@@ -61,7 +61,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DeliveredPurchaseAppearsAsABoxAtTheDeliveryPoint()
+        public void J34_DeliveredPurchaseAppearsAsABoxAtTheDeliveryPoint()
         {
             var shop = StartMatch();
             TestGame.Play("press 0 Shop", "wait 0.2", "press 0 NavigateRight", "wait 0.2", "press 0 Interact", "wait 12");
@@ -72,7 +72,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LockedItemIsUnlockedOnceItsAwardArrives()
+        public void J35_LockedItemIsUnlockedOnceItsAwardArrives()
         {
             var shop = StartMatch();
             Assert.DoesNotContain(shop.UnlockedShopData, d => d.ItemID == "Furniture-Portraits");
@@ -82,7 +82,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ItemCostAndCategoryOfDeliveredBoxes()
+        public void J36_ItemCostAndCategoryOfDeliveredBoxes()
         {
             var shop = StartMatch();
             TestGame.Play("press 0 Shop", "wait 0.2", "press 0 CategoryRight", "wait 0.2", "press 0 Interact", "wait 25");
