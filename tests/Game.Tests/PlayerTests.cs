@@ -248,6 +248,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J31_LooseFruitSpoilsIntoTrash()
+        {
+            TestGame.StartSoloMatch();
+            GrabObject fruit = SpawnInFront("GrabObject_Fruit", P1);
+            TestGame.Play("wait 61");
+            Assert.True(fruit == null);
+            Assert.NotNull(GameObject.Find("GrabObject_Trash(Clone)"));
+        }
+
+        [Fact]
         public void J96_ActivationTriggerTagsModule_DoorTriggerKeepsNearbyPlayer()
         {
             TestGame.StartSoloMatch();
