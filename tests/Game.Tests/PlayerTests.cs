@@ -165,14 +165,18 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J26_Quarantine_ClearsAfterItsTime()
+        public void J26_SprayingAPlayer_QuarantinesItForItsTime()
         {
-            TestGame.StartSoloMatch();
-            P1.photonView.RPC("SetQuarantine", RpcTarget.All, true);
-            TestGame.Play("wait 1");
-            Assert.True(P1.InQuarantine);
-            TestGame.Play("wait 7");
+            TestGame.Boot();
+            TestGame.Play("press 0 Interact", "click Play", "wait 1", "press 1 Interact", "wait 0.5", "click StartMatch", "wait 14");
+            PlayerCharacter q = MultiplayerManager.instance.playerCharacters[1];
+            GrabNew("GrabObject_Spray", P1);
+            q.transform.position = P1.transform.position + P1.transform.forward;
+            TestGame.Play("hold 0 UseItem 0.3", "wait 1");
+            Assert.True(q.InQuarantine);
             Assert.False(P1.InQuarantine);
+            TestGame.Play("wait 7");
+            Assert.False(q.InQuarantine);
         }
 
         [Fact]
