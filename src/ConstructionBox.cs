@@ -11,6 +11,31 @@ public class ConstructionBox : GrabObject
 
     public override int grabPriority { get { return (int)Priorities.Box; } }
 
+    Cell previewCell;
+
+    /// <summary>
+    /// While its owner carries it, the packed constructable previews the cell a build would take.
+    /// </summary>
+    public override void Update()
+    {
+        base.Update();
+        if (constructable != null && whoIsGrabbing != null && photonView.IsMine)
+        {
+            Cell cell = TargetCell();
+            if (cell != previewCell)
+            {
+                previewCell = cell;
+                constructable.OnPreview(cell);
+            }
+        }
+    }
+
+    Cell TargetCell()
+    {
+        Transform holder = whoIsGrabbing.transform;
+        return ConstructionGrid.WorldToGrid(holder.position + holder.forward * ConstructionGrid.cellsize);
+    }
+
     /// <summary>
     /// Names the constructable prefab this box delivers; the master spawns it and every client
     /// links it to the box.
@@ -42,7 +67,7 @@ public class ConstructionBox : GrabObject
         if (constructable != null && whoIsGrabbing != null && photonView.IsMine)
         {
             Transform holder = whoIsGrabbing.transform;
-            Cell cell = ConstructionGrid.WorldToGrid(holder.position + holder.forward * ConstructionGrid.cellsize);
+            Cell cell = TargetCell();
             Vector3 position = ConstructionGrid.GridToWorld(cell);
             // Only a floor cell inside a room takes a build.
             if (RoomManager.Instance.IsWallOrDoor(cell) || RoomManager.Instance.GetRoomThatContains(position) == null) return;

@@ -250,7 +250,18 @@ namespace Game.Tests
         public void J50_AnOutletExtensionJoinsThePowerNetwork()
         {
             Solo();
-            var extension = Build<ModuleOutletExtension>("Workstation_OutletExtension", new Vector3(14, 0, 18));
+            var box = Spawn<ConstructionBox>("GrabObject_ConstructionBox_Small", new Vector3(14, 0, 16));
+            box.photonView.RPC("SetPrefabName", RpcTarget.All, "Workstation_OutletExtension");
+            var extension = (ModuleOutletExtension)box.constructable;
+            player.transform.position = new Vector3(14, 0, 16);
+            player.transform.rotation = Quaternion.identity;
+            box.photonView.RPC("Grab", RpcTarget.All, player.photonView.ViewID);
+            TestGame.Play("wait 0.2");
+            // The preview wires the room's outlet on the left and not the wall above.
+            Assert.True(extension.leftWire.gameObject.activeSelf);
+            Assert.False(extension.upWire.gameObject.activeSelf);
+
+            TestGame.Play("hold 0 UseItem 0.2", "wait 1.2");
             var faucet = Build<ModuleFaucet>("Workstation_Faucet", new Vector3(16, 0, 18));
             Store(room.roomCore, "GrabObject_Battery");
             TestGame.Play("wait 0.2");
