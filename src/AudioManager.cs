@@ -3,14 +3,13 @@ using UnityEngine;
 
 /// <summary>
 /// The game's front to FMOD: one-shots, loops, music with its parameters, buses and snapshots.
-/// FMOD plays nothing here; one-shots go to the FMOD stand-in, loops get increasing ids kept
-/// until StopLoop, and the music keeps the parameter values set since it started. Buses and
-/// snapshots have no mixer to act on.
+/// FMOD plays nothing here; one-shots go to the FMOD stand-in, loops get increasing ids that
+/// StopLoop takes, and the music keeps the parameter values set since it started. Buses,
+/// snapshots and loops have nothing to act on.
 /// </summary>
 public static class AudioManager
 {
     static int nextLoopId = 0;
-    static readonly Dictionary<int, string> loops = new Dictionary<int, string>();
     static readonly Dictionary<string, float> musicParameters = new Dictionary<string, float>();
 
     public static void PlayOneShot(string path, Vector3 position)
@@ -28,9 +27,7 @@ public static class AudioManager
     /// </summary>
     public static int PlayLoop(string path, Transform parent)
     {
-        int id = nextLoopId++;
-        loops[id] = path;
-        return id;
+        return nextLoopId++;
     }
 
     public static int PlayLoop(string path)
@@ -43,7 +40,6 @@ public static class AudioManager
     /// </summary>
     public static void StopLoop(int id)
     {
-        loops.Remove(id);
     }
 
     /// <summary>

@@ -86,13 +86,8 @@ public class Bucket : GrabObject
 
         if (!photonView.IsMine) return;
 
-        if (dirty)
-        {
-            PaintDirtManager.Instance.photonView.RPC("DirtFloor", RpcTarget.AllBuffered, DirtType.Alien, target, rotation.eulerAngles.y, stampScale);
-            return;
-        }
-
-        PaintDirtManager.Instance.photonView.RPC("DirtFloor", RpcTarget.AllBuffered, DirtType.Water, target, rotation.eulerAngles.y, stampScale);
+        PaintDirtManager.Instance.photonView.RPC("DirtFloor", RpcTarget.AllBuffered, dirty ? DirtType.Alien : DirtType.Water, target, rotation.eulerAngles.y, stampScale);
+        if (dirty) return;
 
         List<Object> washed = new List<Object>();
         foreach (Collider col in Physics.OverlapSphere(target, splashRadius))

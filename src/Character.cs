@@ -125,11 +125,7 @@ public class Character : MonoBehaviourPun
     /// </summary>
     public void TakeItem(Character other)
     {
-        GrabObject item = other.grabbing;
-        if (!item) return;
-        item.photonView.RPC("Ungrab", RpcTarget.AllViaServer);
-        item.photonView.RPC("Grab", RpcTarget.AllViaServer, photonView.ViewID);
-        UpdateGrabbingAnimation();
+        PassItem(other.grabbing, this);
     }
 
     /// <summary>
@@ -138,10 +134,14 @@ public class Character : MonoBehaviourPun
     /// </summary>
     public void GiveItem(Character other)
     {
-        GrabObject item = grabbing;
+        PassItem(grabbing, other);
+    }
+
+    void PassItem(GrabObject item, Character receiver)
+    {
         if (!item) return;
         item.photonView.RPC("Ungrab", RpcTarget.AllViaServer);
-        item.photonView.RPC("Grab", RpcTarget.AllViaServer, other.photonView.ViewID);
+        item.photonView.RPC("Grab", RpcTarget.AllViaServer, receiver.photonView.ViewID);
         UpdateGrabbingAnimation();
     }
 
@@ -173,28 +173,19 @@ public class Character : MonoBehaviourPun
 
     public void OnReachEnter(Collider other)
     {
-        if (other.CompareTag("Module"))
-        {
-            ActivationTrigger activation = other.GetComponent<ActivationTrigger>();
-            if (activation && activation.constructable)
-            {
-                SetModuleInReach(activation.constructable);
-            }
-        }
+        Constructable reached = ConstructableOf(other);
+        if (reached) SetModuleInReach(reached);
         ChooseInReach();
     }
 
     public void OnReachExit(Collider other)
     {
-        if (other.CompareTag("Module"))
+        Constructable left = ConstructableOf(other);
+        if (left)
         {
-            ActivationTrigger activation = other.GetComponent<ActivationTrigger>();
-            if (activation && activation.constructable)
-            {
-                if (moduleInReach == activation.constructable) ModuleInReach(moduleInReach, false);
-                if (constructableInReach == activation.constructable) SetConstructableInReach(null);
-                ChooseModuleFromTrigger();
-            }
+            if (moduleInReach == left) ModuleInReach(moduleInReach, false);
+            if (constructableInReach == left) SetConstructableInReach(null);
+            ChooseModuleFromTrigger();
         }
         ChooseInReach();
     }
@@ -209,6 +200,16 @@ public class Character : MonoBehaviourPun
         ChooseInReach();
     }
 
+    /// <summary>
+    /// The constructable whose activation trigger this collider is (tag "Module"), or null.
+    /// </summary>
+    static Constructable ConstructableOf(Collider collider)
+    {
+        if (!collider.CompareTag("Module")) return null;
+        ActivationTrigger activation = collider.GetComponent<ActivationTrigger>();
+        return activation ? activation.constructable : null;
+    }
+
     void SetModuleInReach(Constructable constructable)
     {
         Module module = constructable as Module;
@@ -221,14 +222,11 @@ public class Character : MonoBehaviourPun
         List<Collider> inside = grabTrigger.inside;
         for (int i = inside.Count - 1; i >= 0; i--)
         {
-            if (inside[i] && inside[i].CompareTag("Module"))
+            Constructable constructable = inside[i] ? ConstructableOf(inside[i]) : null;
+            if (constructable && constructable.isActiveAndEnabled)
             {
-                ActivationTrigger activation = inside[i].GetComponent<ActivationTrigger>();
-                if (activation && activation.constructable && activation.constructable.isActiveAndEnabled)
-                {
-                    SetModuleInReach(activation.constructable);
-                    return;
-                }
+                SetModuleInReach(constructable);
+                return;
             }
         }
     }

@@ -102,13 +102,21 @@ public class Constructable : MonoBehaviourPun
 
     protected void RegisterInRoom()
     {
-        if (currentRoom == null && RoomManager.Instance)
-        {
-            currentRoom = RoomManager.Instance.GetRoomThatContains(transform.position);
-        }
+        FindCurrentRoom();
         if (currentRoom != null && !currentRoom.constructablesInRoom.Contains(this))
         {
             currentRoom.constructablesInRoom.Add(this);
+        }
+    }
+
+    /// <summary>
+    /// Keeps a room already set; otherwise takes the room the constructable stands in.
+    /// </summary>
+    protected void FindCurrentRoom()
+    {
+        if (currentRoom == null && RoomManager.Instance)
+        {
+            currentRoom = RoomManager.Instance.GetRoomThatContains(transform.position);
         }
     }
 
@@ -192,8 +200,7 @@ public class Constructable : MonoBehaviourPun
     [PunRPC]
     public void Deconstruct(bool start, int playerViewID)
     {
-        PhotonView view = PhotonView.Find(playerViewID);
-        Character player = view ? view.GetComponent<Character>() : null;
+        Character player = FindCharacter(playerViewID);
 
         if (start)
         {
@@ -304,4 +311,10 @@ public class Constructable : MonoBehaviourPun
         OnConstruct();
     }
     #endregion
+
+    protected Character FindCharacter(int viewID)
+    {
+        PhotonView view = PhotonView.Find(viewID);
+        return view ? view.GetComponent<Character>() : null;
+    }
 }

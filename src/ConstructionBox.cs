@@ -13,13 +13,16 @@ public class ConstructionBox : GrabObject
 
     Cell previewCell;
 
+    /// <summary>True on the client that carries the box while it still holds its constructable.</summary>
+    bool CarriedByOwner { get { return constructable != null && whoIsGrabbing != null && photonView.IsMine; } }
+
     /// <summary>
     /// While its owner carries it, the packed constructable previews the cell a build would take.
     /// </summary>
     public override void Update()
     {
         base.Update();
-        if (constructable != null && whoIsGrabbing != null && photonView.IsMine)
+        if (CarriedByOwner)
         {
             Cell cell = TargetCell();
             if (cell != previewCell)
@@ -64,7 +67,7 @@ public class ConstructionBox : GrabObject
     {
         base.StartUse(direction, info);
 
-        if (constructable != null && whoIsGrabbing != null && photonView.IsMine)
+        if (CarriedByOwner)
         {
             Transform holder = whoIsGrabbing.transform;
             Cell cell = TargetCell();

@@ -57,7 +57,7 @@ public class Module : Constructable
     protected int recipeIndex;
 
     [HideInInspector] public bool isProcessing;
-    public bool IsProcessing { get { return isProcessing; } set { isProcessing = value; } }
+    public bool IsProcessing { get { return isProcessing; } }
     [HideInInspector] public float timer;
     [HideInInspector] public bool canFinish;
     bool timedProcess;
@@ -65,7 +65,7 @@ public class Module : Constructable
     public bool cooldownAvailable { get { return cooldownTimer <= 0; } }
 
     [HideInInspector] public Character whoIsUsing;
-    public Character WhoIsUsing { get { return whoIsUsing; } set { whoIsUsing = value; } }
+    public Character WhoIsUsing { get { return whoIsUsing; } }
     [HideInInspector] public bool blockPlayerInput;
     public bool BlockPlayerInput { get { return blockPlayerInput; } set { blockPlayerInput = value; } }
 
@@ -131,14 +131,8 @@ public class Module : Constructable
         if (animator == null) animator = GetComponentInChildren<Animator>();
         activationTrigger = GetComponentInChildren<ActivationTrigger>();
 
-        if (currentRoom == null && RoomManager.Instance)
-        {
-            currentRoom = RoomManager.Instance.GetRoomThatContains(transform.position);
-        }
-        if (ModuleManager.Instance && !ModuleManager.Instance.Modules.Contains(this))
-        {
-            ModuleManager.Instance.Modules.Add(this);
-        }
+        FindCurrentRoom();
+        RegisterModule();
 
         GameObject balloon = Instantiate(Resources.Load("TooltipBalloonHUD"), transform) as GameObject;
         if (balloon != null)
@@ -199,6 +193,14 @@ public class Module : Constructable
         }
     }
 
+    void RegisterModule()
+    {
+        if (ModuleManager.Instance && !ModuleManager.Instance.Modules.Contains(this))
+        {
+            ModuleManager.Instance.Modules.Add(this);
+        }
+    }
+
     protected override void OnDestroy()
     {
         base.OnDestroy();
@@ -236,10 +238,7 @@ public class Module : Constructable
 
     protected override void OnPlaced()
     {
-        if (ModuleManager.Instance && !ModuleManager.Instance.Modules.Contains(this))
-        {
-            ModuleManager.Instance.Modules.Add(this);
-        }
+        RegisterModule();
         if (needPowerOutlet) PlugIn();
         Initialize();
     }
@@ -549,12 +548,6 @@ public class Module : Constructable
         Highlight(active, null);
     }
     #endregion
-
-    protected Character FindCharacter(int viewID)
-    {
-        PhotonView view = PhotonView.Find(viewID);
-        return view ? view.GetComponent<Character>() : null;
-    }
 
     protected GrabObject FindItem(int viewID)
     {

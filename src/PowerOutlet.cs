@@ -11,12 +11,11 @@ public class PowerOutlet : MonoBehaviour
     public ModuleEnergyCore connectedEnergyCore;
 
     /// <summary>
-    /// A room's own outlets take their grid cell from where they stand and their core from the
-    /// room they belong to.
+    /// A room's own outlets take their core from the room they belong to. Their grid cell is set
+    /// by SpaceshipGenerator (room outlets) or ModuleOutletExtension (built ones).
     /// </summary>
     void Start()
     {
-        gridPos = ConstructionGrid.WorldToGrid(transform.position);
         if (connectedEnergyCore == null)
         {
             ShipRoom room = GetComponentInParent<ShipRoom>();

@@ -51,7 +51,7 @@ namespace SelvoVik.OutOfSpace.UI
                 }
             }
             currentTab = 0;
-            tabText.text = tabs.Count > 0 ? Localization.Instance.Get("ShopCategoryType-" + tabs[currentTab]) : string.Empty;
+            ShowCurrentTab();
         }
 
         /// <summary>
@@ -164,9 +164,14 @@ namespace SelvoVik.OutOfSpace.UI
             if (tabs.Count > 0)
             {
                 currentTab = (currentTab + step + tabs.Count) % tabs.Count;
-                tabText.text = Localization.Instance.Get("ShopCategoryType-" + tabs[currentTab]);
+                ShowCurrentTab();
             }
             return LoadItemList(true);
+        }
+
+        void ShowCurrentTab()
+        {
+            tabText.text = tabs.Count > 0 ? Localization.Instance.Get("ShopCategoryType-" + tabs[currentTab]) : string.Empty;
         }
 
         ItemButton ChangeItem(int step)
