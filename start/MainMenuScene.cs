@@ -1,11 +1,7 @@
-using System.Collections.Generic;
-using System.Reflection;
 using Photon.Pun;
 using Rewired.Integration.UnityUI;
-using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.UI;
 using static Start.SceneKit;
 
 namespace Start
@@ -38,10 +34,10 @@ namespace Start
             mainMenu.gameCreditsUI = credits.gameObject;
             mainMenu.rewiredInputModule = Object.FindObjectOfType<RewiredStandaloneInputModule>();
             Label("Title", mainMenu.transform, "Main Menu");
-            Btn("Play", mainMenu.transform, mainMenu.Play, null, "Play");
-            Btn("Compendium", mainMenu.transform, mainMenu.OpenCompendium, null, "Compendium");
-            Btn("Settings", mainMenu.transform, mainMenu.OpenSettings, null, "Settings");
-            Btn("CloseSettings", settings.transform, mainMenu.CloseSettings, null, "Back");
+            Btn("Play", mainMenu.transform, mainMenu.Play, "Play");
+            Btn("Compendium", mainMenu.transform, mainMenu.OpenCompendium, "Compendium");
+            Btn("Settings", mainMenu.transform, mainMenu.OpenSettings, "Settings");
+            Btn("CloseSettings", settings.transform, mainMenu.CloseSettings, "Back");
 
             mainMenu.gameObject.SetActive(true);
             menus.SetActive(true);
@@ -71,13 +67,13 @@ namespace Start
             var settings = Add<SettingsTabs>("Settings", parent);
             settings.settingsTab = Obj("SettingsTab", settings.transform);
             settings.settingsText = Label("SettingsText", settings.transform, "Settings");
-            settings.settingsFirstItem = Btn("AccessibilityMode", settings.settingsTab.transform, null, null, "Accessibility mode");
+            settings.settingsFirstItem = Btn("AccessibilityMode", settings.settingsTab.transform, null, "Accessibility mode");
             settings.controlsTab = Obj("ControlsTab", settings.transform, false);
             settings.controlsText = Label("ControlsText", settings.transform, "Controls");
-            settings.controlsFirstItem = Btn("Remap", settings.controlsTab.transform, settings.OpenMapper, null, "Remap controls");
+            settings.controlsFirstItem = Btn("Remap", settings.controlsTab.transform, settings.OpenMapper, "Remap controls");
             settings.mapperPrefab = Resources.Load<GameObject>("UI/InputMapper");
-            Btn("SettingsTabButton", settings.transform, settings.SettingsTab, null, "Settings tab");
-            Btn("ControlsTabButton", settings.transform, settings.ControlsTab, null, "Controls tab");
+            Btn("SettingsTabButton", settings.transform, settings.SettingsTab, "Settings tab");
+            Btn("ControlsTabButton", settings.transform, settings.ControlsTab, "Controls tab");
             return settings;
         }
 
@@ -89,8 +85,8 @@ namespace Start
             compendium.uiBulletPointPrefab = Resources.Load<GameObject>("UI/BulletPoint");
             compendium.bulletParent = Obj("Bullets", compendium.transform).transform;
             compendium.offsetAmountPerUIItem = -400;
-            compendium.creditsButton = Btn("CreditsButton", compendium.transform, compendium.ShowCredits, null, "Credits").gameObject;
-            Btn("Close", compendium.transform, compendium.CloseWindow, null, "Back");
+            compendium.creditsButton = Btn("CreditsButton", compendium.transform, compendium.ShowCredits, "Credits").gameObject;
+            Btn("Close", compendium.transform, compendium.CloseWindow, "Back");
             return compendium;
         }
     }

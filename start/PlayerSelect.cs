@@ -37,24 +37,24 @@ namespace Start
             for (int i = 0; i < 4; i++)
                 ui.playerMaterials.Add(Resources.Load<Material>("Materials/Player" + i));
 
-            ui.buttonWeeklyChallenge = Btn("WeeklyChallenge", t, ui.ToggleWeeklyChallenge, null, "Weekly challenge").gameObject;
-            ui.buttonShipSize = Btn("ShipSize", t, null, null, "Ship size").gameObject;
+            ui.buttonWeeklyChallenge = Btn("WeeklyChallenge", t, ui.ToggleWeeklyChallenge, "Weekly challenge").gameObject;
+            ui.buttonShipSize = Btn("ShipSize", t, null, "Ship size").gameObject;
             var carouselObj = Obj("[CTN] Carousel", ui.buttonShipSize.transform, false);
             ui.shipSizeCarousel = carouselObj.AddComponent<CarouselUI>();
             ui.shipSizeCarousel.valueText = Label("Value", carouselObj.transform);
-            Btn("LeftArrow", carouselObj.transform, ui.shipSizeCarousel.InputLeft, null, "<");
-            Btn("RightArrow", carouselObj.transform, ui.shipSizeCarousel.InputRight, null, ">");
+            Btn("LeftArrow", carouselObj.transform, ui.shipSizeCarousel.InputLeft, "<");
+            Btn("RightArrow", carouselObj.transform, ui.shipSizeCarousel.InputRight, ">");
             carouselObj.SetActive(true);
-            ui.buttonStartMatchmaking = Btn("StartMatchmaking", t, ui.StartMatchmaking, null, "Play online").gameObject;
-            ui.buttonCancelMatchmaking = Btn("CancelMatchmaking", t, ui.CancelMatchmaking, null, "Cancel search").gameObject;
-            ui.buttonGoOffline = Btn("GoOffline", t, ui.MakeOffline, null, "Go offline").gameObject;
-            ui.buttonMakePrivate = Btn("MakePrivate", t, ui.MakePrivate, null, "Make private").gameObject;
-            ui.buttonMakePublic = Btn("MakePublic", t, ui.MakePublic, null, "Make public").gameObject;
-            ui.buttonInviteFriends = Btn("InviteFriends", t, ui.InviteFriend, null, "Invite friends").gameObject;
+            ui.buttonStartMatchmaking = Btn("StartMatchmaking", t, ui.StartMatchmaking, "Play online").gameObject;
+            ui.buttonCancelMatchmaking = Btn("CancelMatchmaking", t, ui.CancelMatchmaking, "Cancel search").gameObject;
+            ui.buttonGoOffline = Btn("GoOffline", t, ui.MakeOffline, "Go offline").gameObject;
+            ui.buttonMakePrivate = Btn("MakePrivate", t, ui.MakePrivate, "Make private").gameObject;
+            ui.buttonMakePublic = Btn("MakePublic", t, ui.MakePublic, "Make public").gameObject;
+            ui.buttonInviteFriends = Btn("InviteFriends", t, ui.InviteFriend, "Invite friends").gameObject;
             ui.buttonStartMatch = Btn("StartMatch", t, ui.StartMatch).gameObject;
-            ui.buttonBackToMenu = Btn("BackToMenu", t, ui.BackToMainMenuButton, null, "Back").gameObject;
-            ui.buttonBackToSelection = Btn("BackToSelection", ui.friendInviteWindow.transform, ui.CloseFriendList, null, "Back").gameObject;
-            ui.buttonCancelCountdown = Btn("CancelCountdown", t, ui.CancelCountdown, null, "Cancel").gameObject;
+            ui.buttonBackToMenu = Btn("BackToMenu", t, ui.BackToMainMenuButton, "Back").gameObject;
+            ui.buttonBackToSelection = Btn("BackToSelection", ui.friendInviteWindow.transform, ui.CloseFriendList, "Back").gameObject;
+            ui.buttonCancelCountdown = Btn("CancelCountdown", t, ui.CancelCountdown, "Cancel").gameObject;
 
             ui.challengeToggle = Obj("ChallengeToggle", t).AddComponent<Toggle>();
             ui.challengeBalloon = Obj("ChallengeBalloon", t);
@@ -77,7 +77,7 @@ namespace Start
             slot.confirmLabel = Localized("ConfirmLabel", t);
             slot.leftArrow = Obj("LeftArrow", t);
             slot.rightArrow = Obj("RightArrow", t);
-            slot.kickIcon = Btn("Kick" + (index + 1), t, () => ui.KickPlayer(index), null, "Kick").gameObject;
+            slot.kickIcon = Btn("Kick" + (index + 1), t, () => ui.KickPlayer(index), "Kick").gameObject;
             slot.kickIcon.SetActive(false);
             slot.readyImage = Img("Ready", t, false);
             slot.managerImage = Img("Host", t, false);

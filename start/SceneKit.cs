@@ -1,4 +1,3 @@
-using System;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -33,23 +32,21 @@ namespace Start
             return label;
         }
 
-        /// <summary>A label that shows the localised text of its key.</summary>
-        public static TextMeshProUGUI Localized(string name, Transform parent, string key = null)
+        /// <summary>A label that shows the localised text of the key the game sends it.</summary>
+        public static TextMeshProUGUI Localized(string name, Transform parent)
         {
-            var go = Obj(name, parent, false);
-            var label = go.AddComponent<TextMeshProUGUI>();
-            go.AddComponent<LocalizedText>().key = key;
-            go.SetActive(true);
+            var label = Label(name, parent);
+            label.gameObject.AddComponent<LocalizedText>();
             return label;
         }
 
         /// <summary>A button whose label is on the button itself, over a background image.</summary>
-        public static Button Btn(string name, Transform parent, UnityAction onClick = null, string key = null, string text = null)
+        public static Button Btn(string name, Transform parent, UnityAction onClick = null, string text = null)
         {
             var go = Obj(name, parent, false);
             var label = go.AddComponent<TextMeshProUGUI>();
             label.text = text ?? name;
-            go.AddComponent<LocalizedText>().key = key;
+            go.AddComponent<LocalizedText>();
             var button = go.AddComponent<Button>();
             if (onClick != null)
                 button.onClick.AddListener(onClick);

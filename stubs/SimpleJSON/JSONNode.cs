@@ -94,16 +94,6 @@ namespace SimpleJSON
             }
         }
 
-        public float AsFloat
-        {
-            get
-            {
-                if (kind == Kind.Number) return (float)number;
-                double d;
-                return kind == Kind.String && double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? (float)d : 0f;
-            }
-        }
-
         public bool AsBool
         {
             get

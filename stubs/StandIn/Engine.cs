@@ -64,7 +64,6 @@ namespace StandIn
                 RunStarts();
                 while (s_nextFixed <= Time.s_time + 1e-9)
                 {
-                    Time.s_fixedTime = s_nextFixed;
                     s_nextFixed += Time.fixedDeltaTime;
                     Time.s_deltaTime = Time.fixedDeltaTime;
                     EnginePass(true);
@@ -103,7 +102,7 @@ namespace StandIn
             s_objects.Clear(); s_components.Clear(); s_startQueue.Clear(); s_coroutines.Clear();
             s_invokes.Clear(); s_destroys.Clear(); s_scenes.Clear();
             s_pendingScene = null; s_currentScene = null; s_nextFixed = 0; s_inFrame = false;
-            Time.s_time = Time.s_fixedTime = Time.s_levelLoadTime = 0; Time.s_frameCount = 0; Time.s_deltaTime = 0f;
+            Time.s_time = Time.s_levelLoadTime = 0; Time.s_frameCount = 0; Time.s_deltaTime = 0f;
             Keys.Clear();
             Resources.s_cache.Clear();
             PlayerPrefs.s_loadedFrom = null;
@@ -173,7 +172,7 @@ namespace StandIn
                 if (c is MonoBehaviour mb)
                 {
                     DisableBehaviour(mb);
-                    StopCoroutines(mb, co => true);
+                    StopCoroutines(mb);
                 }
             foreach (Transform t in go.m_transform.m_children.ToArray())
                 if (t.m_gameObject.activeSelf) Deactivate(t.m_gameObject);
@@ -259,7 +258,7 @@ namespace StandIn
                 if (c is MonoBehaviour mb)
                 {
                     DisableBehaviour(mb);
-                    StopCoroutines(mb, co => true);
+                    StopCoroutines(mb);
                     if (mb.m_awoken) Messages.Send(mb, "OnDestroy", null);
                 }
                 c.m_gameObject.m_components.Remove(c);
@@ -283,7 +282,7 @@ namespace StandIn
         }
 
         // ---------- coroutines ----------
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) return null;
             if (owner.m_destroyed || !owner.m_gameObject.activeInHierarchy)
@@ -291,16 +290,16 @@ namespace StandIn
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            Coroutine co = new Coroutine { m_owner = owner, m_routine = routine, m_methodName = methodName };
+            Coroutine co = new Coroutine { m_owner = owner };
             co.m_stack.Push(routine);
             s_coroutines.Add(co);
             Advance(co);
             return co;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, Predicate<Coroutine> which)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
-            foreach (Coroutine co in s_coroutines) if (co.m_owner == (object)owner && which(co)) co.m_done = true;
+            foreach (Coroutine co in s_coroutines) if (co.m_owner == (object)owner) co.m_done = true;
         }
 
         // Runs the coroutine up to its next wait.

@@ -12,8 +12,6 @@ namespace Game.Tests
     /// <summary>Effects and helpers in a match (issue 11: jobs J88-J95), driven through the host.</summary>
     public class EffectTests
     {
-        static PlayerCharacter P1 { get { return MultiplayerManager.instance.playerCharacters[0]; } }
-
         [Fact]
         public void J88_LeftShift_ShakesTheCameraOnceThenFades()
         {
@@ -31,11 +29,11 @@ namespace Game.Tests
         {
             TestGame.StartSoloMatch();
             var zone = new GameObject("Zone");
-            zone.transform.position = P1.transform.position + new Vector3(10, 0, 0);
+            zone.transform.position = TestGame.P1.transform.position + new Vector3(10, 0, 0);
             zone.AddComponent<BoxCollider>().isTrigger = true;
             zone.AddComponent<ShakeOnTrigger>();
             TestGame.Play("wait 0.2");
-            P1.transform.position = zone.transform.position;
+            TestGame.P1.transform.position = zone.transform.position;
             TestGame.Play("wait 1.2");
             Assert.Equal(2f, CameraShaker.Instance.ShakeInstances.Single().CurrentMagnitude);
         }
@@ -43,21 +41,20 @@ namespace Game.Tests
         [Fact]
         public void J89_SecondPlayerWalksAway_BubbleShowsTheFirst()
         {
-            TestGame.Boot();
-            TestGame.Play("press 0 Interact", "click Play", "wait 1", "press 1 Interact", "wait 0.5", "click StartMatch", "wait 14");
+            TestGame.StartDuoMatch();
             Bubbles bubbles = Object.FindObjectOfType<Bubbles>();
             Assert.Same(MultiplayerManager.instance.localPlayerCharacters[1], bubbles.localPlayer);
             Assert.False(bubbles.backgroundImage.gameObject.activeSelf);
             TestGame.Play("axis 1 0 1 4", "wait 0.2");
             Assert.True(bubbles.backgroundImage.gameObject.activeSelf);
-            Assert.Equal(P1.playerIdColors[P1.playerData.ColorId], bubbles.backgroundImage.color);
+            Assert.Equal(TestGame.P1.playerIdColors[TestGame.P1.playerData.ColorId], bubbles.backgroundImage.color);
         }
 
         [Fact]
         public void J90_StartScanner_RingGrowsFiveUnitsPerSecond()
         {
             TestGame.StartSoloMatch();
-            ScannerEffectSystem.Instance.StartScanner(P1.transform.position);
+            ScannerEffectSystem.Instance.StartScanner(TestGame.P1.transform.position);
             TestGame.Play("wait 2");
             Assert.InRange(ScannerEffectSystem.Instance.ScanDistance, 9.5f, 10.5f);
         }
@@ -109,11 +106,11 @@ namespace Game.Tests
         {
             TestGame.StartSoloMatch();
             var follower = new GameObject("Follower");
-            follower.transform.position = P1.transform.position + new Vector3(6, 0, 0);
+            follower.transform.position = TestGame.P1.transform.position + new Vector3(6, 0, 0);
             follower.AddComponent<NavMeshAgent>().speed = 3;
             follower.AddComponent<FollowPlayer>();
             TestGame.Play("wait 1");
-            Assert.True(Vector3.Distance(follower.transform.position, P1.transform.position) < 4f);
+            Assert.True(Vector3.Distance(follower.transform.position, TestGame.P1.transform.position) < 4f);
         }
 
         [Fact]

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using Photon.Pun;
 using Photon.Realtime;
 using SelvoVik.OutOfSpace.UI;
 using Start;
@@ -11,18 +10,9 @@ namespace Game.Tests
 {
     public class MatchTests
     {
-        static readonly string[] Lobby = { "press 0 Interact", "click Play", "wait 1", "click StartMatch", "wait 14" };
-
         static bool InMainMenu()
         {
             return Object.FindObjectOfType<MainMenu>() != null && LoopManager.Instance == null;
-        }
-
-        /// <summary>Turns a room's core on the way a player does: a battery stored in it.</summary>
-        static void PowerRoom(ShipRoom room)
-        {
-            var battery = PhotonNetwork.Instantiate("GrabObject_Battery", room.roomCore.transform.position, Quaternion.identity);
-            room.roomCore.photonView.RPC("StoreItem", RpcTarget.All, battery.GetComponent<PhotonView>().ViewID);
         }
 
         [Fact]
@@ -30,7 +20,7 @@ namespace Game.Tests
         {
             TestGame.Boot();
             AchievementsManager.Instance.UnlocksAllAchievement();
-            TestGame.Play(Lobby);
+            TestGame.Play(TestGame.SoloLobby);
 
             var loop = LoopManager.Instance;
             Assert.True(loop.gameStarted);
@@ -71,7 +61,7 @@ namespace Game.Tests
             ShipRoom entrance = RoomManager.Instance.entranceRoom;
             var distance = entrance.DistanceFromOtherRooms();
             foreach (ShipRoom room in RoomManager.Instance.Rooms.Where(r => distance[r] >= 2))
-                PowerRoom(room);
+                TestGame.Store(room.roomCore, "GrabObject_Battery");
             TestGame.Play("wait 1");
             var nextToCrew = RoomManager.Instance.Rooms.Where(r => distance[r] == 1 && r.inactive).ToList();
             Assert.NotEmpty(nextToCrew);
@@ -91,10 +81,10 @@ namespace Game.Tests
         public void J12_PoweringEveryRoomWinsAndSavesTheVictory()
         {
             string data = TestGame.Boot();
-            TestGame.Play(Lobby);
+            TestGame.Play(TestGame.SoloLobby);
 
             foreach (ShipRoom room in RoomManager.Instance.Rooms)
-                PowerRoom(room);
+                TestGame.Store(room.roomCore, "GrabObject_Battery");
             TestGame.Play("wait 0.5");
 
             Assert.Contains("Victory!", Host.Screen());
@@ -107,7 +97,7 @@ namespace Game.Tests
         public void J13_EveryPlayerFaintingLosesTwoSecondsLater()
         {
             TestGame.StartSoloMatch();
-            MultiplayerManager.instance.playerCharacters[0].playerStamina.UpdateHunger(100);
+            TestGame.P1.playerStamina.UpdateHunger(100);
 
             TestGame.Play("wait 1");
             Assert.True(LoopManager.Instance.gameOver);
@@ -244,7 +234,7 @@ namespace Game.Tests
         {
             TestGame.Boot();
             PlayerPrefs.SetInt("accessibilityMode", 1);
-            TestGame.Play(Lobby);
+            TestGame.Play(TestGame.SoloLobby);
 
             Assert.True(LoopManager.Instance.accessibilityMode);
             Assert.Equal(GameValues.Instance.InitialCredits.EZ1, (float)GameValues.Instance.InitialCredits);

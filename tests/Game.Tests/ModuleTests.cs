@@ -14,22 +14,16 @@ namespace Game.Tests
 
         static void Solo()
         {
-            TestGame.Boot();
-            TestGame.Play("press 0 Interact", "click Play", "wait 1", "click StartMatch", "wait 14");
+            TestGame.StartSoloMatch();
             room = RoomManager.Instance.entranceRoom;
-            player = MultiplayerManager.instance.playerCharacters[0];
-        }
-
-        static T Spawn<T>(string prefab, Vector3 position) where T : Component
-        {
-            return PhotonNetwork.InstantiateSceneObject(prefab, position, Quaternion.identity).GetComponent<T>();
+            player = TestGame.P1;
         }
 
         /// <summary>The shop's way: a construction box holding the prefab, built at the position.</summary>
         static T Build<T>(string prefab, Vector3 position) where T : Constructable
         {
             var boxType = Resources.Load<GameObject>(prefab).GetComponent<Constructable>().boxType;
-            var box = Spawn<ConstructionBox>("GrabObject_ConstructionBox_" + boxType, position);
+            var box = TestGame.Spawn<ConstructionBox>("GrabObject_ConstructionBox_" + boxType, position);
             box.photonView.RPC("SetPrefabName", RpcTarget.All, prefab);
             var built = (T)box.constructable;
             box.photonView.RPC("Build", RpcTarget.All, position, 0f);
@@ -37,27 +31,12 @@ namespace Game.Tests
             return built;
         }
 
-        static void Store(Module module, string item)
-        {
-            var grab = Spawn<GrabObject>(item, module.transform.position);
-            module.photonView.RPC("StoreItem", RpcTarget.All, grab.photonView.ViewID);
-        }
-
-        /// <summary>Stands player 0 just south of the target, facing it.</summary>
-        static void StandAt(Component target)
-        {
-            player.transform.position = target.transform.position - Vector3.forward * 1.2f;
-            player.transform.rotation = Quaternion.identity;
-            TestGame.Play("wait 0.3");
-        }
-
         [Fact]
         public void J37_ABatteryInTheCorePowersTheRoomAndItsDoors()
         {
             Solo();
-            var battery = Spawn<GrabObject>("GrabObject_Battery", player.transform.position + Vector3.forward * 0.8f);
-            TestGame.Play("wait 0.3", "press 0 Interact", "wait 0.3");
-            StandAt(room.roomCore);
+            var battery = TestGame.GrabNew("GrabObject_Battery");
+            TestGame.StandAt(room.roomCore);
             TestGame.Play("press 0 Interact", "wait 0.5");
 
             Assert.Same(battery, room.roomCore.StoredItem);
@@ -89,7 +68,7 @@ namespace Game.Tests
             int bonus = LoopManager.Instance.bonusMaxFatigue;
             var couch = Build<ModuleCouch>("Workstation_Couch", new Vector3(14, 0, 18));
             player.playerStamina.UpdateFatigue(50, true, false);
-            StandAt(couch);
+            TestGame.StandAt(couch);
             TestGame.Play("press 0 Interact", "wait 3.1");
 
             Assert.Same(player, couch.WhoIsUsing);
@@ -102,9 +81,9 @@ namespace Game.Tests
         public void J40_TheFaucetFillsABucket()
         {
             Solo();
-            Store(room.roomCore, "GrabObject_Battery");
+            TestGame.Store(room.roomCore, "GrabObject_Battery");
             var faucet = Build<ModuleFaucet>("Workstation_Faucet", new Vector3(14, 0, 18));
-            Store(faucet, "GrabObject_Bucket");
+            TestGame.Store(faucet, "GrabObject_Bucket");
             TestGame.Play("wait 3.5");
 
             var bucket = (Bucket)faucet.StoredItem;
@@ -117,9 +96,9 @@ namespace Game.Tests
         public void J41_TheHeaterCooks()
         {
             Solo();
-            Store(room.roomCore, "GrabObject_Battery");
+            TestGame.Store(room.roomCore, "GrabObject_Battery");
             var heater = Build<ModuleHeater>("Workstation_Heater", new Vector3(14, 0, 18));
-            Store(heater, "GrabObject_Chicken_Raw");
+            TestGame.Store(heater, "GrabObject_Chicken_Raw");
             TestGame.Play("wait 5.5");
 
             Assert.Equal("Chicken", heater.StoredItem.ObjectId);
@@ -131,11 +110,11 @@ namespace Game.Tests
         public void J42_TheMixerMakesADrinkFromItsInputs()
         {
             Solo();
-            Store(room.roomCore, "GrabObject_Battery");
+            TestGame.Store(room.roomCore, "GrabObject_Battery");
             var mixer = Build<ModuleMixer>("Workstation_Mixer", new Vector3(14, 0, 18));
             for (int i = 0; i < 3; i++)
             {
-                Store(mixer, "GrabObject_Fruit");
+                TestGame.Store(mixer, "GrabObject_Fruit");
                 TestGame.Play("wait 3.5");
                 Assert.Equal(i + 1, mixer.mixerAnimation.inputCount);
             }
@@ -149,7 +128,7 @@ namespace Game.Tests
         public void J43_TheHortaGrowsFruitAndNeedsWater()
         {
             Solo();
-            Store(room.roomCore, "GrabObject_Battery");
+            TestGame.Store(room.roomCore, "GrabObject_Battery");
             var horta = Build<ModuleHorta>("Workstation_Horta", new Vector3(14, 0, 18));
             TestGame.Play("wait 21");
             Assert.Equal("Fruit", horta.StoredItem.ObjectId);
@@ -165,9 +144,9 @@ namespace Game.Tests
         public void J44_ALitLampSlowsTheAliensInItsRoom()
         {
             Solo();
-            Store(room.roomCore, "GrabObject_Battery");
+            TestGame.Store(room.roomCore, "GrabObject_Battery");
             var lamp = Build<ModuleLamp>("Workstation_Lamp", new Vector3(14, 0, 18));
-            var alien = Spawn<EnemyAI>("Alien", new Vector3(16, 0, 12));
+            var alien = TestGame.Spawn<EnemyAI>("Alien", new Vector3(16, 0, 12));
             TestGame.Play("wait 1");
 
             Assert.Same(lamp, alien.tauntedBy);
@@ -193,7 +172,7 @@ namespace Game.Tests
             var couch = Build<ModuleCouch>("Workstation_Couch", new Vector3(14, 0, 18));
             var nightstand = Build<ModuleNightstand>("Workstation_Nightstand", new Vector3(18, 0, 14));
             player.playerStamina.UpdateFatigue(50, true, false);
-            StandAt(couch);
+            TestGame.StandAt(couch);
             TestGame.Play("press 0 Interact", "wait 1.1");
 
             Assert.InRange(player.playerStamina.currentFatigue, 50 - 12, 50 - 12 + 1);
@@ -206,8 +185,8 @@ namespace Game.Tests
             Solo();
             Build<ModulePortraits>("Workstation_Portraits", new Vector3(14, 0, 18));
             player.playerStamina.UpdateHunger(60, true);
-            Spawn<Fruit>("GrabObject_Fruit", player.transform.position + player.transform.forward * 0.8f);
-            TestGame.Play("wait 0.3", "press 0 Interact", "wait 0.3", "hold 0 UseItem 2.5");
+            TestGame.GrabNew("GrabObject_Fruit");
+            TestGame.Play("hold 0 UseItem 2.5");
 
             int recovery = GameValues.Instance.FruitHungerRecovery;
             Assert.InRange(player.playerStamina.currentHunger, 60 - 2 * recovery - 5, 60 - 2 * recovery + 2);
@@ -237,7 +216,7 @@ namespace Game.Tests
         public void J49_TheRobotDockSpawnsItsRobot()
         {
             Solo();
-            Store(room.roomCore, "GrabObject_Battery");
+            TestGame.Store(room.roomCore, "GrabObject_Battery");
             var dock = Build<ModuleFlobotics>("Workstation_FloombaWater", new Vector3(14, 0, 18));
             TestGame.Play("wait 0.5");
 
@@ -250,7 +229,7 @@ namespace Game.Tests
         public void J50_AnOutletExtensionJoinsThePowerNetwork()
         {
             Solo();
-            var box = Spawn<ConstructionBox>("GrabObject_ConstructionBox_Small", new Vector3(14, 0, 16));
+            var box = TestGame.Spawn<ConstructionBox>("GrabObject_ConstructionBox_Small", new Vector3(14, 0, 16));
             box.photonView.RPC("SetPrefabName", RpcTarget.All, "Workstation_OutletExtension");
             var extension = (ModuleOutletExtension)box.constructable;
             player.transform.position = new Vector3(14, 0, 16);
@@ -263,7 +242,7 @@ namespace Game.Tests
 
             TestGame.Play("hold 0 UseItem 0.2", "wait 1.2");
             var faucet = Build<ModuleFaucet>("Workstation_Faucet", new Vector3(16, 0, 18));
-            Store(room.roomCore, "GrabObject_Battery");
+            TestGame.Store(room.roomCore, "GrabObject_Battery");
             TestGame.Play("wait 0.2");
 
             Assert.Contains(extension.outlet, room.outlets);
@@ -278,7 +257,7 @@ namespace Game.Tests
             Solo();
             var couch = Build<ModuleCouch>("Workstation_Couch", new Vector3(14, 0, 18));
             couch.photonView.RPC("CleanRPC", RpcTarget.All, false);
-            StandAt(couch);
+            TestGame.StandAt(couch);
             TestGame.Play("press 0 Interact", "wait 0.5");
             Assert.Null(couch.WhoIsUsing);
             Assert.Equal("Dirty", couch.tooltipBalloon.currentId);

@@ -18,7 +18,7 @@ namespace Game.Tests
             foreach (string id in achievements)
                 AchievementsManager.Instance.ReportAchievement(id);
             TestGame.Play("press 0 Interact", "click Play", "wait 1", "click StartMatch", "wait 12");
-            player = MultiplayerManager.instance.playerCharacters[0];
+            player = TestGame.P1;
             room = player.GetCurrentRoom();
         }
 
@@ -29,7 +29,7 @@ namespace Game.Tests
 
         static Cockroach SpawnAlien(Vector3 position)
         {
-            var alien = PhotonNetwork.InstantiateSceneObject("Alien", position, Quaternion.identity).GetComponent<Cockroach>();
+            var alien = TestGame.Spawn<Cockroach>("Alien", position);
             SpawnManager.Instance.Enemies.Add(alien);
             return alien;
         }
@@ -38,8 +38,8 @@ namespace Game.Tests
         static Bucket TakeFullBucket()
         {
             TestGame.Play("axis 0 MoveVertical 1 0.1", "wait 0.5");
-            var bucket = PhotonNetwork.Instantiate("GrabObject_Bucket", player.transform.position, Quaternion.identity).GetComponent<Bucket>();
-            TestGame.Play("wait 0.2", "press 0 Interact", "key Alpha0", "key Alpha8", "wait 0.2");
+            var bucket = (Bucket)TestGame.GrabNew("GrabObject_Bucket");
+            TestGame.Play("key Alpha0", "key Alpha8", "wait 0.2");
             Assert.Same(bucket, player.grabbing);
             Assert.True(bucket.isFull);
             return bucket;

@@ -9,36 +9,16 @@ namespace Game.Tests
     /// <summary>The player in a solo match (issue 6: jobs J17-J31, J96), driven through the host.</summary>
     public class PlayerTests
     {
-        static PlayerCharacter P1 { get { return MultiplayerManager.instance.playerCharacters[0]; } }
-
-        static GrabObject SpawnInFront(string prefab, PlayerCharacter p)
-        {
-            return PhotonNetwork.Instantiate(prefab, p.transform.position + p.transform.forward * 0.8f, Quaternion.identity).GetComponent<GrabObject>();
-        }
-
-        static GrabObject GrabNew(string prefab, PlayerCharacter p)
-        {
-            GrabObject item = SpawnInFront(prefab, p);
-            TestGame.Play("wait 0.2", "press 0 Interact", "wait 0.3");
-            return item;
-        }
-
         static T Nearest<T>(PlayerCharacter p) where T : Module
         {
             return ModuleManager.Instance.Modules.OfType<T>().OrderBy(m => Vector3.Distance(m.transform.position, p.transform.position)).First();
-        }
-
-        static void StandBefore(PlayerCharacter p, Component target)
-        {
-            p.transform.position = target.transform.position - Vector3.forward * 1.5f;
-            TestGame.Play("wait 0.3");
         }
 
         [Fact]
         public void J17_Spawn_ListsPlayerWithLabelHeadAndColour()
         {
             TestGame.StartSoloMatch();
-            PlayerCharacter p = P1;
+            PlayerCharacter p = TestGame.P1;
             Assert.Single(MultiplayerManager.instance.playerCharacters);
             Assert.Contains(CameraManager.Instance.targetGroup.m_Targets, t => t.target == p.transform);
             Assert.Equal("P1", p.playerIdLabel.text);
@@ -52,35 +32,34 @@ namespace Game.Tests
         public void J18_MoveAxis_MovesPlayer()
         {
             TestGame.StartSoloMatch();
-            Vector3 start = P1.transform.position;
+            Vector3 start = TestGame.P1.transform.position;
             TestGame.Play("axis 0 0 1 1");
-            Assert.True(Vector3.Distance(start, P1.transform.position) > 2f);
-            Assert.True(P1.transform.position.x > start.x);
+            Assert.True(Vector3.Distance(start, TestGame.P1.transform.position) > 2f);
+            Assert.True(TestGame.P1.transform.position.x > start.x);
         }
 
         [Fact]
         public void J19_Grab_HoldsItem_AndRefusesASecondOne()
         {
             TestGame.StartSoloMatch();
-            GrabObject battery = GrabNew("GrabObject_Battery", P1);
-            Assert.Same(battery, P1.grabbing);
-            Assert.Same(P1.grabTrigger.transform, battery.transform.parent);
+            GrabObject battery = TestGame.GrabNew("GrabObject_Battery");
+            Assert.Same(battery, TestGame.P1.grabbing);
+            Assert.Same(TestGame.P1.grabTrigger.transform, battery.transform.parent);
             Assert.Null(battery.GetComponent<Rigidbody>());
             Assert.Equal(1, PlayerStatsManager.Instance.GetTracking(0, StatType.ItemsGrabbed));
 
-            GrabObject second = GrabNew("GrabObject_Battery", P1);
-            Assert.Same(battery, P1.grabbing);
+            GrabObject second = TestGame.GrabNew("GrabObject_Battery");
+            Assert.Same(battery, TestGame.P1.grabbing);
             Assert.False(second.isBeingGrabbed);
         }
 
         [Fact]
         public void J20_Give_BetweenLocalPlayers_ThenDrop()
         {
-            TestGame.Boot();
-            TestGame.Play("press 0 Interact", "click Play", "wait 1", "press 1 Interact", "wait 0.5", "click StartMatch", "wait 14");
-            PlayerCharacter p = P1, q = MultiplayerManager.instance.playerCharacters[1];
+            TestGame.StartDuoMatch();
+            PlayerCharacter p = TestGame.P1, q = MultiplayerManager.instance.playerCharacters[1];
             Assert.Equal("P2", q.playerIdLabel.text);
-            GrabObject battery = GrabNew("GrabObject_Battery", p);
+            GrabObject battery = TestGame.GrabNew("GrabObject_Battery");
             q.transform.position = p.transform.position + p.transform.forward;
             TestGame.Play("wait 0.3", "press 0 Drop", "wait 0.3");
             Assert.Null(p.grabbing);
@@ -96,7 +75,7 @@ namespace Game.Tests
         public void J21_UseHeldItem_WhileUseIsHeld()
         {
             TestGame.StartSoloMatch();
-            GrabObject battery = GrabNew("GrabObject_Battery", P1);
+            GrabObject battery = TestGame.GrabNew("GrabObject_Battery");
             Pads.SetButton(0, "UseItem", true);
             TestGame.Play("wait 0.3");
             Assert.True(battery.isBeingUsed);
@@ -109,27 +88,27 @@ namespace Game.Tests
         public void J22_EatFruit_UntilGone_LowersHunger()
         {
             TestGame.StartSoloMatch();
-            P1.playerStamina.UpdateHunger(50, true);
-            GrabObject fruit = GrabNew("GrabObject_Fruit", P1);
+            TestGame.P1.playerStamina.UpdateHunger(50, true);
+            GrabObject fruit = TestGame.GrabNew("GrabObject_Fruit");
             TestGame.Play("hold 0 UseItem 6");
             Assert.True(fruit == null);
-            Assert.Null(P1.grabbing);
-            Assert.True(P1.playerStamina.currentHunger < 35f);
+            Assert.Null(TestGame.P1.grabbing);
+            Assert.True(TestGame.P1.playerStamina.currentHunger < 35f);
         }
 
         [Fact]
         public void J23_Interact_StoresThenPicksTheBatteryOfTheEnergyCore()
         {
             TestGame.StartSoloMatch();
-            GrabObject battery = GrabNew("GrabObject_Battery", P1);
-            ModuleEnergyCore core = Nearest<ModuleEnergyCore>(P1);
-            StandBefore(P1, core);
-            Assert.Same(core, P1.moduleInReach);
+            GrabObject battery = TestGame.GrabNew("GrabObject_Battery");
+            ModuleEnergyCore core = Nearest<ModuleEnergyCore>(TestGame.P1);
+            TestGame.StandAt(core);
+            Assert.Same(core, TestGame.P1.moduleInReach);
             TestGame.Play("press 0 Interact", "wait 0.3");
             Assert.Same(core, battery.whatIsStoring);
-            Assert.Null(P1.grabbing);
+            Assert.Null(TestGame.P1.grabbing);
             TestGame.Play("press 0 Interact", "wait 0.3");
-            Assert.Same(battery, P1.grabbing);
+            Assert.Same(battery, TestGame.P1.grabbing);
             Assert.Null(core.StoredItem);
         }
 
@@ -137,10 +116,10 @@ namespace Game.Tests
         public void J24_Deconstruct_RefusedInQuarantine_StartsOtherwise()
         {
             TestGame.StartSoloMatch();
-            ModuleDoor door = Nearest<ModuleDoor>(P1);
+            ModuleDoor door = Nearest<ModuleDoor>(TestGame.P1);
             door.CannotBeDeconstructed = false;
             door.InQuarantine = true;
-            StandBefore(P1, door);
+            TestGame.StandAt(door);
             Pads.SetButton(0, "Drop", true);
             TestGame.Play("wait 0.4");
             Assert.False(door.IsDeconstructing);
@@ -150,14 +129,14 @@ namespace Game.Tests
             TestGame.Play("wait 0.3");
             Pads.SetButton(0, "Drop", true);
             TestGame.Play("wait 0.4");
-            Assert.Same(P1, door.WhoIsDeconstructing);
+            Assert.Same(TestGame.P1, door.WhoIsDeconstructing);
         }
 
         [Fact]
         public void J25_InfoWindow_AndPingEveryPointSevenSeconds()
         {
             TestGame.StartSoloMatch();
-            StandBefore(P1, Nearest<ModuleEnergyCore>(P1));
+            TestGame.StandAt(Nearest<ModuleEnergyCore>(TestGame.P1));
             TestGame.Play("press 0 Info", "wait 0.2");
             Assert.Contains("Furniture-EnergyCore", Start.Host.Screen());
             TestGame.Play("hold 0 Ping 1");
@@ -167,14 +146,13 @@ namespace Game.Tests
         [Fact]
         public void J26_SprayingAPlayer_QuarantinesItForItsTime()
         {
-            TestGame.Boot();
-            TestGame.Play("press 0 Interact", "click Play", "wait 1", "press 1 Interact", "wait 0.5", "click StartMatch", "wait 14");
+            TestGame.StartDuoMatch();
             PlayerCharacter q = MultiplayerManager.instance.playerCharacters[1];
-            GrabNew("GrabObject_Spray", P1);
-            q.transform.position = P1.transform.position + P1.transform.forward;
+            TestGame.GrabNew("GrabObject_Spray");
+            q.transform.position = TestGame.P1.transform.position + TestGame.P1.transform.forward;
             TestGame.Play("hold 0 UseItem 0.3", "wait 1");
             Assert.True(q.InQuarantine);
-            Assert.False(P1.InQuarantine);
+            Assert.False(TestGame.P1.InQuarantine);
             TestGame.Play("wait 7");
             Assert.False(q.InQuarantine);
         }
@@ -183,9 +161,9 @@ namespace Game.Tests
         public void J27_HungerAtMax_PlayerFaints_AndTheMatchIsLost()
         {
             TestGame.StartSoloMatch();
-            P1.playerStamina.UpdateHunger(99, true);
+            TestGame.P1.playerStamina.UpdateHunger(99, true);
             TestGame.Play("wait 3");
-            Assert.True(P1.isPassedOut);
+            Assert.True(TestGame.P1.isPassedOut);
             TestGame.Play("wait 3");
             Assert.True(LoopManager.Instance.gameOver);
             Assert.Contains("[GameOver]", Start.Host.Screen());
@@ -195,11 +173,11 @@ namespace Game.Tests
         public void J27_DirtAtMax_PlayerDies_LeavingABody()
         {
             TestGame.StartSoloMatch();
-            GrabObject battery = GrabNew("GrabObject_Battery", P1);
-            P1.playerStamina.UpdateDirt(100, false, true);
+            GrabObject battery = TestGame.GrabNew("GrabObject_Battery");
+            TestGame.P1.playerStamina.UpdateDirt(100, false, true);
             TestGame.Play("wait 1");
-            Assert.True(P1.dead);
-            Assert.False(P1.gameObject.activeSelf);
+            Assert.True(TestGame.P1.dead);
+            Assert.False(TestGame.P1.gameObject.activeSelf);
             Assert.False(battery.isBeingGrabbed);
             Assert.NotNull(GameObject.Find("GrabObject_PlayerDead(Clone)"));
             Assert.Equal(1, PlayerStatsManager.Instance.GetTracking(0, StatType.TimesFainted));
@@ -209,34 +187,34 @@ namespace Game.Tests
         public void J28_PetTheDog()
         {
             TestGame.StartSoloMatch();
-            Dog dog = PhotonNetwork.Instantiate("Pet_Dog", P1.transform.position + P1.transform.forward, Quaternion.identity).GetComponent<Dog>();
+            Dog dog = PhotonNetwork.Instantiate("Pet_Dog", TestGame.P1.transform.position + TestGame.P1.transform.forward, Quaternion.identity).GetComponent<Dog>();
             TestGame.Play("wait 0.3");
-            Assert.Same(dog, P1.dogInReach);
+            Assert.Same(dog, TestGame.P1.dogInReach);
             TestGame.Play("press 0 Interact", "wait 1");
-            Assert.True(P1.isPetting);
+            Assert.True(TestGame.P1.isPetting);
             Assert.True(dog.GetComponentInChildren<Animator>().GetBool("isHappy"));
             TestGame.Play("wait 3");
-            Assert.False(P1.isPetting);
+            Assert.False(TestGame.P1.isPetting);
         }
 
         [Fact]
         public void J29_SleepCloud_InSameRoom_RaisesFatigue()
         {
             TestGame.StartSoloMatch();
-            float before = P1.playerStamina.currentFatigue;
-            GameObject cloud = Object.Instantiate(Resources.Load<GameObject>("SleepCloud"), P1.transform.position, Quaternion.identity);
-            cloud.GetComponent<SleepCloud>().room = P1.GetCurrentRoom();
+            float before = TestGame.P1.playerStamina.currentFatigue;
+            GameObject cloud = Object.Instantiate(Resources.Load<GameObject>("SleepCloud"), TestGame.P1.transform.position, Quaternion.identity);
+            cloud.GetComponent<SleepCloud>().room = TestGame.P1.GetCurrentRoom();
             TestGame.Play("wait 0.5");
-            Assert.True(P1.playerStamina.currentFatigue >= before + 16f);
-            Assert.True(P1.debuffEffect.isPlaying);
-            Assert.True(P1.playerStamina.fatigueUI.activeSelf);
+            Assert.True(TestGame.P1.playerStamina.currentFatigue >= before + 16f);
+            Assert.True(TestGame.P1.debuffEffect.isPlaying);
+            Assert.True(TestGame.P1.playerStamina.fatigueUI.activeSelf);
         }
 
         [Fact]
         public void J30_Upkeep_ClaimsAnAudioListenerSlot()
         {
             TestGame.StartSoloMatch();
-            FMODUnity.StudioListener listener = P1.GetComponent<FMODUnity.StudioListener>();
+            FMODUnity.StudioListener listener = TestGame.P1.GetComponent<FMODUnity.StudioListener>();
             Assert.True(listener.enabled);
             Assert.Equal(1, listener.ListenerNumber);
         }
@@ -245,17 +223,17 @@ namespace Game.Tests
         public void J31_ItemLostInSpace_ReturnsNearThePlayer()
         {
             TestGame.StartSoloMatch();
-            GrabObject battery = SpawnInFront("GrabObject_Battery", P1);
-            battery.transform.position = P1.transform.position + Vector3.down * 20f;
+            GrabObject battery = TestGame.SpawnInFront("GrabObject_Battery");
+            battery.transform.position = TestGame.P1.transform.position + Vector3.down * 20f;
             TestGame.Play("wait 2");
-            Assert.True(Vector3.Distance(battery.transform.position, P1.transform.position) < 2f);
+            Assert.True(Vector3.Distance(battery.transform.position, TestGame.P1.transform.position) < 2f);
         }
 
         [Fact]
         public void J31_LooseFruitSpoilsIntoTrash()
         {
             TestGame.StartSoloMatch();
-            GrabObject fruit = SpawnInFront("GrabObject_Fruit", P1);
+            GrabObject fruit = TestGame.SpawnInFront("GrabObject_Fruit");
             TestGame.Play("wait 61");
             Assert.True(fruit == null);
             Assert.NotNull(GameObject.Find("GrabObject_Trash(Clone)"));
@@ -265,7 +243,7 @@ namespace Game.Tests
         public void J96_ActivationTriggerTagsModule_DoorTriggerKeepsNearbyPlayer()
         {
             TestGame.StartSoloMatch();
-            ModuleEnergyCore core = Nearest<ModuleEnergyCore>(P1);
+            ModuleEnergyCore core = Nearest<ModuleEnergyCore>(TestGame.P1);
             ActivationTrigger activation = core.GetComponentInChildren<ActivationTrigger>();
             Assert.Equal("Module", activation.tag);
             Assert.Same(core, activation.constructable);
@@ -273,10 +251,10 @@ namespace Game.Tests
             GameObject doorway = new GameObject("Doorway");
             doorway.AddComponent<BoxCollider>().isTrigger = true;
             DoorTrigger trigger = doorway.AddComponent<DoorTrigger>();
-            doorway.transform.position = P1.transform.position;
+            doorway.transform.position = TestGame.P1.transform.position;
             TestGame.Play("wait 0.2");
-            Assert.Same(P1, trigger.NearbyPlayer);
-            P1.transform.position += Vector3.right * 5f;
+            Assert.Same(TestGame.P1, trigger.NearbyPlayer);
+            TestGame.P1.transform.position += Vector3.right * 5f;
             TestGame.Play("wait 0.2");
             Assert.Null(trigger.NearbyPlayer);
         }

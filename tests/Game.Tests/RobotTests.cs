@@ -15,28 +15,20 @@ namespace Game.Tests
         static PlayerCharacter Solo()
         {
             TestGame.StartSoloMatch();
-            var player = MultiplayerManager.instance.playerCharacters[0];
-            var core = player.GetCurrentRoom().roomCore;
-            var battery = Place<GrabObject>("GrabObject_Battery", core.transform.position);
-            core.photonView.RPC("StoreItem", RpcTarget.All, battery.photonView.ViewID);
-            return player;
-        }
-
-        static T Place<T>(string prefab, Vector3 position)
-        {
-            return PhotonNetwork.InstantiateSceneObject(prefab, position, Quaternion.identity).GetComponent<T>();
+            TestGame.Store(TestGame.P1.GetCurrentRoom().roomCore, "GrabObject_Battery");
+            return TestGame.P1;
         }
 
         static Floomba Robot(string dock)
         {
-            var home = Place<ModuleFlobotics>(dock, new Vector3(18, 0, 12));
+            var home = TestGame.Spawn<ModuleFlobotics>(dock, new Vector3(18, 0, 12));
             TestGame.Play("wait 0.5");
             return home.floomba;
         }
 
         static Bucket BucketFor(Floomba robot, bool full)
         {
-            var bucket = Place<Bucket>("GrabObject_Bucket", robot.transform.position);
+            var bucket = TestGame.Spawn<Bucket>("GrabObject_Bucket", robot.transform.position);
             TestGame.Play("wait 0.1");
             bucket.FillBucket(full, false);
             bucket.photonView.RPC("Grab", RpcTarget.All, robot.photonView.ViewID);
@@ -86,7 +78,7 @@ namespace Game.Tests
         public void J70_CleanerRobotPicksBucketForDirtyPlayer()
         {
             var player = Solo();
-            var bucket = Place<Bucket>("GrabObject_Bucket", new Vector3(12, 0, 17));
+            var bucket = TestGame.Spawn<Bucket>("GrabObject_Bucket", new Vector3(12, 0, 17));
             player.playerStamina.UpdateDirt(30, true, false);
             var robot = Robot("Workstation_FloombaWater");
 
@@ -99,7 +91,7 @@ namespace Game.Tests
         public void J71_RobotFetchesBucketFromTheFloor()
         {
             Solo();
-            var bucket = Place<Bucket>("GrabObject_Bucket", new Vector3(12, 0, 17));
+            var bucket = TestGame.Spawn<Bucket>("GrabObject_Bucket", new Vector3(12, 0, 17));
             var robot = Robot("Workstation_FloombaWater");
             TestGame.Play("wait 5");
 
@@ -123,7 +115,7 @@ namespace Game.Tests
         public void J73_RobotThrowsWaterOnDirtyPlayerAndDirtyModule()
         {
             var player = Solo();
-            var table = Place<ModuleTable>("Workstation_Table", new Vector3(18, 0, 18));
+            var table = TestGame.Spawn<ModuleTable>("Workstation_Table", new Vector3(18, 0, 18));
             TestGame.Play("wait 0.1");
             table.photonView.RPC("CleanRPC", RpcTarget.All, false);
             player.playerStamina.UpdateDirt(30, true, false);
@@ -139,8 +131,8 @@ namespace Game.Tests
         public void J74_FoodRobotTakesFoodToHungryPlayer()
         {
             var player = Solo();
-            var table = Place<ModuleTable>("Workstation_Table", new Vector3(18, 0, 18));
-            var chicken = Place<Fruit>("GrabObject_Chicken", new Vector3(18, 0, 18));
+            var table = TestGame.Spawn<ModuleTable>("Workstation_Table", new Vector3(18, 0, 18));
+            var chicken = TestGame.Spawn<Fruit>("GrabObject_Chicken", new Vector3(18, 0, 18));
             TestGame.Play("wait 0.1");
             table.photonView.RPC("StoreItem", RpcTarget.All, chicken.photonView.ViewID);
             player.playerStamina.UpdateHunger(50, true);

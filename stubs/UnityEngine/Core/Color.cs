@@ -14,13 +14,7 @@ namespace UnityEngine
         public static Color green => new Color(0f, 1f, 0f);
         public static Color blue => new Color(0f, 0f, 1f);
         public static Color white => new Color(1f, 1f, 1f);
-        public static Color black => new Color(0f, 0f, 0f);
-        public static Color yellow => new Color(1f, 0.92156863f, 0.015686275f);
-        public static Color cyan => new Color(0f, 1f, 1f);
-        public static Color magenta => new Color(1f, 0f, 1f);
         public static Color grey => new Color(0.5f, 0.5f, 0.5f);
-        public static Color gray => grey;
-        public static Color clear => new Color(0f, 0f, 0f, 0f);
 
         public static Color Lerp(Color x, Color y, float t)
         {
@@ -59,7 +53,6 @@ namespace UnityEngine
         Vector3 m_center, m_extents;
         public Bounds(Vector3 center, Vector3 size) { m_center = center; m_extents = size * 0.5f; }
         public Vector3 center { get => m_center; set => m_center = value; }
-        public Vector3 extents { get => m_extents; set => m_extents = value; }
         public Vector3 size { get => m_extents * 2f; set => m_extents = value * 0.5f; }
         public Vector3 min { get => m_center - m_extents; set => SetMinMax(value, max); }
         public Vector3 max { get => m_center + m_extents; set => SetMinMax(min, value); }

@@ -11,19 +11,16 @@ namespace UnityEngine
     {
         internal bool m_awoken, m_onEnabled, m_started;
 
-        public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine, null);
+        public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
         public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
         public Coroutine StartCoroutine(string methodName, object value)
         {
             MethodInfo m = Messages.Find(GetType(), methodName);
             if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started! (" + name + ")"); return null; }
             object[] args = m.GetParameters().Length == 0 ? null : new[] { value };
-            return Engine.StartCoroutine(this, (IEnumerator)m.Invoke(this, args), methodName);
+            return Engine.StartCoroutine(this, (IEnumerator)m.Invoke(this, args));
         }
-        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, c => c.m_routine == routine);
-        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(this, c => c == routine);
-        public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, c => c.m_methodName == methodName);
-        public void StopAllCoroutines() => Engine.StopCoroutines(this, c => true);
+        public void StopAllCoroutines() => Engine.StopCoroutines(this);
 
         public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time);
         public void CancelInvoke() => Engine.CancelInvokes(this, null);
@@ -47,8 +44,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_owner;
-        internal IEnumerator m_routine;
-        internal string m_methodName;
         internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
         internal bool m_done, m_endOfFrame;
         internal double m_resumeAt = -1;

@@ -45,8 +45,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue) => Get(key, defaultValue);
         public static void SetString(string key, string value) => Set(key, value);
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
 
         public static void Save()
         {

@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     public static class Time
     {
-        internal static double s_time, s_fixedTime, s_levelLoadTime;
+        internal static double s_time, s_levelLoadTime;
         internal static int s_frameCount;
         internal static float s_deltaTime;
 
@@ -14,7 +14,6 @@ namespace UnityEngine
         public static float deltaTime => s_deltaTime;
         public static float unscaledDeltaTime => s_deltaTime;
         public static float fixedDeltaTime => 0.02f;
-        public static float fixedTime => (float)s_fixedTime;
         public static float timeSinceLevelLoad => (float)(s_time - s_levelLoadTime);
         public static int frameCount => s_frameCount;
     }

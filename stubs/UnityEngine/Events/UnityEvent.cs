@@ -17,8 +17,6 @@ namespace UnityEngine.Events
         List<UnityAction> Calls { get { return m_Calls ?? (m_Calls = new List<UnityAction>()); } }
 
         public void AddListener(UnityAction call) { Calls.Add(call); }
-        public void RemoveListener(UnityAction call) { Calls.Remove(call); }
-        public void RemoveAllListeners() { Calls.Clear(); }
 
         public void Invoke()
         {
@@ -35,8 +33,6 @@ namespace UnityEngine.Events
         List<UnityAction<T0>> Calls { get { return m_Calls ?? (m_Calls = new List<UnityAction<T0>>()); } }
 
         public void AddListener(UnityAction<T0> call) { Calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { Calls.Remove(call); }
-        public void RemoveAllListeners() { Calls.Clear(); }
 
         public void Invoke(T0 arg0)
         {

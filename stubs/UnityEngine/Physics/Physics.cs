@@ -6,7 +6,6 @@ namespace UnityEngine
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
-        public const int AllLayers = ~0;
 
         public static Collider[] OverlapSphere(Vector3 position, float radius)
         {

@@ -68,7 +68,6 @@ namespace UnityEngine
         public void EnableKeyword(string keyword) { m_Keywords.Add(keyword); }
 
         public void SetColor(string name, Color value) { m_Colors[name] = value; }
-        public Color GetColor(string name) { Color c; return m_Colors.TryGetValue(name, out c) ? c : default(Color); }
         public void SetFloat(string name, float value) { m_Floats[name] = value; }
         public float GetFloat(string name) { float f; return m_Floats.TryGetValue(name, out f) ? f : 0f; }
         public void SetVector(string name, Vector4 value) { m_Vectors[name] = value; }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.LayoutGroup, HorizontalLayoutGroup, VerticalLayoutGroup and LayoutRebuilder: no layout is computed.
+// Stand-in for UnityEngine.UI.LayoutGroup, HorizontalLayoutGroup and LayoutRebuilder: no layout is computed.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -9,10 +9,6 @@ namespace UnityEngine.UI
     }
 
     public class HorizontalLayoutGroup : LayoutGroup
-    {
-    }
-
-    public class VerticalLayoutGroup : LayoutGroup
     {
     }
 
