@@ -72,16 +72,18 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J21_UseHeldItem_WhileUseIsHeld()
+        public void J21_UsingAHeldBroom_SwingsItWhileUseIsHeld()
         {
             TestGame.StartSoloMatch();
-            GrabObject battery = TestGame.GrabNew("GrabObject_Battery");
+            GrabObject broom = TestGame.GrabNew("GrabObject_Broom");
             Pads.SetButton(0, "UseItem", true);
             TestGame.Play("wait 0.3");
-            Assert.True(battery.isBeingUsed);
+            Assert.True(broom.isBeingUsed);
+            Assert.True(TestGame.P1.charAnimator.GetBool("isAttacking"));
             Pads.SetButton(0, "UseItem", false);
             TestGame.Play("wait 0.3");
-            Assert.False(battery.isBeingUsed);
+            Assert.False(broom.isBeingUsed);
+            Assert.False(TestGame.P1.charAnimator.GetBool("isAttacking"));
         }
 
         [Fact]
