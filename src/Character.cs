@@ -103,14 +103,19 @@ public class Character : MonoBehaviourPun
     {
         if (enter)
         {
-            if (moduleInReach == module) return;
+            // The module in use stays in reach until it lets the character go.
+            if (moduleInReach == module || isInteractingWithModule) return;
             if (moduleInReach) ModuleInReach(moduleInReach, false);
             moduleInReach = module;
             module.OnModuleReached(this, true);
         }
         else if (moduleInReach == module)
         {
+            // The character is free again; a module still in front comes back from the trigger
+            // on the next physics step (the couch after standing up).
             moduleInReach = null;
+            isInteractingWithModule = false;
+            if (constructableInReach == module) SetConstructableInReach(null);
             if (module) module.OnModuleReached(this, false);
         }
     }

@@ -72,8 +72,9 @@ public class ConstructionBox : GrabObject
             Transform holder = whoIsGrabbing.transform;
             Cell cell = TargetCell();
             Vector3 position = ConstructionGrid.GridToWorld(cell);
-            // Only a floor cell inside a room takes a build.
-            if (RoomManager.Instance.IsWallOrDoor(cell) || RoomManager.Instance.GetRoomThatContains(position) == null) return;
+            // Only a free floor cell inside a room takes a build.
+            if (RoomManager.Instance.IsWallOrDoor(cell) || RoomManager.Instance.GetRoomThatContains(position) == null
+                || ConstructionGrid.Instance.GetGridState(constructable.constructionTier, cell) == GridState.Occupied) return;
 
             float yaw = Mathf.RoundToInt(holder.eulerAngles.y / 90f) * 90f;
             photonView.RPC(nameof(Build), RpcTarget.AllViaServer, position, yaw);

@@ -101,7 +101,6 @@ public class MixerAnimation : MonoBehaviourPun
            .setEaseInOutSine();
 
         yield return new WaitForSeconds(liquidUpTimer);
-        inputObjects.SetActive(false);
 
         // Every client runs this, so each client destroys only the grabbed objects it owns. Each
         // object is then destroyed once across the network.
@@ -111,6 +110,7 @@ public class MixerAnimation : MonoBehaviourPun
             if (obj.photonView.IsMine)
                 PhotonNetwork.Destroy(obj.gameObject);
         }
+        inputObjects.SetActive(false);
     }
 
     IEnumerator ProcessingInput()

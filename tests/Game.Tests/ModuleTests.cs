@@ -66,7 +66,7 @@ namespace Game.Tests
         {
             Solo();
             int bonus = LoopManager.Instance.bonusMaxFatigue;
-            var couch = Build<ModuleCouch>("Workstation_Couch", new Vector3(14, 0, 18));
+            var couch = Build<ModuleCouch>("Workstation_Couch", new Vector3(14, 0, 14));
             player.playerStamina.UpdateFatigue(50, true, false);
             TestGame.StandAt(couch);
             TestGame.Play("press 0 Interact", "wait 3.1");
@@ -75,6 +75,12 @@ namespace Game.Tests
             Assert.InRange(player.playerStamina.currentFatigue, 50 - 3 * 8, 50 - 3 * 8 + 1);
             Assert.Equal(bonus + 10, LoopManager.Instance.bonusMaxFatigue);
             Assert.True(LoopManager.Instance.hasSleeped);
+
+            TestGame.Play("press 0 Interact", "wait 0.5");
+            Assert.Null(couch.WhoIsUsing);
+            Assert.Same(couch, player.moduleInReach);
+            var fruit = TestGame.GrabNew("GrabObject_Fruit");
+            Assert.Same(fruit, player.grabbing);
         }
 
         [Fact]
@@ -114,14 +120,17 @@ namespace Game.Tests
             var mixer = Build<ModuleMixer>("Workstation_Mixer", new Vector3(14, 0, 18));
             for (int i = 0; i < 3; i++)
             {
-                TestGame.Store(mixer, "GrabObject_Fruit");
-                TestGame.Play("wait 3.5");
+                TestGame.GrabNew("GrabObject_Fruit");
+                TestGame.StandAt(mixer);
+                TestGame.Play("press 0 Interact", "wait 3.5");
+                Assert.Null(player.grabbing);
                 Assert.Equal(i + 1, mixer.mixerAnimation.inputCount);
             }
             TestGame.Play("wait 10");
 
-            Assert.Equal("Drink", mixer.StoredItem.ObjectId);
             Assert.Equal("Done", mixer.tooltipBalloon.currentId);
+            TestGame.Play("press 0 Interact", "wait 0.3");
+            Assert.Equal("Drink", player.grabbing.ObjectId);
         }
 
         [Fact]
@@ -169,7 +178,7 @@ namespace Game.Tests
         public void J46_ANightstandBoostsTheCouchNextToIt()
         {
             Solo();
-            var couch = Build<ModuleCouch>("Workstation_Couch", new Vector3(14, 0, 18));
+            var couch = Build<ModuleCouch>("Workstation_Couch", new Vector3(14, 0, 14));
             var nightstand = Build<ModuleNightstand>("Workstation_Nightstand", new Vector3(18, 0, 14));
             player.playerStamina.UpdateFatigue(50, true, false);
             TestGame.StandAt(couch);
@@ -193,7 +202,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J48_ThePetsBedSpawnsTheDog()
+        public void J48_ThePetsBedSpawnsTheDogWhichRestsThere_RemovalHidesIt()
         {
             Solo();
             TestGame.Play("wait 26");
@@ -207,9 +216,17 @@ namespace Game.Tests
             TestGame.Play("press 0 UseItem", "wait 1.5");
 
             var bed = Object.FindObjectOfType<ModulePets>();
-            Assert.NotNull(bed.pet);
             Assert.Contains(bed.pet, Pet.pets);
-            Assert.True(bed.pet.gameObject.activeInHierarchy);
+            bed.pet.currentEnergy = 0.5f;
+            TestGame.Play("wait 6");
+            Assert.True(bed.pet.isResting);
+            Assert.True(Vector3.Distance(bed.pet.transform.position, bed.bedCenter.position) < 0.5f);
+            Assert.Contains("Object-Fruit", Host.Screen());
+
+            TestGame.StandAt(bed);
+            TestGame.Play("hold 0 Drop 1.5");
+            Assert.False(bed.pet.gameObject.activeInHierarchy);
+            Assert.Same(bed, Object.FindObjectsOfType<ConstructionBox>().Single().constructable);
         }
 
         [Fact]
@@ -229,19 +246,19 @@ namespace Game.Tests
         public void J50_AnOutletExtensionJoinsThePowerNetwork()
         {
             Solo();
-            var box = TestGame.Spawn<ConstructionBox>("GrabObject_ConstructionBox_Small", new Vector3(14, 0, 16));
+            var box = TestGame.Spawn<ConstructionBox>("GrabObject_ConstructionBox_Small", new Vector3(12, 0, 14));
             box.photonView.RPC("SetPrefabName", RpcTarget.All, "Workstation_OutletExtension");
             var extension = (ModuleOutletExtension)box.constructable;
-            player.transform.position = new Vector3(14, 0, 16);
+            player.transform.position = new Vector3(12, 0, 14);
             player.transform.rotation = Quaternion.identity;
             box.photonView.RPC("Grab", RpcTarget.All, player.photonView.ViewID);
             TestGame.Play("wait 0.2");
-            // The preview wires the room's outlet on the left and not the wall above.
-            Assert.True(extension.leftWire.gameObject.activeSelf);
-            Assert.False(extension.upWire.gameObject.activeSelf);
+            // The preview wires the room's outlet above and not the free cell on the left.
+            Assert.True(extension.upWire.gameObject.activeSelf);
+            Assert.False(extension.leftWire.gameObject.activeSelf);
 
             TestGame.Play("hold 0 UseItem 0.2", "wait 1.2");
-            var faucet = Build<ModuleFaucet>("Workstation_Faucet", new Vector3(16, 0, 18));
+            var faucet = Build<ModuleFaucet>("Workstation_Faucet", new Vector3(12, 0, 14));
             TestGame.Store(room.roomCore, "GrabObject_Battery");
             TestGame.Play("wait 0.2");
 
@@ -252,10 +269,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ABuildOnATakenCellIsRefused()
+        {
+            Solo();
+            Build<ModuleFaucet>("Workstation_Faucet", new Vector3(16, 0, 18));
+            player.transform.position = new Vector3(16, 0, 16);
+            player.transform.rotation = Quaternion.identity;
+            var box = TestGame.SpawnInFront("GrabObject_ConstructionBox_Small");
+            box.photonView.RPC("SetPrefabName", RpcTarget.All, "Workstation_Portraits");
+            TestGame.Play("wait 0.2", "press 0 Interact", "wait 0.3", "hold 0 UseItem 0.2", "wait 1.2");
+            Assert.Same(box, player.grabbing);
+
+            player.transform.rotation = Quaternion.Euler(0, 180, 0);
+            TestGame.Play("wait 0.2", "hold 0 UseItem 0.2", "wait 1.2");
+            Assert.False(box);
+        }
+
+        [Fact]
         public void ADirtyModuleRefusesWorkUntilCleaned()
         {
             Solo();
-            var couch = Build<ModuleCouch>("Workstation_Couch", new Vector3(14, 0, 18));
+            var couch = Build<ModuleCouch>("Workstation_Couch", new Vector3(14, 0, 14));
             couch.photonView.RPC("CleanRPC", RpcTarget.All, false);
             TestGame.StandAt(couch);
             TestGame.Play("press 0 Interact", "wait 0.5");

@@ -250,11 +250,9 @@ namespace Game.Tests
             Assert.Equal("Module", activation.tag);
             Assert.Same(core, activation.constructable);
 
-            GameObject doorway = new GameObject("Doorway");
-            doorway.AddComponent<BoxCollider>().isTrigger = true;
-            DoorTrigger trigger = doorway.AddComponent<DoorTrigger>();
-            doorway.transform.position = TestGame.P1.transform.position;
-            TestGame.Play("wait 0.2");
+            ModuleDoor door = Nearest<ModuleDoor>(TestGame.P1);
+            DoorTrigger trigger = door.GetComponentInChildren<DoorTrigger>();
+            TestGame.StandAt(door);
             Assert.Same(TestGame.P1, trigger.NearbyPlayer);
             TestGame.P1.transform.position += Vector3.right * 5f;
             TestGame.Play("wait 0.2");

@@ -6,7 +6,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The cleaning robot (J69-J75), and the pet resting on its bed (J48) in a solo match.
+    /// The cleaning robot (J69-J75) in a solo match.
     /// Modules and items are placed as room objects in the player's room (centre 15,0,15), which a
     /// battery powers.
     /// </summary>
@@ -33,15 +33,6 @@ namespace Game.Tests
             bucket.FillBucket(full, false);
             bucket.photonView.RPC("Grab", RpcTarget.All, robot.photonView.ViewID);
             return bucket;
-        }
-
-        static Dog BuildDogBed()
-        {
-            TestGame.Play("wait 26");
-            var box = Object.FindObjectOfType<ConstructionBox>();
-            box.photonView.RPC("Build", RpcTarget.All, new Vector3(17, 0, 14), 0f);
-            TestGame.Play("wait 1.5");
-            return Object.FindObjectOfType<Dog>();
         }
 
         [Fact]
@@ -142,21 +133,6 @@ namespace Game.Tests
             Assert.IsType<FloombaStateDeliverToPlayer>(robot.stateMachine.currentState);
             Assert.Equal(chicken, robot.grabbing);
             Assert.True(Vector3.Distance(robot.transform.position, player.transform.position) < 2f);
-        }
-
-        [Fact]
-        public void J48_PetRestsOnItsBed()
-        {
-            Solo();
-            var dog = BuildDogBed();
-            Assert.Contains(dog, Pet.pets);
-
-            dog.currentEnergy = 0.5f;
-            TestGame.Play("wait 6");
-
-            Assert.True(dog.isResting);
-            Assert.True(Vector3.Distance(dog.transform.position, new Vector3(17, 0, 14)) < 0.5f);
-            Assert.Contains("Object-Fruit", Host.Screen());
         }
     }
 }
