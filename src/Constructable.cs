@@ -81,6 +81,7 @@ public class Constructable : MonoBehaviourPun
 
     protected virtual void OnDestroy()
     {
+        if (ConstructionGrid.Instance) ConstructionGrid.Instance.Take(this, false);
         if (currentRoom != null)
         {
             currentRoom.constructablesInRoom.Remove(this);
@@ -102,6 +103,7 @@ public class Constructable : MonoBehaviourPun
 
     protected void RegisterInRoom()
     {
+        ConstructionGrid.Instance.Take(this, true);
         FindCurrentRoom();
         if (currentRoom != null && !currentRoom.constructablesInRoom.Contains(this))
         {
@@ -244,6 +246,7 @@ public class Constructable : MonoBehaviourPun
     public virtual void Pack()
     {
         isHologramMode = true;
+        ConstructionGrid.Instance.Take(this, false);
         if (currentRoom != null)
         {
             currentRoom.constructablesInRoom.Remove(this);

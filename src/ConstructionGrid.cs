@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -7,6 +8,19 @@ using UnityEngine;
 public class ConstructionGrid : Singleton<ConstructionGrid>
 {
     public static float cellsize = 2f;
+
+    // The cells that built constructables take, kept by the main thread as they are built and
+    // removed: GetGridState also runs on the egg-spawn thread, where live objects can't be read.
+    readonly Dictionary<Constructable, Cell> taken = new Dictionary<Constructable, Cell>();
+
+    public void Take(Constructable constructable, bool take)
+    {
+        lock (taken)
+        {
+            if (take) taken[constructable] = WorldToGrid(constructable.transform.position);
+            else taken.Remove(constructable);
+        }
+    }
 
     public static Cell WorldToGrid(Vector3 position)
     {
@@ -36,10 +50,13 @@ public class ConstructionGrid : Singleton<ConstructionGrid>
             }
         }
 
-        foreach (Constructable constructable in FindObjectsOfType<Constructable>())
+        lock (taken)
         {
-            if (constructable.constructionTier == tier && WorldToGrid(constructable.transform.position) == cell)
-                return GridState.Occupied;
+            foreach (KeyValuePair<Constructable, Cell> pair in taken)
+            {
+                if (pair.Key.constructionTier == tier && pair.Value == cell)
+                    return GridState.Occupied;
+            }
         }
 
         return GridState.Empty;

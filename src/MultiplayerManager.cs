@@ -60,9 +60,9 @@ public class MultiplayerManager : MonoBehaviour
     void HandSecondPlayerToBubbles(int playerIDLocal)
     {
         Bubbles bubbles = UIManager.Instance != null ? UIManager.Instance.GetComponentInChildren<Bubbles>(true) : null;
-        if (bubbles == null || localPlayerCharacters.Count != 2)
+        if (bubbles == null || playerIDLocal != 1)
             return;
-        bubbles.localPlayer = localPlayerCharacters[1];
+        bubbles.localPlayer = localPlayerCharacters[playerIDLocal];
         bubbles.gameObject.SetActive(true);
     }
 
@@ -77,8 +77,7 @@ public class MultiplayerManager : MonoBehaviour
         for (int i = 0; i < LocalPlayerDatas.Count; i++)
         {
             Vector3 position = spawnPoints != null && spawnPoints.Length > 0 ? spawnPoints[i % spawnPoints.Length].position : Vector3.zero;
-            GameObject character = PhotonNetwork.Instantiate(PlayerPrefabName, position, Quaternion.identity, 0, new object[] { LocalPlayerDatas[i], i });
-            character.GetComponent<PlayerCharacter>().playerIDLocal = i;
+            PhotonNetwork.Instantiate(PlayerPrefabName, position, Quaternion.identity, 0, new object[] { LocalPlayerDatas[i], i });
         }
     }
 

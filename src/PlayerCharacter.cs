@@ -975,6 +975,7 @@ public class PlayerCharacter : Character, IPunObservable, IPunInstantiateMagicCa
         CameraManager.Instance.targetGroup.AddMember(transform, 1f, 0f);
 
         if (photonView.IsMine) {
+            playerIDLocal = (int)data[1];
             rewiredPlayer = ReInput.players.GetPlayer(playerData.ControllerId);
             MultiplayerManager.instance.localPlayerCharacters.Add(this);
         }

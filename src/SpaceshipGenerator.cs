@@ -42,6 +42,13 @@ public class SpaceshipGenerator : MonoBehaviour
     public int seed;
     public List<RoomNode> roomNodes = new List<RoomNode>();
 
+    // The rooms and their cores stand before the managers that count them wake (SpawnManager
+    // sizes its waves by them); the rest waits for Start.
+    void Awake()
+    {
+        LayOutRooms();
+    }
+
     void Start()
     {
         Generate();
@@ -62,7 +69,7 @@ public class SpaceshipGenerator : MonoBehaviour
         }
     }
 
-    public void Generate()
+    void LayOutRooms()
     {
         object roomSeed = PhotonNetwork.CurrentRoom != null ? PhotonNetwork.CurrentRoom.CustomProperties["seed"] : null;
         seed = roomSeed is int ? (int)roomSeed : 0;
@@ -90,6 +97,19 @@ public class SpaceshipGenerator : MonoBehaviour
 
         ConnectRooms(random, columns);
 
+        // An energy core per room; its instantiation data names its room.
+        foreach (RoomNode node in roomNodes)
+        {
+            ShipRoom room = Room(node);
+            room.generatorCell = new Cell(MinCell(node).x + ROOM_CELLS - 2, MinCell(node).y + ROOM_CELLS - 2);
+            if (PhotonNetwork.IsMasterClient)
+                PhotonNetwork.InstantiateSceneObject(EnergyCorePrefabName, ConstructionGrid.GridToWorld(room.generatorCell), Quaternion.identity, 0, new object[] { node.transform.name });
+        }
+    }
+
+    public void Generate()
+    {
+        RoomNode entrance = roomNodes[0];
         bool master = PhotonNetwork.IsMasterClient;
 
         // A door between each pair of connected rooms; its instantiation data names both rooms.
@@ -105,15 +125,6 @@ public class SpaceshipGenerator : MonoBehaviour
                 if (master)
                     PhotonNetwork.InstantiateSceneObject(DoorPrefabName, position, rotation, 0, new object[] { node.transform.name, other.transform.name });
             }
-        }
-
-        // An energy core per room; its instantiation data names its room.
-        foreach (RoomNode node in roomNodes)
-        {
-            ShipRoom room = Room(node);
-            room.generatorCell = new Cell(MinCell(node).x + ROOM_CELLS - 2, MinCell(node).y + ROOM_CELLS - 2);
-            if (master)
-                PhotonNetwork.InstantiateSceneObject(EnergyCorePrefabName, ConstructionGrid.GridToWorld(room.generatorCell), Quaternion.identity, 0, new object[] { node.transform.name });
         }
 
         // The entrance door, on the entrance room's south wall; it links itself to the room

@@ -26,6 +26,7 @@ namespace Start
             Add<ModuleManager>("ModuleManager", t);
             Add<ConstructionGrid>("ConstructionGrid", t);
             Add<PlayerStatsManager>("PlayerStatsManager", t);
+            AddAchievements(t);
             // LoopManager wakes early: it loads GameValues, which the others read in Awake.
             var loop = Add<LoopManager>("LoopManager", t);
             loop.photonView = loop.gameObject.AddComponent<PhotonView>();
@@ -58,6 +59,10 @@ namespace Start
                 { DirtType.Water, new Brush(stain, 0.5f, new Color(0.4f, 0.6f, 1f)) },
             };
 
+            // The ship's rooms are laid out when it wakes, before the SpawnManager counts them.
+            var ship = Add<Spaceship>("Spaceship", t);
+            ship.generator = ship.gameObject.AddComponent<SpaceshipGenerator>();
+
             var spawn = Add<SpawnManager>("SpawnManager", t);
             typeof(SpawnManager).GetField("alienPrefab", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .SetValue(spawn, Resources.Load<GameObject>("Alien"));
@@ -67,9 +72,6 @@ namespace Start
 
             var ui = BuildUI();
             shop.shopUI = ui.GetComponentInChildren<ShopUI>(true);
-
-            var ship = Add<Spaceship>("Spaceship", t);
-            ship.generator = ship.gameObject.AddComponent<SpaceshipGenerator>();
 
             foreach (Transform child in t)
                 child.gameObject.SetActive(true);

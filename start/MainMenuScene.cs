@@ -16,6 +16,7 @@ namespace Start
         {
             if (MultiplayerManager.instance == null)
                 BuildManagers();
+            AddAchievements(null).SetActive(true);
 
             var menus = Obj("Menus", null, false);
             var mainMenu = Add<MainMenu>("MainMenu", menus.transform);
@@ -49,7 +50,6 @@ namespace Start
             var managers = Obj("Managers", null, false);
             Object.DontDestroyOnLoad(managers);
             Add<Localization>("Localization", managers.transform).gameObject.SetActive(true);
-            Add<AchievementsManager>("AchievementsManager", managers.transform).gameObject.AddComponent<PhotonView>();
             Add<MultiplayerManager>("MultiplayerManager", managers.transform);
             Add<NetworkConnect>("NetworkConnect", managers.transform);
             Add<FriendInviteListener>("FriendInviteListener", managers.transform);

@@ -1,3 +1,4 @@
+using Photon.Pun;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -23,6 +24,16 @@ namespace Start
         public static T Add<T>(string name, Transform parent = null) where T : Component
         {
             return Obj(name, parent, false).AddComponent<T>();
+        }
+
+        /// <summary>Each scene holds an AchievementsManager (inactive here): as the scene starts it
+        /// reads the saved awards and sends this player's award mask.</summary>
+        public static GameObject AddAchievements(Transform parent)
+        {
+            var go = Obj("AchievementsManager", parent, false);
+            go.AddComponent<PhotonView>();
+            go.AddComponent<AchievementsManager>();
+            return go;
         }
 
         public static TextMeshProUGUI Label(string name, Transform parent, string text = "")

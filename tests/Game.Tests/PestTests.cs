@@ -17,6 +17,7 @@ namespace Game.Tests
             TestGame.Boot();
             foreach (string id in achievements)
                 AchievementsManager.Instance.ReportAchievement(id);
+            AchievementsManager.Instance.SaveJsonFile();
             TestGame.Play("press 0 Interact", "click Play", "wait 1", "click StartMatch", "wait 12");
             player = TestGame.P1;
             room = player.GetCurrentRoom();
@@ -69,8 +70,18 @@ namespace Game.Tests
         {
             StartSoloMatch();
             Dirt(DirtType.Alien, room.centeredPosition + new Vector3(-2, 0, 2), 0.2f);
-            TestGame.Play("wait " + (GameValues.Instance.WaveTimeBetween + 5));
+            var log = new System.IO.StringWriter();
+            var console = System.Console.Out;
+            System.Console.SetOut(log);
+            // The wave timer runs slower while the difficulty adjustment is below zero.
+            for (int i = 0; i < 60 && !log.ToString().Contains("Wave 1 "); i++)
+                TestGame.Play("wait 5");
+            TestGame.Play("wait 5");
+            System.Console.SetOut(console);
 
+            // The first wave is sized by the ship's rooms.
+            int size = Mathf.RoundToInt(GameValues.Instance.WaveSizeStart + GameValues.Instance.WaveSizeIncreasePerRoom * RoomManager.Instance.RoomCount);
+            Assert.Contains("Wave 1 - Spawning " + size + " eggs.", log.ToString());
             Assert.NotEmpty(room.eggsInside);
             foreach (Egg egg in room.eggsInside)
                 Assert.True(egg.door != null || room.dirtGrid[egg.GridPosition], "an egg on a clean cell");

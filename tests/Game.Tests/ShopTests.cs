@@ -40,6 +40,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J78_TheNextMatchsShopHoldsTheAwardsWonInTheLastMatch()
+        {
+            int unlocked = StartMatch().UnlockedShopData.Count;
+            TestGame.Play("key Alpha0", "key Minus", "key F4", "key Alpha0", "wait 0.5");
+            for (int i = 0; i < 15 && Object.FindObjectOfType<MainMenu>() == null; i++)
+                TestGame.Play("press 0 Interact", "wait 3");
+
+            TestGame.Play(TestGame.SoloLobby);
+            Assert.True(ShopManager.Instance.UnlockedShopData.Count > unlocked);
+            TestGame.Play("press 0 Shop", "wait 0.2");
+            Assert.Contains("[Shop]", Host.Screen());
+        }
+
+        [Fact]
         public void J33_BuyingTwoItemsTakesTheirCostsAndListsThePurchases()
         {
             StartMatch();
