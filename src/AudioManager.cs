@@ -1,33 +1,39 @@
 using System.Collections.Generic;
+using FMOD.Studio;
+using FMODUnity;
 using UnityEngine;
 
 /// <summary>
-/// The game's front to FMOD: one-shots, loops, music with its parameters, buses and snapshots.
-/// FMOD plays nothing here; one-shots go to the FMOD stand-in, loops get increasing ids that
-/// StopLoop takes, and the music keeps the parameter values set since it started. Buses,
-/// snapshots and loops have nothing to act on.
+/// The game's front to FMOD: one-shots, loops, the music and its global parameters, buses and
+/// snapshots.
 /// </summary>
 public static class AudioManager
 {
-    static int nextLoopId = 0;
-    static readonly Dictionary<string, float> musicParameters = new Dictionary<string, float>();
+    static int lastLoopId;
+    static readonly Dictionary<int, EventInstance> loops = new Dictionary<int, EventInstance>();
+    static EventInstance music;
+    static EventInstance snapshot;
 
     public static void PlayOneShot(string path, Vector3 position)
     {
-        FMODUnity.RuntimeManager.PlayOneShot(path, position);
+        RuntimeManager.PlayOneShot(path, position);
     }
 
     public static void PlayOneShot(string path)
     {
-        FMODUnity.RuntimeManager.PlayOneShot(path, Vector3.zero);
+        RuntimeManager.PlayOneShot(path, Vector3.zero);
     }
 
     /// <summary>
-    /// Starts a looping event attached to a transform; returns the id StopLoop takes.
+    /// Starts a looping event that follows the transform; returns the id StopLoop takes.
     /// </summary>
     public static int PlayLoop(string path, Transform parent)
     {
-        return nextLoopId++;
+        EventInstance loop = RuntimeManager.CreateInstance(path);
+        if (parent != null) RuntimeManager.AttachInstanceToGameObject(loop, parent);
+        loop.start();
+        loops[++lastLoopId] = loop;
+        return lastLoopId;
     }
 
     public static int PlayLoop(string path)
@@ -36,45 +42,42 @@ public static class AudioManager
     }
 
     /// <summary>
-    /// Stops a loop started with PlayLoop; an unknown id (such as -1) does nothing.
+    /// An unknown id (such as -1) stops nothing.
     /// </summary>
     public static void StopLoop(int id)
     {
+        EventInstance loop;
+        if (!loops.TryGetValue(id, out loop)) return;
+        Stop(loop);
+        loops.Remove(id);
     }
 
-    /// <summary>
-    /// A new music event starts with its parameters at their defaults (0).
-    /// </summary>
     public static void StartMusic(string path)
     {
-        musicParameters.Clear();
+        Stop(music);
+        music = Start(path);
     }
 
-    /// <summary>
-    /// The stopped music event is released along with its parameter values.
-    /// </summary>
     public static void StopMusic()
     {
-        musicParameters.Clear();
+        Stop(music);
     }
 
     public static void SetMusicParameter(string name, float value)
     {
-        musicParameters[name] = value;
+        RuntimeManager.StudioSystem.setParameterByName(name, value);
     }
 
-    /// <summary>
-    /// The last value set for the parameter, 0 when it was never set.
-    /// </summary>
     public static float GetMusicParameter(string name)
     {
         float value;
-        musicParameters.TryGetValue(name, out value);
+        RuntimeManager.StudioSystem.getParameterByName(name, out value);
         return value;
     }
 
     public static void MuteBus(string bus, bool mute)
     {
+        RuntimeManager.GetBus("bus:/" + bus).setMute(mute);
     }
 
     public static void MuteBus(string bus)
@@ -84,10 +87,25 @@ public static class AudioManager
 
     public static void ChangeSnapshot(AudioSnapshot newSnapshot)
     {
+        Stop(snapshot);
+        snapshot = Start("snapshot:/" + newSnapshot);
     }
 
     public static void PlayUISound(UISound sound)
     {
         PlayOneShot("event:/02_UI/01_General_UI/" + sound);
+    }
+
+    static EventInstance Start(string path)
+    {
+        EventInstance instance = RuntimeManager.CreateInstance(path);
+        instance.start();
+        return instance;
+    }
+
+    static void Stop(EventInstance instance)
+    {
+        instance.stop(STOP_MODE.ALLOWFADEOUT);
+        instance.release();
     }
 }

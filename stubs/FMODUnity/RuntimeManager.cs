@@ -1,4 +1,4 @@
-// Stand-in for FMODUnity.RuntimeManager: plays nothing; keeps which of the 8 listener slots are taken.
+// Stand-in for FMODUnity.RuntimeManager: plays nothing; keeps which of the 8 listener slots are taken and hands out event instances, buses and the Studio system.
 using UnityEngine;
 
 namespace FMODUnity
@@ -9,15 +9,41 @@ namespace FMODUnity
 
         static RuntimeManager()
         {
-            StandIn.Engine.OnReset += () => { System.Array.Clear(HasListener, 0, HasListener.Length); OneShots.Clear(); };
+            StandIn.Engine.OnReset += () =>
+            {
+                System.Array.Clear(HasListener, 0, HasListener.Length);
+                FMOD.Studio.EventInstance.Existing.Clear();
+                FMOD.Studio.Bus.Muted.Clear();
+                FMOD.Studio.System.parameters.Clear();
+            };
         }
 
-        /// <summary>The one-shots played since the last reset: no sound device here, so they are only listed.</summary>
-        public static readonly System.Collections.Generic.List<string> OneShots = new System.Collections.Generic.List<string>();
+        public static FMOD.Studio.System StudioSystem
+        {
+            get { return new FMOD.Studio.System(); }
+        }
 
+        public static FMOD.Studio.EventInstance CreateInstance(string path)
+        {
+            return new FMOD.Studio.EventInstance(path);
+        }
+
+        public static void AttachInstanceToGameObject(FMOD.Studio.EventInstance instance, Transform transform)
+        {
+            instance.state.attachedTo = transform;
+        }
+
+        public static FMOD.Studio.Bus GetBus(string path)
+        {
+            return new FMOD.Studio.Bus(path);
+        }
+
+        /// <summary>Started and released at once: the instance stays until stopped, and nothing stops it.</summary>
         public static void PlayOneShot(string path, Vector3 position)
         {
-            OneShots.Add(path);
+            FMOD.Studio.EventInstance instance = CreateInstance(path);
+            instance.start();
+            instance.release();
         }
     }
 }

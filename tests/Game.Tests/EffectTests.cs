@@ -1,7 +1,7 @@
 using System.Linq;
 using Dragoon.AnimationHelper;
 using EZCameraShake;
-using FMODUnity;
+using FMOD.Studio;
 using Photon.Pun;
 using UnityEngine;
 using UnityEngine.AI;
@@ -85,20 +85,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J93_RecyclerParticles_TakeTheStoredItemsTexture()
+        public void J93_ItemStoredInTheRecycler_PiecesTakeItsTexture()
         {
             TestGame.StartSoloMatch();
-            var recycler = PhotonNetwork.InstantiateSceneObject("Workstation_Robotics", new Vector3(14, 0, 18), Quaternion.identity).GetComponent<Module>();
-            var item = PhotonNetwork.InstantiateSceneObject("GrabObject_Fruit", recycler.transform.position, Quaternion.identity).GetComponent<GrabObject>();
-            recycler.photonView.RPC("StoreItem", RpcTarget.All, item.photonView.ViewID);
-            var texture = new Texture2D(1, 1);
-            item.GetComponentInChildren<MeshRenderer>().sharedMaterial = new Material((Shader)null) { mainTexture = texture };
-            var particles = recycler.GetComponentInChildren<RecyclerTextureGrabParticle>();
-            particles.GetComponent<ParticleSystemRenderer>().sharedMaterial.mainTexture = new Texture2D(1, 1);
-            particles.activated = true;
-            TestGame.Play("wait 0.1");
-            Assert.Same(texture, particles.GetComponent<ParticleSystemRenderer>().sharedMaterial.mainTexture);
-            Assert.False(particles.activated);
+            var recycler = TestGame.Spawn<ModuleRobotics>("Workstation_Robotics", new Vector3(14, 0, 18));
+            var fruit = TestGame.GrabNew("GrabObject_Fruit");
+            TestGame.StandAt(recycler);
+            TestGame.Play("press 0 Interact", "wait 0.5");
+            Assert.Same(fruit, recycler.StoredItem);
+            Texture texture = fruit.GetComponentInChildren<MeshRenderer>().sharedMaterial.mainTexture;
+            Assert.NotNull(texture);
+            Assert.Same(texture, recycler.GetComponentInChildren<ParticleSystemRenderer>().sharedMaterial.mainTexture);
         }
 
         [Fact]
@@ -119,11 +116,10 @@ namespace Game.Tests
             TestGame.StartSoloMatch();
             const string bark = "event:/06_Items/03_Minor_Items/05_Dog/dog_alien";
             var dog = PhotonNetwork.InstantiateSceneObject("Pet_Dog", new Vector3(14, 0, 18), Quaternion.identity);
-            RuntimeManager.OneShots.Clear();
             dog.GetComponentInChildren<DogBarkTrigger>().Bark();
-            Assert.Single(RuntimeManager.OneShots, bark);
+            Assert.Single(EventInstance.Existing, i => i.path == bark && i.playing);
             TestGame.Play("wait 0.3");
-            Assert.Equal(2, RuntimeManager.OneShots.Count(s => s == bark));
+            Assert.Equal(2, EventInstance.Existing.Count(i => i.path == bark && i.playing));
         }
     }
 }

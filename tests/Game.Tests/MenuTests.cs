@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using FMOD.Studio;
 using Photon.Pun;
 using Start;
 using UnityEngine;
@@ -177,7 +179,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J81_CreditsScrollAndCancelHeldReturnsToTheMenu()
+        public void J81_CreditsScrollWithTheGameplayMusicAndCancelHeldBringsBackTheMenu()
         {
             TestGame.Boot();
             MainMenu.Instance.gameCreditsUI.SetActive(true);
@@ -185,10 +187,17 @@ namespace Game.Tests
             float y = MainMenu.Instance.gameCreditsUI.GetComponent<CreditsUI>().scrollable.localPosition.y;
             Assert.InRange(y, 700f, 1000f);
             Assert.DoesNotContain("[MainMenu]", Host.Screen());
+            Assert.Equal(new[] { "event:/01_Music/Gameplay" }, PlayingMusic());
 
             TestGame.Play("hold 0 Cancel 1.1");
             Assert.False(MainMenu.Instance.gameCreditsUI.activeSelf);
             Assert.Contains("[MainMenu]", Host.Screen());
+            Assert.Equal(new[] { "event:/01_Music/Main Menu" }, PlayingMusic());
+        }
+
+        static string[] PlayingMusic()
+        {
+            return EventInstance.Existing.Where(i => i.playing && i.path.StartsWith("event:/01_Music/")).Select(i => i.path).ToArray();
         }
 
         [Fact]

@@ -5,6 +5,9 @@ namespace UnityEngine
 {
     public class Shader : Object
     {
+        /// <summary>The Standard shader's properties the game names: colour, main texture, emission.</summary>
+        internal readonly HashSet<string> properties = new HashSet<string> { "_Color", "_MainTex", "_EmissionColor" };
+
         public Shader() { name = "Standard"; }
     }
 
@@ -58,10 +61,10 @@ namespace UnityEngine
             set { SetTexture("_MainTex", value); }
         }
 
-        /// <summary>True for a property that has been given a value.</summary>
+        /// <summary>Whether the shader has the property, set or not.</summary>
         public bool HasProperty(string name)
         {
-            return m_Colors.ContainsKey(name) || m_Floats.ContainsKey(name) || m_Vectors.ContainsKey(name) || m_Textures.ContainsKey(name);
+            return shader.properties.Contains(name);
         }
 
         public bool IsKeywordEnabled(string keyword) { return m_Keywords.Contains(keyword); }
