@@ -23,3 +23,8 @@ namespace Rewired.Utils
 {
     internal static class RewiredUtilsPlaceholder { }
 }
+
+namespace Photon.Pun.UtilityScripts
+{
+    internal static class UtilityScriptsPlaceholder { }
+}

@@ -5,8 +5,7 @@ namespace Rewired
     {
         Keyboard,
         Mouse,
-        Joystick,
-        Custom
+        Joystick
     }
 
     public class Controller

@@ -23,8 +23,6 @@ namespace Rewired
             return false;
         }
 
-        public bool GetButton(string actionName) { return GetButton(Pads.ActionId(actionName)); }
-
         public bool GetButtonDown(int actionId)
         {
             foreach (int p in pads) if (Pads.Down(p, actionId)) return true;

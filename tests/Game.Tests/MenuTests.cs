@@ -151,7 +151,7 @@ namespace Game.Tests
             var lobby = OpenLobby();
             TestGame.Play("click StartMatchmaking", "wait 0.2");
             string screen = Host.Screen();
-            Assert.Contains("RegionText: Region: Europe ( 30 ms )", screen);
+            Assert.Matches(@"RegionText: Region: Europe \( \d+ ms \)", screen);
             Assert.Contains("OfflineModeText: Public game", screen);
             Assert.Contains("ContinueText: Waiting for at least one player", screen);
             Assert.True(lobby.playerUIs[0].managerImage.gameObject.activeSelf);

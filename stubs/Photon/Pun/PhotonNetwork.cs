@@ -150,13 +150,14 @@ namespace Photon.Pun
                 return false;
             }
             state = State.Connecting;
+            System.Diagnostics.Stopwatch roundTrip = System.Diagnostics.Stopwatch.StartNew();
             incoming.Enqueue(() =>
             {
                 ForEachTarget<IConnectionCallbacks>(t => t.OnConnected());
                 string code = fixedRegion;
                 if (string.IsNullOrEmpty(code))
                 {
-                    RegionHandler regions = StandInRegions();
+                    RegionHandler regions = StandInRegions((int)roundTrip.ElapsedMilliseconds);
                     ForEachTarget<IConnectionCallbacks>(t => t.OnRegionListReceived(regions));
                     code = regions.BestRegion.Code;
                 }
@@ -172,12 +173,13 @@ namespace Photon.Pun
             return true;
         }
 
-        private static RegionHandler StandInRegions()
+        // The one local server answers for every region, so each has the round trip measured to it; the first is the best.
+        private static RegionHandler StandInRegions(int ping)
         {
             RegionHandler regions = new RegionHandler();
-            regions.EnabledRegions.Add(new Region("eu", 30));
-            regions.EnabledRegions.Add(new Region("us", 90));
-            regions.EnabledRegions.Add(new Region("asia", 160));
+            regions.EnabledRegions.Add(new Region("eu", ping));
+            regions.EnabledRegions.Add(new Region("us", ping));
+            regions.EnabledRegions.Add(new Region("asia", ping));
             return regions;
         }
 

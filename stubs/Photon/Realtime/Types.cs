@@ -60,7 +60,7 @@ namespace Photon.Realtime
         public int Ping { get; set; }
     }
 
-    // The stand-in's region list: fixed pings, the lowest is the best region.
+    // The stand-in's region list: the lowest ping is the best region.
     public class RegionHandler
     {
         public List<Region> EnabledRegions { get; private set; } = new List<Region>();

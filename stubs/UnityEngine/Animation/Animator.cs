@@ -145,22 +145,9 @@ namespace UnityEngine
                 return false;
             if (!string.IsNullOrEmpty(t.@bool) && GetBool(t.@bool) != t.value)
                 return false;
-            if (!string.IsNullOrEmpty(t.@int) && !Compare(GetInteger(t.@int), t.mode ?? "Equals", t.threshold))
-                return false;
-            if (!string.IsNullOrEmpty(t.@float) && !Compare(GetFloat(t.@float), t.mode ?? "Greater", t.threshold))
+            if (!string.IsNullOrEmpty(t.@int) && GetInteger(t.@int) != t.threshold)
                 return false;
             return m_StateTime >= t.exitTime;
-        }
-
-        static bool Compare(float value, string mode, float threshold)
-        {
-            switch (mode)
-            {
-                case "NotEqual": return value != threshold;
-                case "Greater": return value > threshold;
-                case "Less": return value < threshold;
-                default: return value == threshold;
-            }
         }
 
         /// <summary>This Animator's own instances of the state's behaviours, made on first use.</summary>

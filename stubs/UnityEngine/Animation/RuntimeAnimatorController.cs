@@ -35,8 +35,7 @@ namespace UnityEngine
     /// <summary>
     /// A transition from a state ("Any" = from every other state) to a state. Each condition that is given must hold:
     /// `trigger` set (the trigger is consumed when the transition is taken); bool parameter `bool` equal to `value`;
-    /// int parameter `int` or float parameter `float` compared with `threshold` by `mode` ("Equals", "NotEqual",
-    /// "Greater", "Less"; ints default to Equals, floats to Greater); at least `exitTime` seconds spent in the state.
+    /// int parameter `int` equal to `threshold`; at least `exitTime` seconds spent in the state.
     /// A transition with no condition but exitTime leaves the state on its own.
     /// </summary>
     [Serializable]
@@ -48,9 +47,7 @@ namespace UnityEngine
         public string @bool;
         public bool value = true;
         public string @int;
-        public string @float;
-        public string mode;
-        public float threshold;
+        public int threshold;
         public float exitTime;
     }
 }

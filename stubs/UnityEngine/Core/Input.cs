@@ -12,15 +12,12 @@ namespace UnityEngine
     // Unity's key codes (same numbers).
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Comma = 44, Minus = 45, Period = 46, Slash = 47,
+        Return = 13, Escape = 27,
+        Comma = 44, Minus = 45, Period = 46,
         Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        Semicolon = 59, Equals = 61,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127,
-        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
-        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, RightAlt = 307, LeftAlt = 308,
-        Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
+        Equals = 61,
+        M = 109, N = 110, P = 112, T = 116,
+        F1 = 282, F2, F3, F4, F5, F6, F8 = 289, F9,
+        LeftShift = 304
     }
 }

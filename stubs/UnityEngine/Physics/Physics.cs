@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Physics and GeometryUtility: sphere overlap against collider bounds; frustum tests always pass.
+// Stand-in for UnityEngine.Physics and GeometryUtility: sphere overlap against collider bounds; boxes tested against the camera's frustum.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -32,15 +32,35 @@ namespace UnityEngine
 
     public static class GeometryUtility
     {
-        /// <summary>Six planes; nothing is culled here, so their values do not matter.</summary>
+        const float nearClipPlane = 0.3f; // Unity's default; the stand-in camera keeps no near plane
+
+        /// <summary>The camera's view frustum: left, right, bottom, top, near and far planes, normals pointing inside.</summary>
         public static Plane[] CalculateFrustumPlanes(Camera camera)
         {
-            return new Plane[6];
+            Transform t = camera.transform;
+            Vector3 forward = t.rotation * Vector3.forward, right = t.rotation * Vector3.right, up = t.rotation * Vector3.up;
+            float halfHeight = Mathf.Tan(camera.fieldOfView * 0.5f * Mathf.Deg2Rad), halfWidth = halfHeight * camera.aspect;
+            return new Plane[]
+            {
+                new Plane(right + forward * halfWidth, t.position),
+                new Plane(-right + forward * halfWidth, t.position),
+                new Plane(up + forward * halfHeight, t.position),
+                new Plane(-up + forward * halfHeight, t.position),
+                new Plane(forward, t.position + forward * nearClipPlane),
+                new Plane(-forward, t.position + forward * camera.farClipPlane)
+            };
         }
 
-        /// <summary>Always true: every box counts as seen by the camera.</summary>
+        /// <summary>False when the box lies wholly outside one of the planes.</summary>
         public static bool TestPlanesAABB(Plane[] planes, Bounds bounds)
         {
+            Vector3 e = bounds.size * 0.5f;
+            foreach (Plane p in planes)
+            {
+                float reach = Mathf.Abs(p.normal.x) * e.x + Mathf.Abs(p.normal.y) * e.y + Mathf.Abs(p.normal.z) * e.z;
+                if (Vector3.Dot(p.normal, bounds.center) + p.distance + reach < 0f)
+                    return false;
+            }
             return true;
         }
     }

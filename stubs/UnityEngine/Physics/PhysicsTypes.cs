@@ -25,8 +25,14 @@ namespace UnityEngine
 
     public struct Plane
     {
-        public Vector3 normal;
-        public float distance;
+        internal Vector3 normal;
+        internal float distance;
+
+        internal Plane(Vector3 inNormal, Vector3 inPoint)
+        {
+            normal = inNormal.normalized;
+            distance = -Vector3.Dot(normal, inPoint);
+        }
     }
 
     /// <summary>What OnCollisionEnter receives: the other collider and the two bodies' relative velocity.</summary>

@@ -69,7 +69,6 @@ namespace UnityEngine
 
         public void SetColor(string name, Color value) { m_Colors[name] = value; }
         public void SetFloat(string name, float value) { m_Floats[name] = value; }
-        public float GetFloat(string name) { float f; return m_Floats.TryGetValue(name, out f) ? f : 0f; }
         public void SetVector(string name, Vector4 value) { m_Vectors[name] = value; }
         public void SetTexture(string name, Texture value) { m_Textures[name] = value; }
         public Texture GetTexture(string name) { Texture t; return m_Textures.TryGetValue(name, out t) ? t : null; }

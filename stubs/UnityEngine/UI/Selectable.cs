@@ -7,11 +7,7 @@ namespace UnityEngine.UI
     [Serializable]
     public struct ColorBlock
     {
-        public Color normalColor;
         public Color highlightedColor;
-        public Color pressedColor;
-        public Color selectedColor;
-        public Color disabledColor;
 
         public static ColorBlock defaultColorBlock
         {
@@ -19,11 +15,7 @@ namespace UnityEngine.UI
             {
                 return new ColorBlock
                 {
-                    normalColor = Color.white,
-                    highlightedColor = new Color(0.96f, 0.96f, 0.96f, 1f),
-                    pressedColor = new Color(0.78f, 0.78f, 0.78f, 1f),
-                    selectedColor = new Color(0.96f, 0.96f, 0.96f, 1f),
-                    disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f)
+                    highlightedColor = new Color(0.96f, 0.96f, 0.96f, 1f)
                 };
             }
         }
