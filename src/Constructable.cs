@@ -5,7 +5,7 @@ using Photon.Pun;
 
 /// <summary>
 /// Anything built on the ship grid. It arrives packed in a ConstructionBox, is built from the box
-/// and can be deconstructed back into one. Dirt, quarantine, skin and highlight state live here.
+/// and can be deconstructed back into one. Dirt, quarantine and skin state live here.
 /// </summary>
 public class Constructable : MonoBehaviourPun
 {
@@ -40,9 +40,6 @@ public class Constructable : MonoBehaviourPun
     public Character WhoIsDeconstructing { get { return whoIsDeconstructing; } }
     public bool IsDeconstructing { get { return whoIsDeconstructing != null; } }
     float deconstructTimer;
-
-    protected int highlightCounter;
-    public bool outlineHighlight { get { return highlightCounter > 0; } }
 
     // Renderers and colliders switched off while packed, switched back on when built.
     List<Renderer> hiddenRenderers = new List<Renderer>();
@@ -157,29 +154,8 @@ public class Constructable : MonoBehaviourPun
     }
     #endregion
 
-    [PunRPC]
-    public void SetQuarantine(bool value)
-    {
-        InQuarantine = value;
-        if (value)
-        {
-            OnStartQuarantine();
-        }
-    }
-
-    /// <summary>
-    /// Counter-based like GrabObject.Highlight, so overlapping sources do not cancel each other.
-    /// </summary>
     public void Highlight(bool active, Character who)
     {
-        if (active)
-        {
-            highlightCounter++;
-        }
-        else
-        {
-            highlightCounter = Mathf.Max(highlightCounter - 1, 0);
-        }
     }
 
     [PunRPC]

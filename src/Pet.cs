@@ -4,9 +4,9 @@ using UnityEngine.AI;
 using Photon.Pun;
 
 /// <summary>
-/// A pet spawned by its bed (ModulePets, whose view id comes as instantiation data). It wanders
-/// the room it is in and uses up energy; with no energy left it rests in its bed until a fruit
-/// stored in the bed is eaten there or the energy is otherwise back to full. The owner runs it.
+/// A pet spawned by its bed (ModulePets, whose view id comes as instantiation data). It uses up
+/// energy; with no energy left it rests in its bed until a fruit stored in the bed is eaten there
+/// or the energy is otherwise back to full. The owner runs it.
 /// </summary>
 public class Pet : MonoBehaviourPun, IPunInstantiateMagicCallback
 {
@@ -21,12 +21,10 @@ public class Pet : MonoBehaviourPun, IPunInstantiateMagicCallback
     public float maxEnergy = 100f;
     public float energyPerSecond = 1f;
     public float eatTime = 3f;
-    public float wanderInterval = 5f;
 
     protected ModulePets bed;
     protected NavMeshAgent agent;
     protected Animator animator;
-    float wanderTimer;
     float eatTimer;
 
     protected virtual void Awake()
@@ -66,10 +64,6 @@ public class Pet : MonoBehaviourPun, IPunInstantiateMagicCallback
                 isResting = true;
                 GoTo(bed ? bed.bedCenter.position : transform.position);
             }
-            else
-            {
-                Wander();
-            }
         }
         else if (isEating)
         {
@@ -96,14 +90,6 @@ public class Pet : MonoBehaviourPun, IPunInstantiateMagicCallback
             animator.SetBool("isResting", isResting);
             animator.SetBool("isEating", isEating);
         }
-    }
-
-    void Wander()
-    {
-        wanderTimer -= Time.deltaTime;
-        if (wanderTimer > 0 || lastRoom == null) return;
-        wanderTimer = wanderInterval;
-        GoTo(lastRoom.GetRandomPosInsideRoom());
     }
 
     protected void GoTo(Vector3 position)

@@ -19,18 +19,4 @@ public class PlayerStatsManager : Singleton<PlayerStatsManager>
         stats.TryGetValue(stat, out current);
         stats[stat] = current + amount;
     }
-
-    /// <summary>
-    /// The total counted so far for a player, 0 if nothing was counted.
-    /// </summary>
-    public int GetTracking(int playerIDLocal, StatType stat)
-    {
-        Dictionary<StatType, int> stats;
-        int value = 0;
-        if (totals.TryGetValue(playerIDLocal, out stats))
-        {
-            stats.TryGetValue(stat, out value);
-        }
-        return value;
-    }
 }

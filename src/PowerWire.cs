@@ -6,12 +6,9 @@ using UnityEngine;
 public class PowerWire : MonoBehaviour
 {
     public ModuleEnergyCore core;
-    public bool isOn;
 
     public void SetState(bool on)
     {
-        isOn = on;
-        if (GameValues.Instance == null) return;
         Color color = on ? GameValues.Instance.lightStripOnColor : GameValues.Instance.lightStripOffColor;
         foreach (Renderer r in GetComponentsInChildren<Renderer>())
         {

@@ -9,9 +9,6 @@ public class ScreenFadeManager : Singleton<ScreenFadeManager>
     public CanvasGroup canvasGroup;
     public float fadeTime = 0.5f;
 
-    /// <summary>Current cover of the screen, 0 clear to 1 black.</summary>
-    public float fade;
-
     protected override void Awake()
     {
         base.Awake();
@@ -31,7 +28,6 @@ public class ScreenFadeManager : Singleton<ScreenFadeManager>
 
     void Animate(float to)
     {
-        fade = to;
         if (canvasGroup == null)
             return;
 

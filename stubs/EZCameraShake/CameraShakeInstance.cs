@@ -46,8 +46,6 @@ namespace EZCameraShake
             }
         }
 
-        public float CurrentMagnitude { get { return Magnitude * ScaleMagnitude * fade; } }
-
         public CameraShakeState CurrentState
         {
             get

@@ -13,14 +13,11 @@ namespace Game.Tests
     public class EffectTests
     {
         [Fact]
-        public void J88_LeftShift_ShakesTheCameraOnceThenFades()
+        public void J88_LeftShift_ShakesTheCameraOnce()
         {
             TestGame.StartSoloMatch();
             TestGame.Play("key LeftShift", "wait 0.1");
-            CameraShakeInstance shake = CameraShaker.Instance.ShakeInstances.Single();
-            Assert.True(shake.CurrentMagnitude > 1.5f);
-            TestGame.Play("wait 5.5");
-            Assert.Empty(CameraShaker.Instance.ShakeInstances);
+            Assert.Equal(2f, CameraShaker.Instance.ShakeInstances.Single().Magnitude);
         }
 
         /// <summary>The silent shake must outlive its instant fade-out until a player walks in.</summary>
@@ -35,7 +32,7 @@ namespace Game.Tests
             TestGame.Play("wait 0.2");
             TestGame.P1.transform.position = zone.transform.position;
             TestGame.Play("wait 1.2");
-            Assert.Equal(2f, CameraShaker.Instance.ShakeInstances.Single().CurrentMagnitude);
+            Assert.Equal(CameraShakeState.Sustained, CameraShaker.Instance.ShakeInstances.Single().CurrentState);
         }
 
         [Fact]

@@ -13,10 +13,7 @@ namespace Game.Tests
     {
         static PlayerSelectUI OpenLobby(params string[] achievements)
         {
-            TestGame.Boot();
-            foreach (string id in achievements)
-                AchievementsManager.Instance.ReportAchievement(id);
-            TestGame.Play("press 0 Interact", "click Play", "wait 0.5");
+            TestGame.OpenLobby(achievements);
             return Object.FindObjectOfType<PlayerSelectUI>();
         }
 

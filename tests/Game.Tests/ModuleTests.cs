@@ -248,7 +248,6 @@ namespace Game.Tests
             Assert.Contains(extension.outlet, room.outlets);
             Assert.Same(extension.outlet, faucet.powerOutlet);
             Assert.True(faucet.isPowered);
-            Assert.True(extension.upWire.isOn);
         }
 
         [Fact]

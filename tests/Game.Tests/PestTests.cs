@@ -14,10 +14,7 @@ namespace Game.Tests
 
         static void StartSoloMatch(params string[] achievements)
         {
-            TestGame.Boot();
-            foreach (string id in achievements)
-                AchievementsManager.Instance.ReportAchievement(id);
-            TestGame.Play("press 0 Interact", "click Play", "wait 1", "click StartMatch", "wait 12");
+            TestGame.StartSoloMatch(achievements);
             player = TestGame.P1;
             room = player.GetCurrentRoom();
         }

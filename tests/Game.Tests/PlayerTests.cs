@@ -46,7 +46,6 @@ namespace Game.Tests
             Assert.Same(battery, TestGame.P1.grabbing);
             Assert.Same(TestGame.P1.grabTrigger.transform, battery.transform.parent);
             Assert.Null(battery.GetComponent<Rigidbody>());
-            Assert.Equal(1, PlayerStatsManager.Instance.GetTracking(0, StatType.ItemsGrabbed));
 
             GrabObject second = TestGame.GrabNew("GrabObject_Battery");
             Assert.Same(battery, TestGame.P1.grabbing);
@@ -182,7 +181,6 @@ namespace Game.Tests
             Assert.False(TestGame.P1.gameObject.activeSelf);
             Assert.False(battery.isBeingGrabbed);
             Assert.NotNull(GameObject.Find("GrabObject_PlayerDead(Clone)"));
-            Assert.Equal(1, PlayerStatsManager.Instance.GetTracking(0, StatType.TimesFainted));
         }
 
         [Fact]

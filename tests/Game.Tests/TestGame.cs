@@ -15,7 +15,7 @@ namespace Game.Tests
     public static class TestGame
     {
         /// <summary>The lobby script from the main menu to a running solo match (pad 0).</summary>
-        public static readonly string[] SoloLobby = { "press 0 Interact", "click Play", "wait 1", "click StartMatch", "wait 14" };
+        public static readonly string[] SoloLobby = { "press 0 Interact", "click Play", "wait 1", "click StartMatch", "wait 12" };
 
         public static PlayerCharacter P1 { get { return MultiplayerManager.instance.playerCharacters[0]; } }
 
@@ -27,10 +27,19 @@ namespace Game.Tests
             return dataPath;
         }
 
-        public static void StartSoloMatch()
+        /// <summary>Boots with these achievements reported and opens the lobby with pad 0.</summary>
+        public static void OpenLobby(params string[] achievements)
         {
             Boot();
-            Play(SoloLobby);
+            foreach (string id in achievements)
+                AchievementsManager.Instance.ReportAchievement(id);
+            Play("press 0 Interact", "click Play", "wait 1");
+        }
+
+        public static void StartSoloMatch(params string[] achievements)
+        {
+            OpenLobby(achievements);
+            Play("click StartMatch", "wait 12");
         }
 
         /// <summary>Boots and plays the lobby script up to a running match of pads 0 and 1.</summary>
