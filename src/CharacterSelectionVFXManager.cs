@@ -11,25 +11,21 @@ public class CharacterSelectionVFXManager : MonoBehaviour
 
     public void AnimateLoading(bool animate)
     {
-        if (loadingFX)
-            loadingFX.SetActive(animate);
+        loadingFX.SetActive(animate);
     }
 
     public void OpenWarpStart()
     {
-        if (warpFX)
-            warpFX.SetActive(true);
+        warpFX.SetActive(true);
     }
 
     public void CloseWarpStart()
     {
-        if (warpFX)
-            warpFX.SetActive(false);
+        warpFX.SetActive(false);
     }
 
     public void JumpShipStart()
     {
-        if (jumpFX)
-            jumpFX.SetActive(true);
+        jumpFX.SetActive(true);
     }
 }

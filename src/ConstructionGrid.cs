@@ -26,12 +26,9 @@ public class ConstructionGrid : Singleton<ConstructionGrid>
     {
         foreach (ShipRoom room in RoomManager.Instance.Rooms)
         {
-            if (room == null || room.outlets == null)
-                continue;
-
             foreach (PowerOutlet outlet in room.outlets)
             {
-                if (outlet != null && outlet.enabled && outlet.gridPos == cell)
+                if (outlet.enabled && outlet.gridPos == cell)
                     return GridState.Outlet;
             }
         }

@@ -1,6 +1,3 @@
-/// <summary>
-/// What occupies a cell of the construction grid; Empty for a free cell.
-/// </summary>
 public enum GridState
 {
     Empty,

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The loading screen shown while the match scene loads.
-/// </summary>
 public class LoadingUI : MonoBehaviour
 {
 }

@@ -123,7 +123,6 @@ public class NetworkConnect : MonoBehaviour, IConnectionCallbacks, IMatchmakingC
         PhotonNetwork.JoinRandomRoom();
     }
 
-    /// <summary>Opens a new private room.</summary>
     public void ConnectPrivateRoom(List<PlayerData> players)
     {
         ConnectPrivateRoom(players, null);

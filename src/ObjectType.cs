@@ -1,6 +1,3 @@
-/// <summary>
-/// Kind of a grab object; None when unset.
-/// </summary>
 public enum ObjectType
 {
     None

@@ -45,7 +45,7 @@ public class RandomMaterial : MonoBehaviour
         if (index < 0 || index >= materials.Count) return;
         foreach (Renderer r in targets)
         {
-            if (r) r.material = materials[index];
+            r.material = materials[index];
         }
     }
 }

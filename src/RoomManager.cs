@@ -19,13 +19,12 @@ public class RoomManager : Singleton<RoomManager>
     /// <summary>Rooms that have an energy core, the ones to power up.</summary>
     public int RoomCount
     {
-        get { return Rooms.Count(r => r != null && r.roomCore != null); }
+        get { return Rooms.Count(r => r.roomCore != null); }
     }
 
-    /// <summary>Rooms whose energy core is on.</summary>
     public int RoomOnCount
     {
-        get { return Rooms.Count(r => r != null && r.roomCore != null && r.roomCore.isOn); }
+        get { return Rooms.Count(r => r.roomCore != null && r.roomCore.isOn); }
     }
 
     public ShipRoom GetRoomThatContains(Vector3 position)
@@ -50,7 +49,7 @@ public class RoomManager : Singleton<RoomManager>
     {
         foreach (ShipRoom room in Rooms)
         {
-            if (room != null && room.dirtGrid != null && room.dirtGrid.ContainsKey(dirtCell))
+            if (room.dirtGrid != null && room.dirtGrid.ContainsKey(dirtCell))
                 return room;
         }
 
@@ -86,18 +85,11 @@ public class RoomManager : Singleton<RoomManager>
         return closest;
     }
 
-    /// <summary>True when the construction-grid cell is a wall or a doorway of any room.</summary>
     public bool IsWallOrDoor(Cell gridCell)
     {
         foreach (ShipRoom room in Rooms)
         {
-            if (room == null)
-                continue;
-
-            if (room.wallCellsHashSet != null && room.wallCellsHashSet.Contains(gridCell))
-                return true;
-
-            if (room.doorsCellsHashSet != null && room.doorsCellsHashSet.Contains(gridCell))
+            if (room.wallCellsHashSet.Contains(gridCell) || room.doorsCellsHashSet.Contains(gridCell))
                 return true;
         }
 

@@ -1,6 +1,3 @@
-/// <summary>
-/// Shop tab an item is sorted under.
-/// </summary>
 public enum ShopCategoryType
 {
     Workstation,

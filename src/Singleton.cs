@@ -21,9 +21,6 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// True while an instance of T exists in the scene.
-    /// </summary>
     public static bool SingletonInScene
     {
         get { return Instance != null; }

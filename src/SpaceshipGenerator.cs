@@ -260,7 +260,6 @@ public class SpaceshipGenerator : MonoBehaviour
         }
     }
 
-    /// <summary>Turns wall cells of a room into doorway cells.</summary>
     void AddDoorCells(RoomNode node, params Cell[] cells)
     {
         ShipRoom room = Room(node);
@@ -283,7 +282,6 @@ public class SpaceshipGenerator : MonoBehaviour
         return new Cell(ORIGIN_CELL + node.gridX * ROOM_CELLS, ORIGIN_CELL + node.gridY * ROOM_CELLS);
     }
 
-    /// <summary>World centre of a room: the middle of its square of cells.</summary>
     static Vector3 RoomCenter(RoomNode node)
     {
         Cell min = MinCell(node);

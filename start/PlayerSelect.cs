@@ -29,6 +29,9 @@ namespace Start
             ui.regionText = Label("RegionText", t);
             ui.playersInfo = Obj("PlayersInfo", t);
             ui.scenarioVFXManager = Obj("Scenario", t).AddComponent<CharacterSelectionVFXManager>();
+            ui.scenarioVFXManager.loadingFX = Obj("LoadingFX", ui.scenarioVFXManager.transform, false);
+            ui.scenarioVFXManager.warpFX = Obj("WarpFX", ui.scenarioVFXManager.transform, false);
+            ui.scenarioVFXManager.jumpFX = Obj("JumpFX", ui.scenarioVFXManager.transform, false);
             ui.friendInviteWindow = Add<FriendInviteUI>("FriendInvite", t);
             ui.friendInviteWindow.friendListText = Label("Friends", ui.friendInviteWindow.transform);
             ui.loadingUI = Add<LoadingUI>("Loading", t);

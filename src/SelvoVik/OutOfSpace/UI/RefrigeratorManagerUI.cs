@@ -2,9 +2,6 @@ using UnityEngine;
 
 namespace SelvoVik.OutOfSpace.UI
 {
-    /// <summary>
-    /// The refrigerator's recipe panel.
-    /// </summary>
     public class RefrigeratorManagerUI : MonoBehaviour
     {
     }
