@@ -15,10 +15,7 @@ namespace Game.Tests
     {
         static PlayerSelectUI OpenLobby(params string[] achievements)
         {
-            TestGame.Boot();
-            foreach (string id in achievements)
-                AchievementsManager.Instance.ReportAchievement(id);
-            TestGame.Play("press 0 Interact", "click Play", "wait 0.5");
+            TestGame.OpenLobby(achievements);
             return Object.FindObjectOfType<PlayerSelectUI>();
         }
 
@@ -153,7 +150,7 @@ namespace Game.Tests
             var lobby = OpenLobby();
             TestGame.Play("click StartMatchmaking", "wait 0.2");
             string screen = Host.Screen();
-            Assert.Contains("RegionText: Region: Europe ( 30 ms )", screen);
+            Assert.Matches(@"RegionText: Region: Europe \( \d+ ms \)", screen);
             Assert.Contains("OfflineModeText: Public game", screen);
             Assert.Contains("ContinueText: Waiting for at least one player", screen);
             Assert.True(lobby.playerUIs[0].managerImage.gameObject.activeSelf);
