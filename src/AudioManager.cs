@@ -13,6 +13,7 @@ public static class AudioManager
     static readonly Dictionary<int, EventInstance> loops = new Dictionary<int, EventInstance>();
     static EventInstance music;
     static EventInstance snapshot;
+    static readonly HashSet<string> musicParameters = new HashSet<string>();
 
     public static void PlayOneShot(string path, Vector3 position)
     {
@@ -54,17 +55,24 @@ public static class AudioManager
 
     public static void StartMusic(string path)
     {
-        Stop(music);
+        StopMusic();
         music = Start(path);
     }
 
+    /// <summary>
+    /// The music's parameters go back to their defaults (0) with it.
+    /// </summary>
     public static void StopMusic()
     {
         Stop(music);
+        foreach (string name in musicParameters)
+            RuntimeManager.StudioSystem.setParameterByName(name, 0);
+        musicParameters.Clear();
     }
 
     public static void SetMusicParameter(string name, float value)
     {
+        musicParameters.Add(name);
         RuntimeManager.StudioSystem.setParameterByName(name, value);
     }
 

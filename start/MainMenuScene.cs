@@ -54,7 +54,7 @@ namespace Start
             Add<NetworkConnect>("NetworkConnect", managers.transform);
             Add<FriendInviteListener>("FriendInviteListener", managers.transform);
             Add<ScreenFadeManager>("ScreenFadeManager", managers.transform).gameObject.AddComponent<CanvasGroup>();
-            Add<ChallengeManager>("ChallengeManager", managers.transform);
+            Add<ChallengeManager>("ChallengeManager", managers.transform).challengePool.Add(Resources.Load<Challenge>("Challenges/DontRestOnTheFloor"));
             Add<EventSystem>("EventSystem", managers.transform).gameObject.AddComponent<RewiredStandaloneInputModule>();
             Add<InitializeInputSettings>("InputSettings", managers.transform);
             foreach (Transform child in managers.transform)
@@ -67,7 +67,9 @@ namespace Start
             var settings = Add<SettingsTabs>("Settings", parent);
             settings.settingsTab = Obj("SettingsTab", settings.transform);
             settings.settingsText = Label("SettingsText", settings.transform, "Settings");
-            settings.settingsFirstItem = Btn("AccessibilityMode", settings.settingsTab.transform, null, "Accessibility mode");
+            var accessibility = Btn("AccessibilityMode", settings.settingsTab.transform, null, "Accessibility mode");
+            accessibility.onClick.AddListener(accessibility.gameObject.AddComponent<AccessibilityModeSetting>().Switch);
+            settings.settingsFirstItem = accessibility;
             settings.controlsTab = Obj("ControlsTab", settings.transform, false);
             settings.controlsText = Label("ControlsText", settings.transform, "Controls");
             settings.controlsFirstItem = Btn("Remap", settings.controlsTab.transform, settings.OpenMapper, "Remap controls");

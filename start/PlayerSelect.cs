@@ -33,7 +33,11 @@ namespace Start
             ui.scenarioVFXManager.warpFX = Obj("WarpFX", ui.scenarioVFXManager.transform, false);
             ui.scenarioVFXManager.jumpFX = Obj("JumpFX", ui.scenarioVFXManager.transform, false);
             ui.friendInviteWindow = Add<FriendInviteUI>("FriendInvite", t);
-            ui.friendInviteWindow.friendListText = Label("Friends", ui.friendInviteWindow.transform);
+            for (int i = 0; i < 8; i++)
+            {
+                int slot = i;
+                ui.friendInviteWindow.friendButtons.Add(Btn("Friend" + (i + 1), ui.friendInviteWindow.transform, () => ui.friendInviteWindow.ChooseFriend(slot)));
+            }
             ui.loadingUI = Add<LoadingUI>("Loading", t);
             Label("LoadingText", ui.loadingUI.transform, "Loading...");
             ui.playerMaterials = new List<Material>();

@@ -109,6 +109,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J13_J3_WithTheWeeklyChallengeTheWholeCrewAsleepLoses()
+        {
+            TestGame.OpenLobby("WinSmallShip", "WinMediumShip", "WinLargeShip");
+            TestGame.Play("click WeeklyChallenge");
+            Assert.Contains("Don't rest on the floor", Host.Screen());
+            TestGame.Play("click StartMatch", "wait 12");
+            TestGame.P1.playerStamina.UpdateFatigue(1000, false, false);
+
+            TestGame.Play("wait 1");
+            Assert.True(TestGame.P1.isSleeping);
+            Assert.True(LoopManager.Instance.gameOver);
+        }
+
+        [Fact]
         public void J14_EscapePausesAndThePauseScreenResumes()
         {
             TestGame.StartSoloMatch();
@@ -233,7 +247,9 @@ namespace Game.Tests
         public void J97_AccessibilityModeUsesTheEasyValueForTheCrewSize()
         {
             TestGame.Boot();
-            PlayerPrefs.SetInt("accessibilityMode", 1);
+            TestGame.Play("click Settings", "click AccessibilityMode", "click AccessibilityMode", "click AccessibilityMode");
+            Assert.Contains("AccessibilityMode: Accessibility mode: On", Host.Screen());
+            TestGame.Play("click CloseSettings");
             TestGame.Play(TestGame.SoloLobby);
 
             Assert.True(LoopManager.Instance.accessibilityMode);

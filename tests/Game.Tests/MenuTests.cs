@@ -107,6 +107,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J5_AChosenFriendIsInvitedToAPrivateRoom()
+        {
+            var lobby = OpenLobby();
+            lobby.friendInviteWindow.friends.Add("Alice");
+            var log = new System.IO.StringWriter();
+            var console = System.Console.Out;
+            System.Console.SetOut(log);
+            TestGame.Play("click InviteFriends", "click Alice", "wait 0.5");
+            System.Console.SetOut(console);
+
+            Assert.Equal(NetworkStatus.JoinedRoom, lobby.networkStatus);
+            Assert.False(PhotonNetwork.CurrentRoom.IsVisible);
+            Assert.Contains("Invite sent to Alice: " + PhotonNetwork.CurrentRoom.Name, log.ToString());
+        }
+
+        [Fact]
         public void J6_ReadyPlayersCountDownAndAskForTheGameScene()
         {
             var lobby = OpenLobby();

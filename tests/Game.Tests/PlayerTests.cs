@@ -139,7 +139,7 @@ namespace Game.Tests
             TestGame.StartSoloMatch();
             TestGame.StandAt(Nearest<ModuleEnergyCore>(TestGame.P1));
             TestGame.Play("press 0 Info", "wait 0.2");
-            Assert.Contains("Furniture-EnergyCore", Start.Host.Screen());
+            Assert.Contains("Title: Energy Core", Start.Host.Screen());
             TestGame.Play("hold 0 Ping 1");
             Assert.Equal(2, Object.FindObjectsOfType<Transform>().Count(t => t.name == "FX_Ping(Clone)"));
         }
