@@ -40,9 +40,10 @@ public class ConstructionGrid : Singleton<ConstructionGrid>
     {
         foreach (ShipRoom room in RoomManager.Instance.Rooms)
         {
-            foreach (PowerOutlet outlet in room.outlets)
+            // By index: an outlet extension built meanwhile on the main thread only adds to the list.
+            for (int i = 0; i < room.outlets.Count; i++)
             {
-                if (outlet.enabled && outlet.gridPos == cell)
+                if (room.outlets[i].enabled && room.outlets[i].gridPos == cell)
                     return GridState.Outlet;
             }
         }
