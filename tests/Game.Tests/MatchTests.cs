@@ -233,13 +233,13 @@ namespace Game.Tests
             TestGame.Play("key Alpha0", "wait 1");
             Assert.Contains("Difficulty: " + LoopManager.Instance.difficultyAdjustment, Host.Screen());
 
-            var log = new StringWriter();
-            var console = System.Console.Out;
-            System.Console.SetOut(log);
-            StandIn.Keys.Set(KeyCode.LeftShift, true);
-            TestGame.Play("key P");
-            StandIn.Keys.Set(KeyCode.LeftShift, false);
-            System.Console.SetOut(console);
+            var log = new TestGame.Log();
+            using (log)
+            {
+                StandIn.Keys.Set(KeyCode.LeftShift, true);
+                TestGame.Play("key P");
+                StandIn.Keys.Set(KeyCode.LeftShift, false);
+            }
             Assert.Contains("PushBack: ", log.ToString());
         }
 

@@ -111,11 +111,9 @@ namespace Game.Tests
         {
             var lobby = OpenLobby();
             lobby.friendInviteWindow.friends.Add("Alice");
-            var log = new System.IO.StringWriter();
-            var console = System.Console.Out;
-            System.Console.SetOut(log);
-            TestGame.Play("click InviteFriends", "click Alice", "wait 0.5");
-            System.Console.SetOut(console);
+            var log = new TestGame.Log();
+            using (log)
+                TestGame.Play("click InviteFriends", "click Alice", "wait 0.5");
 
             Assert.Equal(NetworkStatus.JoinedRoom, lobby.networkStatus);
             Assert.False(PhotonNetwork.CurrentRoom.IsVisible);

@@ -66,14 +66,14 @@ namespace Game.Tests
         {
             StartSoloMatch();
             Dirt(DirtType.Alien, room.centeredPosition + new Vector3(-2, 0, 2), 0.2f);
-            var log = new System.IO.StringWriter();
-            var console = System.Console.Out;
-            System.Console.SetOut(log);
-            // The wave timer runs slower while the difficulty adjustment is below zero.
-            for (int i = 0; i < 60 && !log.ToString().Contains("Wave 1 "); i++)
+            var log = new TestGame.Log();
+            using (log)
+            {
+                // The wave timer runs slower while the difficulty adjustment is below zero.
+                for (int i = 0; i < 60 && !log.ToString().Contains("Wave 1 "); i++)
+                    TestGame.Play("wait 5");
                 TestGame.Play("wait 5");
-            TestGame.Play("wait 5");
-            System.Console.SetOut(console);
+            }
 
             // The first wave is sized by the ship's rooms.
             int size = Mathf.RoundToInt(GameValues.Instance.WaveSizeStart + GameValues.Instance.WaveSizeIncreasePerRoom * RoomManager.Instance.RoomCount);

@@ -51,6 +51,17 @@ namespace Game.Tests
             Play("press 0 Interact", "click Play", "wait 1", "press 1 Interact", "wait 0.5", "click StartMatch", "wait 14");
         }
 
+        /// <summary>Collects what the game logs from its making until it is disposed; ToString gives it.</summary>
+        public sealed class Log : IDisposable
+        {
+            readonly StringWriter text = new StringWriter();
+            readonly TextWriter console = Console.Out;
+
+            public Log() { Console.SetOut(text); }
+            public void Dispose() { Console.SetOut(console); }
+            public override string ToString() { return text.ToString(); }
+        }
+
         /// <summary>Runs script lines through the host.</summary>
         public static void Play(params string[] lines)
         {

@@ -6,7 +6,7 @@ namespace UnityEngine
     public class Shader : Object
     {
         /// <summary>The Standard shader's properties the game names: colour, main texture, emission.</summary>
-        internal readonly HashSet<string> properties = new HashSet<string> { "_Color", "_MainTex", "_EmissionColor" };
+        internal static readonly HashSet<string> properties = new HashSet<string> { "_Color", "_MainTex", "_EmissionColor" };
 
         public Shader() { name = "Standard"; }
     }
@@ -64,7 +64,7 @@ namespace UnityEngine
         /// <summary>Whether the shader has the property, set or not.</summary>
         public bool HasProperty(string name)
         {
-            return shader.properties.Contains(name);
+            return Shader.properties.Contains(name);
         }
 
         public bool IsKeywordEnabled(string keyword) { return m_Keywords.Contains(keyword); }
