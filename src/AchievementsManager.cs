@@ -77,7 +77,7 @@ public class AchievementsManager : Singleton<AchievementsManager>
     public List<Achievement> GetUpdatedAchievements()
     {
         List<Achievement> list = achievements.FindAll(obj => !obj.shownAfterUpdated && obj.unlocked);
-        list.Sort((x, y) => x.achieved ? 0 : 1);
+        list.Sort((x, y) => y.achieved.CompareTo(x.achieved));
         return list;
     }
 
@@ -409,7 +409,8 @@ public class AchievementsManager : Singleton<AchievementsManager>
         {
             foreach (Achievement a in achievements)
             {
-                a.Achieve();
+                if (!a.achieved)
+                    a.Achieve();
             }
             // Saves only when something was still incomplete.
             SaveJsonFile();
@@ -422,5 +423,8 @@ public class AchievementsManager : Singleton<AchievementsManager>
         // from zero.
         File.Delete(fileName);
         LoadAchievements();
+        LoadAwards();
+        awardMask = 0;
+        SendMyAwardMask();
     }
 }

@@ -83,8 +83,7 @@ public class AchievementsUpdateUI : MonoBehaviour
 
                 int loopSFX = AudioManager.PlayLoop("event:/02_UI/01_General_UI/reward_loop");
 
-                // The last frame stops with timer just above 0, so the bar may end slightly below
-                // currValue; the item's own Update easing keeps moving toward the last target.
+                // The loop stops with timer just above 0, so the bar is set to currValue after it.
                 while (timer > 0)
                 {
                     value = Mathf.Lerp(maxValue, minValue, timer / 2.5f);
@@ -96,6 +95,7 @@ public class AchievementsUpdateUI : MonoBehaviour
                     yield return null;
                 }
 
+                currItem.UpdateProgressionBar(maxValue);
                 AudioManager.StopLoop(loopSFX);
 
                 currItem.achievement.shownAfterUpdated = true;
@@ -111,8 +111,8 @@ public class AchievementsUpdateUI : MonoBehaviour
                 currItem.awardFrame.GetComponent<CanvasGroup>().alpha = 0;
                 LeanTween.alphaCanvas(currItem.awardFrame.GetComponent<CanvasGroup>(), 1, 0.3f);
 
-                // Blocks on each earned award until confirm; the same press is not seen again, as
-                // GetButtonDown only fires on the frame it is pressed.
+                // Blocks on each earned award until confirm; the frame after it passes, so the same
+                // press is not seen again by the browse loop below.
                 while (true)
                 {
                     pressStartLabel.SetActive(true);
@@ -127,6 +127,7 @@ public class AchievementsUpdateUI : MonoBehaviour
                 }
 
                 pressStartLabel.SetActive(false);
+                yield return null;
             }
 
             // On the last card, switch to free browsing; left and right are clamped to the ends of

@@ -65,20 +65,20 @@ public class CompendiumUI : MonoBehaviour
                 }
             }
 
-            // Counts achievements, not award pages. It starts at -1 so that one such achievement
-            // yields 0.
+            // Counts award pages. It starts at -1 so that one such page yields 0.
             if (achievement.unlocked && achievement.achieved)
             {
-                lastAchievedIdx++;
+                lastAchievedIdx += achievement.awards.Count;
             }
         }
 
         // Destroy is deferred to the end of the frame, so childCount and indices stay stable
-        // during this loop.
+        // during this loop; the old bullets are then detached so ShowItem sees only the new ones.
         for (int i = 0; i < bulletParent.childCount; i++)
         {
             Destroy(bulletParent.GetChild(i).gameObject);
         }
+        bulletParent.DetachChildren();
         for (int i = 0; i < achievementUIItems.Count; i++)
         {
             Button bullet = Instantiate(uiBulletPointPrefab, bulletParent).GetComponent<Button>();

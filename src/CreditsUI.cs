@@ -64,6 +64,7 @@ public class CreditsUI : MonoBehaviour
 
     void Close()
     {
+        CancelInvoke("Close");
         AudioManager.ChangeSnapshot(AudioSnapshot.MainMenu);
         AudioManager.StartMusic("event:/01_Music/Main Menu");
         MainMenu.Instance.gameObject.SetActive(true);

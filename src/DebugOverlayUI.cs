@@ -19,7 +19,7 @@ public class DebugOverlayUI : MonoBehaviour
         Text text = labelText;
         text.text = text.text + "FPS: " + FpsCounter() + "\n";
         Text text2 = labelText;
-        text2.text = text2.text + "VSync: " + ((QualitySettings.vSyncCount == 1) ? true : false) + "\n";
+        text2.text = text2.text + "VSync: " + ((QualitySettings.vSyncCount > 0) ? true : false) + "\n";
         Text text3 = labelText;
         text3.text = text3.text + "TargetFrame: " + Application.targetFrameRate + "\n";
         Text text4 = labelText;
@@ -229,7 +229,7 @@ public class DebugOverlayUI : MonoBehaviour
         {
             if (Input.GetKeyDown(KeyCode.F1))
             {
-                (Singleton<SpawnManager>.Instance.Enemies.Find((EnemyAI e) => (e as Cockroach).mutation == Cockroach.Mutations.None) as Cockroach).MutationEgg();
+                (Singleton<SpawnManager>.Instance.Enemies.Find((EnemyAI e) => e is Cockroach && (e as Cockroach).mutation == Cockroach.Mutations.None) as Cockroach)?.MutationEgg();
             }
             labelText.text += "<color=#FFAA88>Make one enemy fly: [F1]\n</color>";
         }

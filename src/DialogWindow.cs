@@ -148,7 +148,7 @@ public class DialogWindow : MonoBehaviour
 
     public void Close()
     {
-        doNotAllowCancel = false;
+        doNotAllowCancel = true;
         if (lastSelectedUIObject != null)
         {
             EventSystem.current.SetSelectedGameObject(lastSelectedUIObject);

@@ -232,11 +232,10 @@ public class LoopManager : Singleton<LoopManager>, IPunObservable, IConnectionCa
 					// player is sleeping, passed out or dead and not showering.
 					if(ChallengeManager.Instance.challenges.Find(c => c is ChallengeStats && (c as ChallengeStats).dontRestOnTheFloor))
 					{
-						if(MultiplayerManager.instance.playerCharacters.All(p => p.isSleeping || (p.dead && !p.isShowering) || p.isPassedOut))
+						if(!gameOver && MultiplayerManager.instance.playerCharacters.All(p => p.isSleeping || (p.dead && !p.isShowering) || p.isPassedOut))
 						{
-							// This check and CheckDeadPlayers may start GameOverDelay again on
-							// later frames before the RPC arrives. The gameOver flag only stops
-							// Update after this frame.
+							// Skipped when CheckDeadPlayers already started GameOverDelay this
+							// frame; the gameOver flag stops Update from the next frame on.
 							StartCoroutine(GameOverDelay());
 						}
 					}
@@ -432,6 +431,8 @@ public class LoopManager : Singleton<LoopManager>, IPunObservable, IConnectionCa
 		// Reading pixels is valid only after rendering, so the capture waits for the end of the
 		// frame and happens before the pause UI is drawn over it.
 		yield return new WaitForEndOfFrame();
+		if (screenshot != null)
+			Destroy(screenshot);
 		screenshot = new Texture2D(Screen.width, Screen.height);
 		screenshot.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
 		screenshot.Apply();
@@ -580,7 +581,7 @@ public class LoopManager : Singleton<LoopManager>, IPunObservable, IConnectionCa
 		
 		UIManager.Instance.SetUIActive<VictoryUI>(true);
 
-		if (AchievementsManager.Instance.AwardAchieved(AwardType.WeeklyChallenge))
+		if (!AchievementsManager.Instance.AwardAchieved(AwardType.WeeklyChallenge))
 		{
 			PlayerPrefs.SetString("challengesCompleted", string.Empty);
 		}

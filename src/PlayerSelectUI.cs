@@ -108,7 +108,7 @@ public class PlayerSelectUI : MonoBehaviourPun, IConnectionCallbacks, ILobbyCall
 
         public string SetRandomHead()
         {
-            var headId = playerHeads[UnityEngine.Random.Range(0, playerHeads.Count - 1)].name;
+            var headId = playerHeads[UnityEngine.Random.Range(0, playerHeads.Count)].name;
             return SetHead(headId);
         }
 
@@ -917,7 +917,7 @@ public class PlayerSelectUI : MonoBehaviourPun, IConnectionCallbacks, ILobbyCall
             startTimer = countdown;
             gameIsStarting = false;
             PhotonNetwork.CurrentRoom.IsOpen = true;
-            PhotonNetwork.CurrentRoom.IsVisible = true;
+            PhotonNetwork.CurrentRoom.IsVisible = !isPrivate;
 
             SetInitialButtons();
 
@@ -1431,7 +1431,7 @@ public class PlayerSelectUI : MonoBehaviourPun, IConnectionCallbacks, ILobbyCall
             {
                 Debug.Log("INACTIVE, DISCONNECTING...");
 
-                MakeOffline();
+                MakeOfflineAction();
 
                 if (AFKWindow)
                     AFKWindow.Close();
@@ -1716,7 +1716,7 @@ public class PlayerSelectUI : MonoBehaviourPun, IConnectionCallbacks, ILobbyCall
             else
             {
                 if (shipSize.Equals("ANY"))
-                    shipSize = shipSizeCarousel.values[UnityEngine.Random.Range(1, shipSizeCarousel.values.Count)];
+                    shipSize = shipSizeCarousel.values[UnityEngine.Random.Range(0, shipSizeCarousel.values.Count - 1)];
 
                 PhotonNetwork.CurrentRoom.SetCustomProperties(new Hashtable()
                 {

@@ -94,6 +94,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J12_J3_AWeeklyChallengeWonBeforeIsNotRewardedAgain()
+        {
+            TestGame.OpenLobby("WinSmallShip", "WinMediumShip", "WinLargeShip");
+            TestGame.Play("click WeeklyChallenge", "click StartMatch", "wait 12");
+            string seed = ChallengeManager.Instance.challengeSeed.ToString();
+            PlayerPrefs.SetString("challengesCompleted", seed);
+
+            foreach (ShipRoom room in RoomManager.Instance.Rooms)
+                TestGame.Store(room.roomCore, "GrabObject_Battery");
+            TestGame.Play("wait 0.5");
+
+            Assert.Contains("Victory!", Host.Screen());
+            Assert.Equal(seed, PlayerPrefs.GetString("challengesCompleted"));
+            Assert.Equal(0, AchievementsManager.Instance.achievements.Find(a => a.id == "WinWeeklyChallenge").currValue);
+        }
+
+        [Fact]
         public void J13_EveryPlayerFaintingLosesTwoSecondsLater()
         {
             TestGame.StartSoloMatch();
@@ -123,6 +140,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J13_J3_FaintingInTheWeeklyChallengeEndsTheMatchOnce()
+        {
+            TestGame.OpenLobby("WinSmallShip", "WinMediumShip", "WinLargeShip");
+            TestGame.Play("click WeeklyChallenge", "click StartMatch", "wait 12");
+            TestGame.P1.playerStamina.UpdateHunger(100);
+
+            TestGame.Play("wait 3");
+            Assert.Contains("Game over", Host.Screen());
+            Assert.Equal(1, PlayerPrefs.GetInt("matchesPlayedAllTime"));
+        }
+
+        [Fact]
         public void J14_EscapePausesAndThePauseScreenResumes()
         {
             TestGame.StartSoloMatch();
@@ -143,12 +172,32 @@ namespace Game.Tests
             TestGame.Play("key Alpha0", "key F4", "key Alpha0", "wait 0.5", "press 0 Interact", "wait 0.5");
             Assert.True(UIManager.Instance.IsUIActive<AchievementsUpdateUI>());
             Assert.Contains("Small Ship Cleaned", Host.Screen());
+            // Earned cards first, then the ones that only progressed.
+            var achieved = Object.FindObjectOfType<AchievementsUpdateUI>().listParent.GetComponentsInChildren<AchievementUIItem>().Select(c => c.achievement.achieved).ToList();
+            Assert.Equal(achieved.OrderByDescending(a => a), achieved);
+            Assert.Contains(false, achieved);
 
             for (int i = 0; i < 15 && !InMainMenu(); i++)
                 TestGame.Play("press 0 Interact", "wait 3");
 
             Assert.True(InMainMenu());
             Assert.Empty(MultiplayerManager.instance.LocalPlayerDatas);
+        }
+
+        [Fact]
+        public void J79_TheLastEarnedAwardIsConfirmedBeforeBrowsing()
+        {
+            TestGame.StartSoloMatch("PlayFewMatches", "PlayFewMatches", "PlayFewMatches", "PlayMoreMatches", "PlayMoreMatches",
+                "PlayMoreMatches", "PlayMoreMatches", "PlayMoreMatches", "PlayMoreMatches", "PlayMoreMatches");
+            TestGame.Play("key Alpha0", "key F4", "key Alpha0", "wait 0.5", "press 0 Interact", "wait 3.6");
+            int cards = Object.FindObjectOfType<AchievementsUpdateUI>().listParent.childCount;
+            Assert.True(AchievementsManager.Instance.achievements.Find(a => a.id == "PlayMoreMatches").achieved);
+
+            for (int i = 0; i < cards; i++)
+                TestGame.Play("press 0 Interact", "wait 3.6");
+            Assert.True(UIManager.Instance.IsUIActive<AchievementsUpdateUI>());
+            TestGame.Play("press 0 Interact", "wait 3");
+            Assert.True(InMainMenu());
         }
 
         [Fact]

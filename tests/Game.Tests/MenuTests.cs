@@ -204,6 +204,11 @@ namespace Game.Tests
             Assert.False(MainMenu.Instance.gameCreditsUI.activeSelf);
             Assert.Contains("[MainMenu]", Host.Screen());
             Assert.Equal(new[] { "event:/01_Music/Main Menu" }, PlayingMusic());
+
+            // Opened again, the credits run their full time.
+            MainMenu.Instance.gameCreditsUI.SetActive(true);
+            TestGame.Play("wait 60");
+            Assert.True(MainMenu.Instance.gameCreditsUI.activeSelf);
         }
 
         static string[] PlayingMusic()
@@ -219,13 +224,13 @@ namespace Game.Tests
             var window = DialogWindow.Open("Title", "Text", new List<DialogButton>
             {
                 new DialogButton { text = "Yes", callback = () => pressed = "yes" },
-                new DialogButton { text = "No", defaultBackBtn = true, callback = () => pressed = "no" }
+                new DialogButton { text = "No", defaultBackBtn = true, callback = () => pressed += "no" }
             });
             TestGame.Play("wait 0.5");
             Assert.Equal(1f, window.canvasGroup.alpha);
             Assert.Contains("Label: Yes", Host.Screen());
 
-            TestGame.Play("press 0 Cancel", "wait 1");
+            TestGame.Play("press 0 Cancel", "wait 0.1", "press 0 Cancel", "wait 1");
             Assert.Equal("no", pressed);
             Assert.True(window == null);
         }

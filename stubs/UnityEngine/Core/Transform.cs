@@ -71,6 +71,7 @@ namespace UnityEngine
         public Transform GetChild(int index) => m_children[index];
         public IEnumerator GetEnumerator() => new List<Transform>(m_children).GetEnumerator();
 
+        public void DetachChildren() { foreach (Transform child in new List<Transform>(m_children)) child.SetParent(null); }
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {

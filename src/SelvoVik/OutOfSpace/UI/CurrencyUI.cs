@@ -39,6 +39,8 @@ namespace SelvoVik.OutOfSpace.UI
             // Shows the sign, for example "+10" or "-25", and plain "0" for zero.
             textMesh.text = value.ToString("+#;-#;0");
             StartCoroutine(FxRoutine(textMesh.GetComponent<TextMeshProUGUI>()));
+            // Destroyed at 3 s even when the screen is hidden and the routine stops.
+            Object.Destroy(textMesh.gameObject, 3f);
         }
 
         /// <summary>
