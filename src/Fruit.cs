@@ -73,8 +73,8 @@ public class Fruit : GrabObject
 
         if (hungerRecovery != 0)
         {
-            if (character.doubleNextFood)
-                hungerRecovery *= 2;
+            // Doubling counts for this bite only; the food's own recovery stays as it is.
+            int hungerRecovery = character.doubleNextFood ? this.hungerRecovery * 2 : this.hungerRecovery;
             character.doubleNextFood = false;
             // Hunger goes down by the recovery, so it is passed in negative.
             stats.UpdateHunger(-hungerRecovery);
@@ -88,9 +88,8 @@ public class Fruit : GrabObject
 
                 if (portrait != null)
                 {
-                    // The buff is cast to int before multiplying, so a buff of 1.5 works as 1:
-                    // recovery 10 gives 10 more.
-                    stats.UpdateHunger(-Mathf.RoundToInt(hungerRecovery * (int)GameValues.Instance.portraitBuffToPlayer));
+                    // The recovery times the float buff: with 10 and 1.5 that is 15 more.
+                    stats.UpdateHunger(-Mathf.RoundToInt(hungerRecovery * (float)GameValues.Instance.portraitBuffToPlayer));
 
                     GameObject fx = Instantiate(Resources.Load<GameObject>("FX_Passive_HungryReduction_Portraits"), portrait.storeTransform);
                     fx.transform.localPosition = Vector3.zero;

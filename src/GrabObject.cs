@@ -116,9 +116,9 @@ public class GrabObject : MonoBehaviourPun, IPunObservable
 
     public virtual void Update()
     {
-        // Guards against a captured scale smaller than unit magnitude, such as one recorded while
-        // the object was shrunk to zero, so items can't stay tiny for good.
-        if (originalScale.magnitude < Vector3.one.magnitude)
+        // Guards against a captured scale of zero, such as one recorded while the object was
+        // shrunk to zero, so items can't stay invisible for good.
+        if (originalScale == Vector3.zero)
         {
             originalScale = Vector3.one;
         }
@@ -558,9 +558,9 @@ public class GrabObject : MonoBehaviourPun, IPunObservable
     {
         if (dirtsFloor && !IsNotOnTheFloor)
         {
-            // Even gentle impacts above 0.08 relative speed leave dirt. Each client that sees the
-            // collision spawns its own networked dirt.
-            if (collision.relativeVelocity.magnitude > 0.08f)
+            // Even gentle impacts above 0.08 relative speed leave dirt. Only the owner spawns the
+            // networked dirt, so one impact leaves one dirt for all clients.
+            if (collision.relativeVelocity.magnitude > 0.08f && photonView.IsMine)
             {
                 PhotonNetwork.Instantiate("ExplosionDirt-Micro", transform.position, Quaternion.identity);
             }
@@ -654,10 +654,9 @@ public class GrabObject : MonoBehaviourPun, IPunObservable
 
         Vector3 instantiatePos;
 
-        if (backToNearestPlayer && MultiplayerManager.instance.playerCharacters.Count > 0)
+        if (backToNearestPlayer && MultiplayerManager.instance.playerCharacters.Exists(p => p.dead == false))
         {
-            // Picks the nearest living player. First() throws if every player is dead even though
-            // the list is not empty.
+            // Picks the nearest living player; with none alive the item goes to the delivery point.
             PlayerCharacter closestPlayer = MultiplayerManager.instance.playerCharacters.FindAll(p => p.dead == false).OrderBy(c => Vector3.Distance(c.transform.position, transform.position)).First();
 
             instantiatePos = closestPlayer.transform.position + Random.insideUnitSphere;

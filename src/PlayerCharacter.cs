@@ -784,9 +784,9 @@ public class PlayerCharacter : Character, IPunObservable, IPunInstantiateMagicCa
 
     Vector3 lastPosition;
     protected void ProcessAnimation() {
-        // Remote peers get speed from their change in position. Multiplying by 50 converts
-        // movement per physics step to units per second at the default 0.02 s step, which keeps it
-        // comparable with the owner's velocity.
+        // Remote peers get speed from their change in position. They run this every fifth physics
+        // step, so multiplying by 10 converts movement over five steps to units per second at the
+        // default 0.02 s step, which keeps it comparable with the owner's velocity.
         Vector3 realVelocity = transform.position - lastPosition;
         float sqrMag;
 
@@ -795,7 +795,7 @@ public class PlayerCharacter : Character, IPunObservable, IPunInstantiateMagicCa
             sqrMag =  realVelocity.magnitude;
         }
         else {
-            sqrMag = realVelocity.magnitude * 50;
+            sqrMag = realVelocity.magnitude * 10;
         }
         
 

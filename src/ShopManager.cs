@@ -444,10 +444,10 @@ public class ShopManager : MonoBehaviourPun, IPunObservable
         }
 
         var random = shopData.FindAll(data => data.Item.GetComponent<RandomObject>() != null);
-        // If any random item is present, an unmatched object takes the cost of the first shopData
-        // entry, which is the first entry after the category sort.
+        // If any random item is present, an unmatched object takes the cost of the first random
+        // item, the one it was delivered for.
         if (random.Count > 0)
-            return shopData[0].Cost;
+            return random[0].Cost;
 
         return 0;
     }
@@ -675,7 +675,7 @@ public class ShopManager : MonoBehaviourPun, IPunObservable
             if (ChallengeManager.Instance.isOn && ChallengeManager.Instance.Shop != null && ChallengeManager.Instance.Shop.GetInvocationList().Length > 0)
             {
                 ChallengeManager.Instance.Shop(shopData);
-                shopUI.LoadItemList(false);
+                currentItemButton = shopUI.LoadItemList(false);
             }
         }
 

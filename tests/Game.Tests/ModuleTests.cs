@@ -201,6 +201,20 @@ namespace Game.Tests
             Assert.InRange(player.playerStamina.currentHunger, 60 - 2 * recovery - 5, 60 - 2 * recovery + 2);
         }
 
+        /// <summary>A buff of 1.5 gives 15 more for a fruit's 10 (the held button starts the next bite's 3).</summary>
+        [Fact]
+        public void J47_AFractionalBuffIsNotCutToAWholeNumber()
+        {
+            Solo();
+            Build<ModulePortraits>("Workstation_Portraits", new Vector3(14, 0, 18));
+            GameValues.Instance.portraitBuffToPlayer.value = 1.5f;
+            player.playerStamina.UpdateHunger(60, true);
+            TestGame.GrabNew("GrabObject_Fruit");
+            TestGame.Play("hold 0 UseItem 2.5");
+
+            Assert.InRange(player.playerStamina.currentHunger, 60 - 6 - 25, 60 - 6 - 25 + 2);
+        }
+
         [Fact]
         public void J48_ThePetsBedSpawnsTheDogWhichRestsThere_RemovalHidesIt()
         {

@@ -97,6 +97,18 @@ namespace Game.Tests
             Assert.True(TestGame.P1.playerStamina.currentHunger < 35f);
         }
 
+        /// <summary>Doubling counts for the next bite only: 3 + 20, then 3 + 10.</summary>
+        [Fact]
+        public void J22_DoubledFood_DoublesOnlyTheNextBite()
+        {
+            TestGame.StartSoloMatch();
+            TestGame.P1.playerStamina.UpdateHunger(80, true);
+            TestGame.GrabNew("GrabObject_Fruit");
+            TestGame.P1.doubleNextFood = true;
+            TestGame.Play("hold 0 UseItem 6");
+            Assert.InRange(TestGame.P1.playerStamina.currentHunger, 80 - 36, 80 - 36 + 5);
+        }
+
         [Fact]
         public void J23_Interact_StoresThenPicksTheBatteryOfTheEnergyCore()
         {
@@ -227,6 +239,16 @@ namespace Game.Tests
             battery.transform.position = TestGame.P1.transform.position + Vector3.down * 20f;
             TestGame.Play("wait 2");
             Assert.True(Vector3.Distance(battery.transform.position, TestGame.P1.transform.position) < 2f);
+        }
+
+        [Fact]
+        public void J31_ItemSmallerThanUnitScale_KeepsItsScale()
+        {
+            TestGame.StartSoloMatch();
+            Resources.Load<GameObject>("GrabObject_Battery").transform.localScale = Vector3.one * 0.5f;
+            GrabObject battery = TestGame.SpawnInFront("GrabObject_Battery");
+            TestGame.Play("wait 0.5");
+            Assert.Equal(Vector3.one * 0.5f, battery.transform.localScale);
         }
 
         [Fact]

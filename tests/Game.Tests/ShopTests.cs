@@ -64,6 +64,18 @@ namespace Game.Tests
             Assert.Contains("Bed  14s", screen);
         }
 
+        /// <summary>A challenge hook drops the first item on the first opening: the buy takes the new first one.</summary>
+        [Fact]
+        public void J33_ChallengeHookOnFirstOpening_BuysFromTheRewrittenList()
+        {
+            var shop = StartMatch();
+            ChallengeManager.Instance.isOn = true;
+            ChallengeManager.Instance.Shop = list => list.RemoveAll(d => d.ItemID == "Furniture-Cleaner");
+            TestGame.Play("press 0 Shop", "wait 0.2", "press 0 Interact", "wait 0.2");
+            Assert.Equal("Furniture-Table", shop.shopPurchases.Last().itemID);
+            Assert.Equal(200 - 30, LoopManager.Instance.Credits);
+        }
+
         [Fact]
         public void J33_BuyingWithTooFewCreditsIsRefused()
         {
