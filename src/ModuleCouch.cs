@@ -106,6 +106,11 @@ public class ModuleCouch : Module
 
     public override void OnCancelProcessing(GrabObject input)
     {
+        if (efficiencyFX != null)
+        {
+            Destroy(efficiencyFX);
+        }
+
         if (whoIsUsing != null)
         {
             Debug.Log("Cancelou o sofa");

@@ -208,8 +208,8 @@ public class ModuleDoor : Module, IPunObservable
         // effect while the keyword is off.
         foreach (Renderer r in emissionRenderers)
         {
-            if (!r.material.IsKeywordEnabled("_EmissionColor"))
-                r.material.EnableKeyword("_EmissionColor");
+            if (!r.material.IsKeywordEnabled("_EMISSION"))
+                r.material.EnableKeyword("_EMISSION");
             r.material.SetColor("_EmissionColor", isActivated ? GameValues.Instance.lightStripOnColor: GameValues.Instance.lightStripOffCurrentColor);
         }
 

@@ -64,17 +64,18 @@ public class ModuleEnergyCore : Module
         base.Update();
 
         // During the first two seconds of a match, emission is forced to white and every wire is
-        // held off.
+        // held to the core's state; a core that is on sets its on color again below.
         if (LoopManager.Instance.matchTime < 2f)
         {
             foreach (Renderer renderer in renderers)
             {
                 renderer.material.SetColor("_EmissionColor", new Color(1, 1, 1, 1));
             }
+            setOnColor = false;
 
             foreach (PowerWire powerWire in powerWires)
             {
-                powerWire.SetState(false);
+                powerWire.SetState(isOn);
             }
         }
 

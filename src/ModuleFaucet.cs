@@ -103,6 +103,7 @@ public class ModuleFaucet : Module
     {
         Debug.Log("OnCancelProcessing ModuleFaucet");
 
+        AudioManager.StopLoop(loopSFXId);
         ExpurgeStoredItems();
     }
 
@@ -129,6 +130,7 @@ public class ModuleFaucet : Module
         if (!clean)
         {
             isProcessing = false;
+            AudioManager.StopLoop(loopSFXId);
 
             animator.SetInteger("Stages", 0);
 

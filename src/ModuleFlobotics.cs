@@ -46,10 +46,9 @@ public class ModuleFlobotics : Module
         if (!isHologramMode)
         {
             Floomba floomba = other.GetComponent<Floomba>();
-            if (floomba != null)
+            // Only the linked robot recharges here.
+            if (floomba != null && floomba == this.floomba)
             {
-                // Any Floomba in the trigger is marked as recharging, but the animator that gets
-                // updated is always the linked robot's.
                 floomba.IsRecharging = true;
                 isFloombaNear = true;
                 this.floomba.charAnimator.SetBool("isCharging", true);

@@ -49,6 +49,7 @@ public class ModuleHeater : Module
     public override void OnFinishProcessing(GrabObject input)
     {        
         tooltipBalloon.ShowBalloon("Done");       
+        AudioManager.StopLoop(cookLoopSFXId);
         AudioManager.PlayOneShot(doneSFX, thisTransform.position);
         
         animator.SetBool("HasItem", false);

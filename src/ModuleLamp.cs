@@ -125,6 +125,8 @@ public class ModuleLamp : Module
             foreach (EnemyAI enemy in enemiesEffects.Keys)
             {
                 // This assumes the keys are still live aliens when the lamp loses power.
+                enemy.alienBuffSpeed = 0;
+                enemy.Agent.speed = enemy.alienMoveSpeed;
                 enemy.taunted = false;
                 enemy.tauntedBy = null;
             }
@@ -155,6 +157,8 @@ public class ModuleLamp : Module
 
         foreach (EnemyAI enemy in enemiesEffects.Keys)
         {
+            enemy.alienBuffSpeed = 0;
+            enemy.Agent.speed = enemy.alienMoveSpeed;
             enemy.taunted = false;
             enemy.tauntedBy = null;
         }

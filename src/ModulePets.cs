@@ -41,11 +41,11 @@ public class ModulePets : Module
     [PunRPC]
     public void SetPetMaterial()
     {
-        // Clients that did not spawn the pet have no reference, so they fall back to the first Pet
-        // found in the scene.
+        // Clients that did not spawn the pet have no reference, so they look for the Pet whose
+        // instantiation data holds this bed's view id.
         if (!pet)
         {
-            pet = FindObjectOfType<Pet>();
+            pet = System.Array.Find(FindObjectsOfType<Pet>(), p => photonView.ViewID.Equals(p.photonView.InstantiationData[0]));
         }
         Pet.pets.Add(pet);
         Renderer[] arr = pet.characterModel.GetComponentsInChildren<Renderer>();

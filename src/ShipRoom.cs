@@ -187,7 +187,7 @@ public class ShipRoom : MonoBehaviour
 
         if (emissiveFooter)
         {
-            if (status == RoomStatus.Safe)
+            if (status == RoomStatus.Disabled)
             {
                 if (setOnColor)
                 {
@@ -307,7 +307,7 @@ public class ShipRoom : MonoBehaviour
 
             if (roomCore != null)
             {
-                if (roomCore.isOn && status == RoomStatus.Safe)
+                if (roomCore.isOn && status == RoomStatus.Disabled)
                 {
                     Status = RoomStatus.Safe;
                 }
@@ -331,10 +331,9 @@ public class ShipRoom : MonoBehaviour
                 cleanTime = maxCleanTime + UnityEngine.Random.Range(-1f, 1f);
             }
 
-            // Enemies whose lastRoom is another room are woken and handed to that room. The `as
-            // Cockroach` cast assumes every enemy here is a Cockroach; any other type would cause
-            // a null dereference.
-            var enemiesInCurrentShip = enemies.Where(enemy => enemy.lastRoom != this && !(enemy as Cockroach).insideEgg);
+            // Enemies whose lastRoom is another room are woken and handed to that room, except
+            // cockroaches still inside eggs.
+            var enemiesInCurrentShip = enemies.Where(enemy => enemy.lastRoom != this && !(enemy is Cockroach && (enemy as Cockroach).insideEgg));
 
             foreach (var enemy in enemiesInCurrentShip)
             {

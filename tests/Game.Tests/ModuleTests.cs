@@ -1,4 +1,5 @@
 using System.Linq;
+using FMOD.Studio;
 using Photon.Pun;
 using Start;
 using UnityEngine;
@@ -43,6 +44,7 @@ namespace Game.Tests
             Assert.True(room.roomCore.isOn);
             Assert.True(room.entranceDoor.isActivated);
             Assert.Contains("RoomsOn: 1", Host.Screen());
+            Assert.Equal(RoomStatus.Safe, room.Status);
         }
 
         [Fact]
@@ -96,6 +98,14 @@ namespace Game.Tests
             Assert.True(bucket.IsFull);
             Assert.Equal("Bucket-Full", bucket.ObjectId);
             Assert.Equal("Done", faucet.tooltipBalloon.currentId);
+
+            // A sink dirtied while filling drops its bucket and its fill sound ends.
+            var dirtied = Build<ModuleFaucet>("Workstation_Faucet", new Vector3(18, 0, 18));
+            TestGame.Store(dirtied, "GrabObject_Bucket");
+            TestGame.Play("wait 1");
+            Assert.True(LoopPlays(dirtied));
+            dirtied.photonView.RPC("CleanRPC", RpcTarget.All, false);
+            Assert.False(LoopPlays(dirtied));
         }
 
         [Fact]
@@ -110,6 +120,12 @@ namespace Game.Tests
             Assert.Equal("Chicken", heater.StoredItem.ObjectId);
             Assert.True(LoopManager.Instance.hasCooked);
             Assert.Equal("Done", heater.tooltipBalloon.currentId);
+            Assert.False(LoopPlays(heater));
+        }
+
+        static bool LoopPlays(Module module)
+        {
+            return EventInstance.Existing.Any(i => i.playing && i.attachedTo == module.transform);
         }
 
         [Fact]
@@ -161,6 +177,18 @@ namespace Game.Tests
             Assert.Same(lamp, alien.tauntedBy);
             Assert.Equal(GameValues.Instance.alienMoveSpeed * 0.5f, alien.alienMoveSpeed, 3);
             Assert.True(lamp.GetComponentInChildren<Light>().enabled);
+
+            // Unpowered (the battery taken out of the core), then removed: the alien walks at full speed again.
+            TestGame.StandAt(room.roomCore);
+            TestGame.Play("press 0 Interact", "wait 0.5");
+            Assert.False(lamp.GetComponentInChildren<Light>().enabled);
+            Assert.Equal(GameValues.Instance.alienMoveSpeed, alien.Agent.speed, 3);
+            TestGame.Play("press 0 Interact", "wait 1");
+            Assert.Same(lamp, alien.tauntedBy);
+            TestGame.StandAt(lamp);
+            TestGame.Play("hold 0 Drop 1.5");
+            Assert.True(lamp.isHologramMode);
+            Assert.Equal(GameValues.Instance.alienMoveSpeed, alien.Agent.speed, 3);
         }
 
         [Fact]
