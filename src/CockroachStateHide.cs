@@ -72,6 +72,7 @@ public class CockroachStateHide : StateMachineBehaviour
                 if (enemy.TargetModule is ModuleEnergyCore)
                 {
                     ModuleEnergyCore core = enemy.TargetModule as ModuleEnergyCore;
+                    Singleton<LoopManager>.Instance.timesEnergyCoreWasAttacked++;
                     // A stored battery in the energy core triggers an egg mutation and is
                     // destroyed.
                     if (core.hasStoredItem && core.StoredItem.ObjectId.Contains("Battery"))
@@ -81,7 +82,6 @@ public class CockroachStateHide : StateMachineBehaviour
                     }
                 }
                 enemy.TargetModule.photonView.RPC("CleanRPC", RpcTarget.AllViaServer, new object[] { false, true });
-                Singleton<LoopManager>.Instance.timesEnergyCoreWasAttacked++;
 
                 // Cleared before leaving so the next state does not target the same module.
                 enemy.TargetModule = null;

@@ -10,6 +10,7 @@ public class CockroachStateIdle : StateMachineBehaviour
     [SerializeField] private bool overrideDefaultTimer;
     [SerializeField, Sirenix.OdinInspector.ShowIf("overrideDefaultTimer", true)] private float timer;
     [SerializeField, Range(0, 100)] private int chanceToTarget;
+    private float timeLeft;
 
     // Methods and Functions
     public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
@@ -27,10 +28,11 @@ public class CockroachStateIdle : StateMachineBehaviour
         if (!enemy || !enemy.photonView.IsMine)
             return;
 
+        timeLeft = timer;
         if (!overrideDefaultTimer)
         {
             // Default wait is 10-50% of PatrolWaitTimer.
-            timer = GameValues.Instance.PatrolWaitTimer * Random.Range(0.1f, 0.5f);
+            timeLeft = GameValues.Instance.PatrolWaitTimer * Random.Range(0.1f, 0.5f);
         }
 
         // Encouraged enemies always retarget; otherwise chanceToTarget percent of the time.
@@ -43,8 +45,8 @@ public class CockroachStateIdle : StateMachineBehaviour
         if (!enemy || !enemy.photonView.IsMine)
             return;
 
-        timer -= Time.deltaTime;
-        if (timer <= 0.0f)
+        timeLeft -= Time.deltaTime;
+        if (timeLeft <= 0.0f)
             animator.SetTrigger("Move");
     }
 }

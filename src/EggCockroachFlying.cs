@@ -63,8 +63,7 @@ public class EggCockroachFlying : Egg
         yield return new WaitForSeconds(1.3f);
         explosion.SpreadDirt(room);
         explosion.Paint();
-        // Only the component is destroyed here; its GameObject stays in the scene.
-        Destroy(explosion);
+        Destroy(explosion.gameObject);
         Singleton<LoopManager>.Instance.AddTensionLevel(GameValues.Instance.eggExplodesTension);
 
         var mutationsInRoom = new List<Cockroach.Mutations>();

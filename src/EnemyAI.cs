@@ -294,11 +294,11 @@ public class EnemyAI : MonoBehaviourPun
                     {
                         if (player.grabbing is Bucket && mutation == Cockroach.Mutations.Waterproof)
                         {
-                            break;
+                            continue;
                         }
                         if (player.grabbing is Broom && mutation == Cockroach.Mutations.Shell && (this as Cockroach).shellActive)
                         {
-                            break;
+                            continue;
                         }
 
                         if (player.grabbing is Spray && player.grabbing.isBeingUsed)
@@ -339,7 +339,7 @@ public class EnemyAI : MonoBehaviourPun
                 if (!flag)
                     scared = 0;
             }
-            if (updateTargetSoon)
+            if (updateTargetSoon && lastRoom != null)
             {
                 UpdateTargetNow();
                 updateTargetSoon = false;

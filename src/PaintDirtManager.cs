@@ -55,7 +55,7 @@ public class PaintDirtManager : SerializedMonoBehaviour
     {
         #region Deque
 
-        for (int i = 0; i < incomingRequests.Count; i++)
+        while (incomingRequests.Count > 0)
         {
             PaintRequest request = incomingRequests.Dequeue();
 
@@ -148,8 +148,7 @@ public class PaintDirtManager : SerializedMonoBehaviour
         Cell pos = WorldToDirtGridPos(position);
 
         float time = 0;
-        gridUpdateTimerDict.TryGetValue(pos, out time);
-        if(Time.timeSinceLevelLoad - time < 1)
+        if(gridUpdateTimerDict.TryGetValue(pos, out time) && Time.timeSinceLevelLoad - time < 1)
         {
             return false;
         }
@@ -162,6 +161,7 @@ public class PaintDirtManager : SerializedMonoBehaviour
             return false;
         }
 
+        gridUpdateTimerDict[pos] = Time.timeSinceLevelLoad;
         return true;
     }
 

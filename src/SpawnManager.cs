@@ -283,7 +283,10 @@ public class SpawnManager : Singleton<SpawnManager>
         egg.photonView.RPC("SetRoom", RpcTarget.All, room.gameObject.name);
         egg.OnEggDestroyed += EggDestroyed;
         // Occupied cells are recorded so GetBestCell avoids and penalises them.
-        eggs.Add(bestCell);
+        lock (eggs)
+        {
+            eggs.Add(bestCell);
+        }
         return egg;
     }
 
@@ -344,8 +347,10 @@ public class SpawnManager : Singleton<SpawnManager>
             }
             else if(room.IsDirty)
 			{
-                // Create thread to find the best cell to spawn an egg.
-                Thread thread = new Thread(() => GetBestCell(out bestCell, room.dirtGrid));
+                // Create thread to find the best cell to spawn an egg, on a copy of the dirt grid
+                // the main thread keeps painting; the egg set is locked while it is read.
+                Dictionary<Cell, bool> dirtGrid = new Dictionary<Cell, bool>(room.dirtGrid, room.dirtGrid.Comparer);
+                Thread thread = new Thread(() => { lock (eggs) GetBestCell(out bestCell, dirtGrid); });
                 thread.Start();
                 yield return new WaitForSeconds(0.2f); // Wait the other thread to finish.
                 thread.Join();
@@ -367,7 +372,10 @@ public class SpawnManager : Singleton<SpawnManager>
     /// </summary>
     private void EggDestroyed(Egg egg, EnemyAI enemy)
     {
-        eggs.Remove(egg.GridPosition);
+        lock (eggs)
+        {
+            eggs.Remove(egg.GridPosition);
+        }
         egg.GetRoom().eggs.Remove(egg.GridPosition);
 
         if (enemy)

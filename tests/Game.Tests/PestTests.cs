@@ -121,6 +121,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J55_AnAlienHatchedOnADoorTargetsAModuleOnceInARoom()
+        {
+            StartSoloMatch();
+            ModuleDoor door = room.spaceshipDoors.First(d => d.ConnectedRooms.Length == 2);
+            var log = new TestGame.Log();
+            Cockroach alien;
+            using (log)
+            {
+                // A door's egg slots lie off both rooms' floors; the alien hatches there.
+                alien = SpawnAlien(door.eggPositionPos[0].position + Vector3.up * 0.5f);
+                TestGame.Play("wait 2");
+                Assert.Null(alien.lastRoom);
+                alien.transform.position = room.centeredPosition;
+                TestGame.Play("wait 1");
+            }
+
+            Assert.DoesNotContain("NullReferenceException", log.ToString());
+            Assert.Same(room.roomCore, alien.TargetModule);
+        }
+
+        [Fact]
         public void J60_ThrownWaterStunsTheAlienAndItCanBeCarried()
         {
             StartSoloMatch();
