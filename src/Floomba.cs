@@ -243,6 +243,11 @@ public class Floomba : Character, IPunInstantiateMagicCallback
     }
     #endregion
 
+    private void OnDestroy()
+    {
+        floombas.Remove(this);
+    }
+
     #region Network
     private void OnEnable()
     {
@@ -264,7 +269,8 @@ public class Floomba : Character, IPunInstantiateMagicCallback
             }
             return;
         }
-        navMeshAgent.isStopped = false;
+        if (navMeshAgent.enabled && navMeshAgent.isOnNavMesh)
+            navMeshAgent.isStopped = false;
 
         if (outlineHighlight)
         {

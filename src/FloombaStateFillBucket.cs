@@ -31,7 +31,13 @@ public class FloombaStateFillBucket : SimpleStateMachine.State
             var dist = floomba.GetCurrentRoom().DistanceFromOtherRooms();
             faucets.Sort((x, y) => dist[x.currentRoom].CompareTo(dist[y.currentRoom]));
 
-            // If every faucet was removed as dirty, faucets[0] throws here.
+            // With every faucet dirty it goes to recharge and keeps holding the bucket.
+            if (faucets.Count == 0)
+            {
+                done = true;
+                StartStateDelayed(new FloombaStateBaseRecharge(), 0.5f);
+                return;
+            }
             floomba.targetModule = faucets[0];
             floomba.navMeshAgent.enabled = true;
             floomba.navMeshAgent.SetDestination(floomba.targetModule.transform.position);
@@ -50,8 +56,9 @@ public class FloombaStateFillBucket : SimpleStateMachine.State
             return;
         }
 
-        // while walking towards the module, check if it find a faucet on its way
+        // while walking towards the module, check if it find a clean faucet on its way
         faucets = floomba.FindModules<ModuleFaucet>(Floomba.SearchFlag.Reachable);
+        faucets.RemoveAll(m => m.IsDirty);
         foreach (var faucet in faucets)
         {
             float faucetDist = Vector3.Distance(faucet.transform.position, floomba.transform.position);

@@ -143,16 +143,16 @@ public class FloombaStateGrabObject : SimpleStateMachine.State
 
         yield return new WaitForSeconds(1);
 
-        // The object may have been stored or grabbed during the waits, so its state is checked
-        // again before the RPC.
+        // The object may have been stored, grabbed or destroyed during the waits, so its state is
+        // checked again before the RPC.
+        if (!floomba.targetGrabobject || floomba.targetGrabobject.isBeingGrabbed)
+        {
+            StartStateDelayed(new FloombaStateSearch(), 0.01f);
+            yield break;
+        }
+
         if (floomba.targetGrabobject.IsBeingStored)
         {
-            if (!floomba.targetGrabobject || floomba.targetGrabobject.isBeingGrabbed)
-            {
-                StartStateDelayed(new FloombaStateSearch(), 0.01f);
-                yield break;
-            }
-
             //if the item is being stored in a fridge, the floomba gets the item from the fridge directly so it doesnt open it.
             if (floomba.targetGrabobject.whatIsStoring is ModuleRefrigerator)
             {

@@ -103,9 +103,12 @@ public class FloombaStateSearch : SimpleStateMachine.State
                         var dist = floomba.GetCurrentRoom().DistanceFromOtherRooms();
                         faucets.Sort((x, y) => dist[x.currentRoom].CompareTo(dist[y.currentRoom]));
 
-                        // A distance of 0 means the nearest faucet is in this room, so it drops
-                        // the bucket and recharges instead of walking.
-                        if (dist[faucets[0].currentRoom] == 0)
+                        // With every faucet dirty it recharges and keeps the bucket. A distance
+                        // of 0 means the nearest faucet is in this room, so it drops the bucket
+                        // and recharges instead of walking.
+                        if (faucets.Count == 0)
+                            StartStateDelayed(new FloombaStateBaseRecharge(), 0.5f);
+                        else if (dist[faucets[0].currentRoom] == 0)
                         {//if it is in the same room as the only dirty place it drops the bucket and takes a break
                             floomba.grabbing.photonView.RPC("Ungrab", RpcTarget.AllViaServer);
                             floomba.grabbing = null;

@@ -34,6 +34,10 @@ public class FloombaStateWaterWorkstation : SimpleStateMachine.State
 
     public override void OnStateUpdate()
     {
+        // After the throw (timer below 0) it waits for ThrowWater to switch to FillBucket.
+        if (timer < 0)
+            return;
+
         if (floomba.IsStuck)
         {
             // Clear the stuck flag and the path and velocity before asking for the same
@@ -68,9 +72,8 @@ public class FloombaStateWaterWorkstation : SimpleStateMachine.State
                 {
                     floomba.RotateTowards(destination);
                     floomba.StartCoroutine(ThrowWater());
-                    // Setting the timer to -5 keeps this branch from starting another ThrowWater
-                    // for about five and a half seconds, which covers the two-second coroutine and
-                    // the switch to FillBucket.
+                    // Setting the timer to -5 holds the state until the two-second coroutine
+                    // switches to FillBucket.
                     timer = -5;
                 }
             }

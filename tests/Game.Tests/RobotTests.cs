@@ -1,4 +1,5 @@
 using Photon.Pun;
+using Photon.Realtime;
 using Start;
 using UnityEngine;
 using Xunit;
@@ -52,6 +53,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J69_ARobotIsForgottenWhenItsMatchEnds()
+        {
+            Solo();
+            Robot("Workstation_FloombaWater");
+            LoopManager.Instance.OnDisconnected(DisconnectCause.ClientTimeout);
+            TestGame.Play("wait 1", "click OK", "wait 1");
+
+            Assert.Empty(Floomba.floombas);
+        }
+
+        [Fact]
         public void J75_RobotOutOfEnergyGoesHomeAndChargesFull()
         {
             Solo();
@@ -91,6 +103,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J71_RobotLeavesTheBucketAPlayerPicksUpFirst()
+        {
+            var player = Solo();
+            var bucket = TestGame.Spawn<Bucket>("GrabObject_Bucket", new Vector3(12, 0, 17));
+            var robot = Robot("Workstation_FloombaWater");
+            TestGame.StandAt(bucket);
+            for (int i = 0; i < 100 && !robot.AgentArrived; i++)
+                TestGame.Play("wait 0.05");
+
+            // The player takes it while the robot waits to grab it.
+            TestGame.Play("wait 0.8", "press 0 Interact", "wait 1");
+
+            Assert.Equal(bucket, player.grabbing);
+            Assert.IsNotType<FloombaStateGrabObject>(robot.stateMachine.currentState);
+        }
+
+        [Fact]
         public void J72_RobotFillsBucketAtFaucet()
         {
             Solo();
@@ -100,6 +129,38 @@ namespace Game.Tests
 
             Assert.True(bucket.isFull);
             Assert.Equal(ModuleFaucet.Instance, bucket.whatIsStoring);
+        }
+
+        [Fact]
+        public void J72_RobotsFillBucketsOnlyAtCleanFaucets()
+        {
+            Solo();
+            var faucet = TestGame.Spawn<ModuleFaucet>("Workstation_Faucet", new Vector3(16.8f, 0, 15.6f));
+            var robot = Robot("Workstation_FloombaWater");
+            faucet.photonView.RPC("CleanRPC", RpcTarget.All, false);
+            // The porch sink's asset keeps dirt off it, so its flag is set.
+            ModuleFaucet.Instance.isDirty = true;
+            robot.transform.position = new Vector3(13, 0, 16);
+            var bucket = BucketFor(robot, false);
+            // A second robot, shut in the next room with a full bucket and nothing to water.
+            var shutIn = TestGame.Spawn<ModuleFlobotics>("Workstation_FloombaWater", new Vector3(30, 0, 12));
+            TestGame.Play("wait 0.5");
+            var fullBucket = BucketFor(shutIn.floomba, true);
+            var log = new TestGame.Log();
+            using (log)
+                TestGame.Play("wait 4");
+
+            // With every faucet dirty the robots keep their buckets and go home, with no error.
+            Assert.DoesNotContain("Exception", log.ToString());
+            Assert.True(Vector3.Distance(robot.transform.position, robot.homeBase.transform.position) < 1f);
+            Assert.Equal(bucket, robot.grabbing);
+            Assert.Equal(fullBucket, shutIn.floomba.grabbing);
+
+            // From home the first robot passes the dirty faucet on its way to the cleaned porch sink.
+            ModuleFaucet.Instance.photonView.RPC("CleanRPC", RpcTarget.All, true);
+            TestGame.Play("wait 3");
+
+            Assert.True(bucket.isFull);
         }
 
         [Fact]
@@ -116,6 +177,25 @@ namespace Game.Tests
 
             Assert.Equal(0f, player.playerStamina.currentDirtiness);
             Assert.False(table.IsDirty);
+        }
+
+        [Fact]
+        public void J73_RobotStaysForItsThrowThenRefills()
+        {
+            Solo();
+            var table = TestGame.Spawn<ModuleTable>("Workstation_Table", new Vector3(18, 0, 18));
+            TestGame.Play("wait 0.1");
+            table.photonView.RPC("CleanRPC", RpcTarget.All, false);
+            var robot = Robot("Workstation_FloombaWater");
+            var bucket = BucketFor(robot, true);
+            for (int i = 0; i < 200 && bucket.isFull; i++)
+                TestGame.Play("wait 0.05");
+            Vector3 spot = robot.transform.position;
+            TestGame.Play("wait 1.5");
+
+            Assert.True(Vector3.Distance(spot, robot.transform.position) < 0.1f);
+            TestGame.Play("wait 5");
+            Assert.True(bucket.isFull);
         }
 
         [Fact]
