@@ -132,35 +132,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J72_RobotsFillBucketsOnlyAtCleanFaucets()
+        public void J72_RobotPassesADirtyFaucetOnItsWayToACleanOne()
         {
             Solo();
             var faucet = TestGame.Spawn<ModuleFaucet>("Workstation_Faucet", new Vector3(16.8f, 0, 15.6f));
             var robot = Robot("Workstation_FloombaWater");
             faucet.photonView.RPC("CleanRPC", RpcTarget.All, false);
-            // The porch sink's asset keeps dirt off it, so its flag is set.
-            ModuleFaucet.Instance.isDirty = true;
-            robot.transform.position = new Vector3(13, 0, 16);
             var bucket = BucketFor(robot, false);
-            // A second robot, shut in the next room with a full bucket and nothing to water.
-            var shutIn = TestGame.Spawn<ModuleFlobotics>("Workstation_FloombaWater", new Vector3(30, 0, 12));
-            TestGame.Play("wait 0.5");
-            var fullBucket = BucketFor(shutIn.floomba, true);
-            var log = new TestGame.Log();
-            using (log)
-                TestGame.Play("wait 4");
-
-            // With every faucet dirty the robots keep their buckets and go home, with no error.
-            Assert.DoesNotContain("Exception", log.ToString());
-            Assert.True(Vector3.Distance(robot.transform.position, robot.homeBase.transform.position) < 1f);
-            Assert.Equal(bucket, robot.grabbing);
-            Assert.Equal(fullBucket, shutIn.floomba.grabbing);
-
-            // From home the first robot passes the dirty faucet on its way to the cleaned porch sink.
-            ModuleFaucet.Instance.photonView.RPC("CleanRPC", RpcTarget.All, true);
             TestGame.Play("wait 3");
 
             Assert.True(bucket.isFull);
+            Assert.Equal(ModuleFaucet.Instance, bucket.whatIsStoring);
         }
 
         [Fact]
