@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Effects and helpers in a match (issue 11: jobs J88-J95), driven through the host.</summary>
+    /// <summary>Effects and helpers in a match (jobs J88-J95), driven through the host.</summary>
     public class EffectTests
     {
         [Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The player in a solo match (issue 6: jobs J17-J31, J96), driven through the host.</summary>
+    /// <summary>The player in a solo match (jobs J17-J31, J96), driven through the host.</summary>
     public class PlayerTests
     {
         static T Nearest<T>(PlayerCharacter p) where T : Module
