@@ -21,7 +21,7 @@ public class Fruit : GrabObject
     float timer;
     bool hasEaten;
 
-    public override int grabPriority => 3;
+    public override int grabPriority => (int)Priorities.Fruit;
 
     public override void Update()
     {

@@ -12,13 +12,12 @@ namespace Dragoon.AnimationHelper
 
         public void InstantiateObject()
         {
-            GameObject[] array = obj;
-            foreach (GameObject gameObject in array)
+            foreach (GameObject prefab in obj)
             {
-                GameObject gameObject2 = Object.Instantiate(gameObject, base.transform.position, Quaternion.identity);
+                GameObject copy = Object.Instantiate(prefab, transform.position, Quaternion.identity);
                 // Started by name, so StopCoroutine("DelayedDestroy") cancels the pending
                 // destroys. Deactivating this object cancels them too, and the copies then remain.
-                StartCoroutine("DelayedDestroy", gameObject2);
+                StartCoroutine("DelayedDestroy", copy);
             }
         }
 
