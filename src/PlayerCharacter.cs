@@ -283,19 +283,19 @@ public class PlayerCharacter : Character, IPunObservable, IPunInstantiateMagicCa
             rewiredPlayer.controllers.Joysticks.Clear();
         }
 
-        Vector3 verticalInput;
+        Vector3 moveInput;
         // When stunned the horizontal move axis is mirrored but the vertical one is not, so only
         // left and right are swapped.
-        verticalInput.x = stunned ? -rewiredPlayer.GetAxis(0) : rewiredPlayer.GetAxis(0);
-        verticalInput.y = 0;
-        verticalInput.z = rewiredPlayer.GetAxis(1);
+        moveInput.x = stunned ? -rewiredPlayer.GetAxis(0) : rewiredPlayer.GetAxis(0);
+        moveInput.y = 0;
+        moveInput.z = rewiredPlayer.GetAxis(1);
 
         // A dead zone of 0.3 per axis removes stick drift. Each axis is zeroed on its own, so a
         // slightly diagonal push snaps to the main axis.
-        if (Mathf.Abs(verticalInput.x) < 0.3f) { verticalInput.x = 0; }
-        if (Mathf.Abs(verticalInput.z) < 0.3f) { verticalInput.z = 0; }
+        if (Mathf.Abs(moveInput.x) < 0.3f) { moveInput.x = 0; }
+        if (Mathf.Abs(moveInput.z) < 0.3f) { moveInput.z = 0; }
 
-        moveVector = GetFixedDirection(verticalInput, ref oldestMoveInput, ref lastMoveInput);
+        moveVector = GetFixedDirection(moveInput, ref oldestMoveInput, ref lastMoveInput);
 
         lastActiveController = rewiredPlayer.controllers.GetLastActiveController();
         if (lastActiveController != null)
@@ -307,16 +307,16 @@ public class PlayerCharacter : Character, IPunObservable, IPunInstantiateMagicCa
             useMouse = true;
         }
 
-        Vector3 horizontalInput;
+        Vector3 lookInput;
         // Both look axes are mirrored while stunned, unlike the move axes above.
-        horizontalInput.x = stunned ? -rewiredPlayer.GetAxis(27) : rewiredPlayer.GetAxis(27);
-        horizontalInput.y = 0;
-        horizontalInput.z = stunned ? -rewiredPlayer.GetAxis(28) : rewiredPlayer.GetAxis(28);
+        lookInput.x = stunned ? -rewiredPlayer.GetAxis(27) : rewiredPlayer.GetAxis(27);
+        lookInput.y = 0;
+        lookInput.z = stunned ? -rewiredPlayer.GetAxis(28) : rewiredPlayer.GetAxis(28);
 
-        if (Mathf.Abs(horizontalInput.x) < 0.3f) { horizontalInput.x = 0; }
-        if (Mathf.Abs(horizontalInput.z) < 0.3f) { horizontalInput.z = 0; }
+        if (Mathf.Abs(lookInput.x) < 0.3f) { lookInput.x = 0; }
+        if (Mathf.Abs(lookInput.z) < 0.3f) { lookInput.z = 0; }
 
-        lookVector = GetFixedDirection(horizontalInput, ref oldestLookInput, ref lastLookInput);
+        lookVector = GetFixedDirection(lookInput, ref oldestLookInput, ref lastLookInput);
 
         // Button 3 is read two ways: held, for modules that need input all the time, and on the
         // frame it goes down, for single actions.
@@ -770,10 +770,10 @@ public class PlayerCharacter : Character, IPunObservable, IPunInstantiateMagicCa
             // The target speed scales with stick tilt. Speed below the target is raised by
             // acceleration, and friction always slows it down. Example: acceleration 50 and
             // friction 20 at 0.02 s give +1.0 and then -0.4 per step.
-            float _target = moveSpeed * moveVector.magnitude;
+            float targetSpeed = moveSpeed * moveVector.magnitude;
 
-            if (velocity.magnitude <= _target) {
-                velocity = Vector3.ClampMagnitude(velocity + moveVector * acceleration * Time.fixedDeltaTime, _target);
+            if (velocity.magnitude <= targetSpeed) {
+                velocity = Vector3.ClampMagnitude(velocity + moveVector * acceleration * Time.fixedDeltaTime, targetSpeed);
             }
 
             velocity = Vector3.ClampMagnitude(velocity, Mathf.Max(0, velocity.magnitude - friction * Time.fixedDeltaTime));
@@ -788,21 +788,21 @@ public class PlayerCharacter : Character, IPunObservable, IPunInstantiateMagicCa
         // step, so multiplying by 10 converts movement over five steps to units per second at the
         // default 0.02 s step, which keeps it comparable with the owner's velocity.
         Vector3 realVelocity = transform.position - lastPosition;
-        float sqrMag;
+        float speed;
 
         if (photonView.IsMine) {
             realVelocity = velocity;
-            sqrMag =  realVelocity.magnitude;
+            speed =  realVelocity.magnitude;
         }
         else {
-            sqrMag = realVelocity.magnitude * 10;
+            speed = realVelocity.magnitude * 10;
         }
         
 
-        if (sqrMag > 0) {
+        if (speed > 0) {
             charAnimator.SetBool("isMoving", true);
             // Any movement plays at least a quarter of animation speed, capped at 1.
-            charAnimator.SetFloat("movementSpeed", Mathf.Min(sqrMag / moveSpeed + 0.25f, 1));
+            charAnimator.SetFloat("movementSpeed", Mathf.Min(speed / moveSpeed + 0.25f, 1));
         }
         else {
             charAnimator.SetBool("isMoving", false);
@@ -917,10 +917,10 @@ public class PlayerCharacter : Character, IPunObservable, IPunInstantiateMagicCa
         }
 
         if (photonView.IsMine && rewiredPlayer.controllers.joystickCount > 0) {
-            DualShock4Extension _dualshock4 = rewiredPlayer.controllers.Joysticks[0].GetExtension<DualShock4Extension>();
+            DualShock4Extension dualShock4 = rewiredPlayer.controllers.Joysticks[0].GetExtension<DualShock4Extension>();
 
-            if (_dualshock4 != null) {
-                _dualshock4.SetLightColor(lightColorDualshock[playerIDLocal]);
+            if (dualShock4 != null) {
+                dualShock4.SetLightColor(lightColorDualshock[playerIDLocal]);
             }
         }
 
