@@ -248,13 +248,13 @@ public class GrabObject : MonoBehaviourPun, IPunObservable
     /// </summary>
     public Character GrabbingPlayer(int playerViewID)
     {
-        Character closestPlayer = null;
+        Character player = null;
         PhotonView view = PhotonView.Find(playerViewID);
         if (view)
         {
-            closestPlayer = view.gameObject.GetComponent<Character>();
+            player = view.gameObject.GetComponent<Character>();
         }
-        return closestPlayer;
+        return player;
     }
 
     /// <summary>
@@ -397,10 +397,10 @@ public class GrabObject : MonoBehaviourPun, IPunObservable
     /// </summary>
     public void DetachFromPlayer()
     {
-        PhotonTransformView photonView1 = GetComponent<PhotonTransformView>();
-        if (photonView1 != null) photonView1.enabled = true;
-        PhotonTransformViewClassic photonView2 = GetComponent<PhotonTransformViewClassic>();
-        if (photonView2 != null) photonView2.enabled = true;
+        PhotonTransformView transformView = GetComponent<PhotonTransformView>();
+        if (transformView != null) transformView.enabled = true;
+        PhotonTransformViewClassic transformViewClassic = GetComponent<PhotonTransformViewClassic>();
+        if (transformViewClassic != null) transformViewClassic.enabled = true;
 
         AddPhysics();
         transform.parent = null;
