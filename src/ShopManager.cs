@@ -60,10 +60,10 @@ public class ShopManager : MonoBehaviourPun, IPunObservable
             // every client. This getter can therefore send an RPC each time it is read.
             if (whoIsUsingPhotonId != -1)
             {
-                var obj = PhotonNetwork.GetPhotonView(whoIsUsingPhotonId);
-                if (obj != null)
+                var view = PhotonNetwork.GetPhotonView(whoIsUsingPhotonId);
+                if (view != null)
                 {
-                    return obj.gameObject.GetComponent<PlayerCharacter>();
+                    return view.gameObject.GetComponent<PlayerCharacter>();
                 }
 
                 photonView.RPC("HideRecipeHUD", RpcTarget.All);
@@ -307,7 +307,7 @@ public class ShopManager : MonoBehaviourPun, IPunObservable
             {
                 // Constructables are delivered as a construction box prefab whose name is chosen
                 // by box type, not as the constructable prefab itself.
-                go = (GameObject)PhotonNetwork.InstantiateSceneObject("GrabObject_ConstructionBox_" + c.boxType.ToString(), purchase.instantiatePos, deliveryTransform.rotation);
+                go = PhotonNetwork.InstantiateSceneObject("GrabObject_ConstructionBox_" + c.boxType, purchase.instantiatePos, deliveryTransform.rotation);
                 var box = go.GetComponent<ConstructionBox>();
                 StartCoroutine(WaitAndSetTexture(purchase.skinIndex, box));
                 box.ObjectId = c.ObjectId;
@@ -315,7 +315,7 @@ public class ShopManager : MonoBehaviourPun, IPunObservable
             }
             else
             {
-                go = (GameObject)PhotonNetwork.InstantiateSceneObject(purchase.prefab.name, purchase.instantiatePos, deliveryTransform.rotation);
+                go = PhotonNetwork.InstantiateSceneObject(purchase.prefab.name, purchase.instantiatePos, deliveryTransform.rotation);
             }
 
             purchase.grabObject = go.GetComponent<GrabObject>();
@@ -397,7 +397,7 @@ public class ShopManager : MonoBehaviourPun, IPunObservable
         // Pet boxes are always valued at 0, before any price lookup.
         if (grab.GetComponent<ConstructionBoxPet>()) return 0;
 
-        var grab2 = grab.GetComponent<ConstructionBox>();
+        var box = grab.GetComponent<ConstructionBox>();
 
         if (!ChallengeManager.Instance.isOn)
         {
@@ -405,19 +405,19 @@ public class ShopManager : MonoBehaviourPun, IPunObservable
             {
                 return prices[grab.GetType()];
             }
-            else if (grab2)
+            else if (box)
             {
                 // Indexing the dictionary directly throws if the box's constructable type has no
                 // entry in prices.
-                return prices[grab2.constructable.GetType()];
+                return prices[box.constructable.GetType()];
             }
             return 0;
         }
 
         string item = string.Empty;
-        if (grab2 && grab2.constructable)
+        if (box && box.constructable)
         {
-            item = grab2.constructable.name;
+            item = box.constructable.name;
         }
         else
         {
@@ -428,16 +428,15 @@ public class ShopManager : MonoBehaviourPun, IPunObservable
         {
             // In challenge mode items are matched by name. Unity appends "(Clone)" to instantiated
             // objects, so the shop prefab name plus that suffix is compared.
-            bool value = item == itemData.Item.name + "(Clone)";
-            if (value)
+            if (item == itemData.Item.name + "(Clone)")
             {
                 return itemData.Cost;
             }
         }
 
-        if (grab2)
+        if (box)
         {
-            if (grab2.constructable is ModulePets)
+            if (box.constructable is ModulePets)
             {
                 return 0;
             }
@@ -480,10 +479,10 @@ public class ShopManager : MonoBehaviourPun, IPunObservable
     public ShopCategoryType ItemCategory(GrabObject grab)
     {
         string item = string.Empty;
-        var grab2 = grab.GetComponent<ConstructionBox>();
-        if (grab2 && grab2.constructable)
+        var box = grab.GetComponent<ConstructionBox>();
+        if (box && box.constructable)
         {
-            item = grab2.constructable.name;
+            item = box.constructable.name;
         }
         else
         {
@@ -492,8 +491,7 @@ public class ShopManager : MonoBehaviourPun, IPunObservable
 
         foreach (var itemData in shopData)
         {
-            bool value = item == itemData.Item.name + "(Clone)";
-            if (value)
+            if (item == itemData.Item.name + "(Clone)")
             {
                 return itemData.ShopCategory;
             }
