@@ -10,14 +10,14 @@ public class ActivateControllerOverlay : MonoBehaviour
     void Update()
     {
         // Default 0 means the overlay is hidden until first toggled.
-        int showOverlayKey = PlayerPrefs.GetInt("ShowControllerOverlay", 0);
+        int showOverlay = PlayerPrefs.GetInt("ShowControllerOverlay", 0);
 
         if (Input.GetKeyDown(KeyCode.Alpha0))
         {
-            showOverlayKey = showOverlayKey == 0 ? 1 : 0;
-            PlayerPrefs.SetInt("ShowControllerOverlay", showOverlayKey);
+            showOverlay = showOverlay == 0 ? 1 : 0;
+            PlayerPrefs.SetInt("ShowControllerOverlay", showOverlay);
         }
 
-        controllerOverlayObject.SetActive(showOverlayKey == 1);
+        controllerOverlayObject.SetActive(showOverlay == 1);
     }
 }
