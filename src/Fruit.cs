@@ -74,10 +74,10 @@ public class Fruit : GrabObject
         if (hungerRecovery != 0)
         {
             // Doubling counts for this bite only; the food's own recovery stays as it is.
-            int hungerRecovery = character.doubleNextFood ? this.hungerRecovery * 2 : this.hungerRecovery;
+            int biteRecovery = character.doubleNextFood ? hungerRecovery * 2 : hungerRecovery;
             character.doubleNextFood = false;
             // Hunger goes down by the recovery, so it is passed in negative.
-            stats.UpdateHunger(-hungerRecovery);
+            stats.UpdateHunger(-biteRecovery);
 
             ShipRoom room = character.GetCurrentRoom();
 
@@ -89,7 +89,7 @@ public class Fruit : GrabObject
                 if (portrait != null)
                 {
                     // The recovery times the float buff: with 10 and 1.5 that is 15 more.
-                    stats.UpdateHunger(-Mathf.RoundToInt(hungerRecovery * (float)GameValues.Instance.portraitBuffToPlayer));
+                    stats.UpdateHunger(-Mathf.RoundToInt(biteRecovery * (float)GameValues.Instance.portraitBuffToPlayer));
 
                     GameObject fx = Instantiate(Resources.Load<GameObject>("FX_Passive_HungryReduction_Portraits"), portrait.storeTransform);
                     fx.transform.localPosition = Vector3.zero;
@@ -103,7 +103,7 @@ public class Fruit : GrabObject
                         {
                             // Other players in the same room get the recovery times the float
                             // share; with 10 and 0.5 that is 5.
-                            player.playerStamina.UpdateHunger(-Mathf.RoundToInt(hungerRecovery * (float)GameValues.Instance.portraitRecoveryToOtherPlayers));
+                            player.playerStamina.UpdateHunger(-Mathf.RoundToInt(biteRecovery * (float)GameValues.Instance.portraitRecoveryToOtherPlayers));
 
                             // Just showing the portrait is "buffing", here we show which players where buffed
                             GameObject fx2 = Instantiate(Resources.Load<GameObject>("FX_Passive_HungryReduction_Player"), player.transform);
@@ -120,7 +120,7 @@ public class Fruit : GrabObject
                         {
                             // Pets in the room gain ten times the recovery in energy: 10 gives
                             // 100.
-                            pet.currentEnergy += Mathf.RoundToInt(hungerRecovery * 10);
+                            pet.currentEnergy += Mathf.RoundToInt(biteRecovery * 10);
 
                             // Here we show which pets were buffed
                             GameObject fx2 = Instantiate(Resources.Load<GameObject>("FX_Passive_HungryReduction_Player"), pet.transform);
