@@ -154,7 +154,7 @@ public class EnemyAI : MonoBehaviourPun
     {
         get
         {
-            return (float)GameValues.Instance.alienFleeSpeed * (1 + alienBuffSpeed);
+            return GameValues.Instance.alienFleeSpeed * (1 + alienBuffSpeed);
         }
     }
 
@@ -187,17 +187,17 @@ public class EnemyAI : MonoBehaviourPun
         {
             gameObject.SetActive(true);
             int players = MultiplayerManager.instance.playerCharacters.Count;
-            bool searching = false;
+            bool foundExit = false;
             foreach (ModuleDoor door in lastRoom.spaceshipDoors)
             {
-                if (searching)
+                if (foundExit)
                     break;
                 if (door.IsOpened)
                     foreach (ShipRoom room in door.ConnectedRooms)
                         if (room != lastRoom)
                         {
                             targetModulePosition = room.GetRandomPosInsideRoom();
-                            searching = true;
+                            foundExit = true;
                             break;
                         }
             }
@@ -270,12 +270,12 @@ public class EnemyAI : MonoBehaviourPun
 
             if (lastRoom != null)
                 lastRoom.enemies.Remove(this);
-            ShipRoom oldRm = lastRoom;
+            ShipRoom previousRoom = lastRoom;
 
             LastKnownRoom();
 
-            if (lastRoom != null && oldRm != lastRoom && lastRoom.inactive)
-                lastRoom = oldRm;
+            if (lastRoom != null && previousRoom != lastRoom && lastRoom.inactive)
+                lastRoom = previousRoom;
 
             if (lastRoom != null)
                 lastRoom.enemies.Add(this);
@@ -285,7 +285,7 @@ public class EnemyAI : MonoBehaviourPun
 
             if (photonView.IsMine && mutation != Cockroach.Mutations.Leader && !encouraged)
             {
-                bool flag = false;
+                bool scaryPlayerNear = false;
                 foreach (PlayerCharacter player in MultiplayerManager.instance.playerCharacters)
                 {
                     float minDistance = float.MaxValue;
@@ -307,7 +307,7 @@ public class EnemyAI : MonoBehaviourPun
                             minDistance = Vector3.Distance(player.grabbing.transform.position + player.grabbing.transform.forward, transform.position);
                             if (minDistance < maxDist)
                             {
-                                flag = true;
+                                scaryPlayerNear = true;
                                 if (scared == 0 && !taunted)
                                 {
                                     scared = 2;
@@ -323,7 +323,7 @@ public class EnemyAI : MonoBehaviourPun
                             minDistance = Vector3.Distance(player.transform.position, transform.position);
                             if (minDistance < maxDist)
                             {
-                                flag = true;
+                                scaryPlayerNear = true;
                                 if (scared == 0 && !taunted)
                                 {
                                     scared = 1;
@@ -336,7 +336,7 @@ public class EnemyAI : MonoBehaviourPun
                         }
                     }
                 }
-                if (!flag)
+                if (!scaryPlayerNear)
                     scared = 0;
             }
             if (updateTargetSoon && lastRoom != null)
@@ -451,17 +451,17 @@ public class EnemyAI : MonoBehaviourPun
             module = TargetModule;
         }
 
-        bool flag = false;
+        bool abort = false;
 
-        flag = flag || module != null && module is ModuleDoor && ((ModuleDoor)module).IsOpened;
-        flag = flag || (module == null || (module != null && !module.enabled));
-        flag = flag || (module != null && module.IsDeconstructing);
-        flag = flag || (module != null && module.WhoIsUsing != null);
-        flag = flag || (module != null && module.IsDirty);
-        flag = flag || (module != null && module is ModuleDoor);
-        flag = flag || (module != null && !module.canBecomeDirty);
+        abort = abort || module != null && module is ModuleDoor && ((ModuleDoor)module).IsOpened;
+        abort = abort || (module == null || (module != null && !module.enabled));
+        abort = abort || (module != null && module.IsDeconstructing);
+        abort = abort || (module != null && module.WhoIsUsing != null);
+        abort = abort || (module != null && module.IsDirty);
+        abort = abort || (module != null && module is ModuleDoor);
+        abort = abort || (module != null && !module.canBecomeDirty);
 
-        return flag;
+        return abort;
     }
 
     public bool CanTargetModule(Module module = null)
