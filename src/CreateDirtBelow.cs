@@ -73,7 +73,7 @@ public class CreateDirtBelow : MonoBehaviourPun
     {
         ownerTransform = GetComponent<Transform>();
         enemy = GetComponent<EnemyAI>();
-        if ((bool)enemy)
+        if (enemy)
         {
             grabObject = enemy.GetComponent<GrabObject>();
         }
@@ -137,13 +137,13 @@ public class CreateDirtBelow : MonoBehaviourPun
     {
         if (base.photonView.IsMine)
         {
-            float size2 = UnityEngine.Random.Range(minBrushSize, maxBrushSize) * size;
+            float scaledSize = UnityEngine.Random.Range(minBrushSize, maxBrushSize) * size;
             float rot = UnityEngine.Random.Range(0, 360);
             Vector3 pos = ownerTransform.position + Vector3.up + new Vector3(UnityEngine.Random.Range(-0.2f, 0.2f), 0f, 0f);
             bool forceReaction = enemy == null || enemy.inVisibleRoom;
-            if (PaintDirtManager.Instance.NeedsToPaintPosition(dirtType, pos, rot, size2, forceReaction))
+            if (PaintDirtManager.Instance.NeedsToPaintPosition(dirtType, pos, rot, scaledSize, forceReaction))
             {
-                PaintDirtManager.Instance.photonView.RPC("DirtFloor", RpcTarget.AllBuffered, dirtType, pos, rot, size2, forceReaction);
+                PaintDirtManager.Instance.photonView.RPC("DirtFloor", RpcTarget.AllBuffered, dirtType, pos, rot, scaledSize, forceReaction);
             }
         }
     }

@@ -52,7 +52,7 @@ public class EggCockroachSpawn : Egg
                     willMorph = true;
                     continue;
                 }
-                if ((bool)challenge.objectsToMorph.Find(go => go.name == alienPrefabName))
+                if (challenge.objectsToMorph.Find(go => go.name == alienPrefabName))
                 {
                     willMorph = true;
                 }
@@ -69,10 +69,10 @@ public class EggCockroachSpawn : Egg
         }
         else
         {
-            GameObject eggObj = PhotonNetwork.InstantiateSceneObject(alienPrefabName,
+            GameObject alienObj = PhotonNetwork.InstantiateSceneObject(alienPrefabName,
                 new Vector3(thisTransform.position.x, thisTransform.position.y + 0.5f, thisTransform.position.z) +
                 (door != null ? transform.up * 2 : Vector3.zero), Quaternion.identity);
-            var enemy = eggObj.GetComponent<EnemyAI>();
+            var enemy = alienObj.GetComponent<EnemyAI>();
             var players = PhotonNetwork.PlayerListOthers;
             // About half the time, ownership of the new enemy goes to a random other player, which
             // spreads the AI work across clients.

@@ -236,7 +236,7 @@ public class PaintDirtManager : SerializedMonoBehaviour
                         for (int y = minGrid.y; y <= maxGrid.y; y++)
                         {
 
-                            Cell current = new Cell((short)x, (short)y);
+                            Cell current = new Cell(x, y);
 
                             if (Vector2.Distance(new Vector2(current.x, current.y), new Vector2(pos.x, pos.y)) > gridRadius)
                                 continue;

@@ -73,9 +73,9 @@ public class SpawnManager : Singleton<SpawnManager>
 
         // Interval shrinks as the match runs, e.g. at 700 s it is 60 - 70 clamped up to 20 s; it
         // reaches the 20 s floor from 400 s, so always 20 s once mutation starts.
-        float second = LoopManager.Instance.matchTime / 10f;
+        float intervalReduction = LoopManager.Instance.matchTime / 10f;
 
-        if (transformNextAlienTimer < Mathf.Max(60f - second, 20f))
+        if (transformNextAlienTimer < Mathf.Max(60f - intervalReduction, 20f))
         {
             // Higher difficulty adjustment fills the timer faster, shortening the real interval.
             transformNextAlienTimer += Time.deltaTime * (1 + LoopManager.Instance.difficultyAdjustment);
@@ -248,15 +248,15 @@ public class SpawnManager : Singleton<SpawnManager>
                 {
                     for (int y = key.y - distance; y < key.y + distance; y++)
                     {
-                        Cell temp = new Cell(x, y);
+                        Cell neighbour = new Cell(x, y);
 
-                        if (eggs.Contains(temp))
+                        if (eggs.Contains(neighbour))
                         {
                             likeliness--;
                             continue;
                         }
 
-                        if (dict.TryGetValue(temp, out bool dirty) && dirty)
+                        if (dict.TryGetValue(neighbour, out bool dirty) && dirty)
                         {
                             likeliness++;
                         }
@@ -276,7 +276,7 @@ public class SpawnManager : Singleton<SpawnManager>
     {
         // Scene objects belong to the room rather than the host player, so eggs outlive a leaving
         // master.
-        var egg = PhotonNetwork.InstantiateSceneObject($"Egg", position, rotation, 0).GetComponent<EggCockroachSpawn>();
+        var egg = PhotonNetwork.InstantiateSceneObject("Egg", position, rotation, 0).GetComponent<EggCockroachSpawn>();
         egg.alienPrefabName = alienPrefab.name;
         egg.Initialize(GameValues.Instance.GetEggSpawnTimer(), bestCell);
         room.eggs.Add(egg.GridPosition);
