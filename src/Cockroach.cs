@@ -132,12 +132,12 @@ public class Cockroach : EnemyAI
                 crown.SetActive(true);
                 // The leader gets a large trigger capsule; other cockroaches inside it become
                 // encouraged through OnTriggerStay.
-                var sc = gameObject.AddComponent<CapsuleCollider>();
-                sc.isTrigger = true;
-                sc.radius = 3.5f;
-                sc.height = 8f;
-                sc.center = new Vector3(0f, 1.5f, 0f);
-                sc.enabled = true;
+                var leaderTrigger = gameObject.AddComponent<CapsuleCollider>();
+                leaderTrigger.isTrigger = true;
+                leaderTrigger.radius = 3.5f;
+                leaderTrigger.height = 8f;
+                leaderTrigger.center = new Vector3(0f, 1.5f, 0f);
+                leaderTrigger.enabled = true;
                 aura = crown.transform.Find("Aura").GetComponent<ParticleSystem>();
                 foreach (var bodyRend in enemyMesh.transform.Find("Enemy").GetComponentsInChildren<Renderer>())
                 {

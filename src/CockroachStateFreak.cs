@@ -89,8 +89,8 @@ public class CockroachStateFreak : StateMachineBehaviour
         Vector3 destination = enemy.transform.position + direction * enemy.transform.forward.normalized * Random.Range(0.5f, 2.0f);
 
         // Snaps onto the navmesh within 10 units; if none is found the raw point is returned.
-        if (UnityEngine.AI.NavMesh.SamplePosition(destination, out UnityEngine.AI.NavMeshHit hit1, 10.0f, 1))
-            destination = hit1.position;
+        if (UnityEngine.AI.NavMesh.SamplePosition(destination, out UnityEngine.AI.NavMeshHit hit, 10.0f, 1))
+            destination = hit.position;
 
         return destination;
     }

@@ -73,31 +73,31 @@ public class CreateExplosionDirtBelowOnce : MonoBehaviour
         Collider[] overlap = Physics.OverlapSphere(dislocatedPosition(), 1.3f);
         foreach (Collider col in overlap)
         {
-            Constructable c = col.GetComponentInParent<Constructable>();
+            Constructable constructable = col.GetComponentInParent<Constructable>();
             // Doors and porch sinks are always skipped.
-            if (c is ModuleDoor)
+            if (constructable is ModuleDoor)
             {
                 continue;
             }
-            if (c is ModuleFaucet && (c as ModuleFaucet).porchSink)
+            if (constructable is ModuleFaucet && (constructable as ModuleFaucet).porchSink)
             {
                 continue;
             }
-            if (c != null)
+            if (constructable != null)
             {
-                ShipRoom[] currentRoom = c.GetCurrentRoom();
+                ShipRoom[] currentRoom = constructable.GetCurrentRoom();
                 // A module may report two rooms. It is affected if either one matches.
                 // GetCurrentRoom must return at least one element.
                 if (currentRoom[0] == room || (currentRoom.Length > 1 && currentRoom[1] == room))
                 {
-                    c.photonView.RPC("CleanRPC", RpcTarget.All, false, true);
+                    constructable.photonView.RPC("CleanRPC", RpcTarget.All, false, true);
                 }
             }
-            Character c2 = col.GetComponent<Character>();
+            Character character = col.GetComponent<Character>();
             // Only player characters that are inside this room and not in quarantine gain dirt.
-            if (c2 != null && c2.playerStamina != null && c2 is PlayerCharacter && !(c2 as PlayerCharacter).InQuarantine && c2.GetCurrentRoom() == room)
+            if (character != null && character.playerStamina != null && character is PlayerCharacter && !(character as PlayerCharacter).InQuarantine && character.GetCurrentRoom() == room)
             {
-                c2.playerStamina.UpdateDirt((int)GameValues.Instance.DirtinessIncreasePerCheck, false, false);
+                character.playerStamina.UpdateDirt((int)GameValues.Instance.DirtinessIncreasePerCheck, false, false);
             }
         }
     }

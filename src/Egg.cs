@@ -59,7 +59,7 @@ public abstract class Egg : MonoBehaviour
     public float spawnTimer;
     protected float animationTimerStep;
     public int currentAnimationStage;
-    protected int animationStepTemp;
+    protected int lastGrowSoundStage;
 
     [NonSerialized] public ModuleDoor door;
     [NonSerialized] public Transform slotOnDoor;
@@ -87,7 +87,7 @@ public abstract class Egg : MonoBehaviour
         this.spawnTimer = animationTimerStep;
         currentAnimationStage = 0;
         // Set to a value no stage reaches, so the first stage change always plays its grow sound.
-        animationStepTemp = 99;
+        lastGrowSoundStage = 99;
         AudioManager.PlayOneShot(spawnSFX, thisTransform.position);
     }
 
@@ -101,12 +101,12 @@ public abstract class Egg : MonoBehaviour
             {
                 eggAnimator.SetInteger("Stages", ++currentAnimationStage);
                 spawnTimer = animationTimerStep;
-                if (animationStepTemp != currentAnimationStage)
+                if (lastGrowSoundStage != currentAnimationStage)
                 {
                     // The sound event name is built from the stage number, so stage 1 uses the
                     // "_02" event.
                     AudioManager.PlayOneShot("event:/05_Enemies/basic_enemy_egg_grow_0" + (currentAnimationStage + 1), transform.position);
-                    animationStepTemp = currentAnimationStage;
+                    lastGrowSoundStage = currentAnimationStage;
                 }
                 
                 // The hatch RPC fires only on the tick that reaches the final stage.
@@ -129,13 +129,13 @@ public abstract class Egg : MonoBehaviour
         float closestDistance = float.MaxValue;
         foreach (var module in ModuleManager.Instance.Modules)
         {
-            if (module is ModuleDoor doorV)
+            if (module is ModuleDoor moduleDoor)
             {
                 var dist = Vector3.Distance(transform.position, module.transform.position);
                 if (dist < closestDistance)
                 {
                     closestDistance = dist;
-                    door = doorV;
+                    door = moduleDoor;
                 }
             }
         }

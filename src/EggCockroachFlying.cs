@@ -84,10 +84,10 @@ public class EggCockroachFlying : Egg
         } 
         else
         {
-            var t = Singleton<LoopManager>.Instance;
+            var loopManager = Singleton<LoopManager>.Instance;
             // Requires matchMutations to be non-empty; MutationEgg only creates an egg when that
             // holds.
-            targetMutation = t.matchMutations[Random.Range(0, t.matchMutations.Count)];
+            targetMutation = loopManager.matchMutations[Random.Range(0, loopManager.matchMutations.Count)];
         }
                 
         roach.photonView.RPC(nameof(Cockroach.Mutate), RpcTarget.AllViaServer, (int)targetMutation);

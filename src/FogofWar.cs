@@ -20,7 +20,7 @@ public class FogofWar : MonoBehaviour
     bool isRoomDisabled;
     bool isDoorOpen;
 
-    bool ballonsHidden = false;
+    bool balloonsHidden = false;
 
     private void Start()
     {
@@ -104,12 +104,12 @@ public class FogofWar : MonoBehaviour
         else if (room != null && room.roomCore != null && !room.roomCore.isOn)
         {
             fogMaskManager.ChangeFog(FogMaskManager.States.Half);
-            ballonsHidden = false;
+            balloonsHidden = false;
         }
         else
         {
             fogMaskManager.ChangeFog(FogMaskManager.States.None);
-            ballonsHidden = false;
+            balloonsHidden = false;
         }
 
     }
@@ -118,10 +118,10 @@ public class FogofWar : MonoBehaviour
     {
         // Balloons are hidden once per fog period; the flag is cleared whenever the fog is no
         // longer full.
-        if (ballonsHidden)
+        if (balloonsHidden)
             return;
 
-        ballonsHidden = true;
+        balloonsHidden = true;
 
         foreach(var constructable in room.constructablesInRoom)
         {

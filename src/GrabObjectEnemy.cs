@@ -102,10 +102,10 @@ public class GrabObjectEnemy : GrabObject
         // configured stage count.
         if (enemy.Vulnerable.isStunned == false)
         {
-            int tempStuns = enemy.Vulnerable.maxStunStages;
+            int savedMaxStunStages = enemy.Vulnerable.maxStunStages;
             enemy.Vulnerable.maxStunStages = 1;
             enemy.Vulnerable.Stun(true);
-            enemy.Vulnerable.maxStunStages = tempStuns;
+            enemy.Vulnerable.maxStunStages = savedMaxStunStages;
         }
     }
 
