@@ -26,7 +26,7 @@ public class CreateExplosionDirtBelowOnce : MonoBehaviour
 
     private float randomExplosionNumber;
 
-    private Vector3 randomExplosionSize;
+    private Vector3 randomExplosionOffset;
 
     public bool randomRotation = true;
 
@@ -40,18 +40,18 @@ public class CreateExplosionDirtBelowOnce : MonoBehaviour
         {
             // The offset is applied only on world X and Z, so every splash in the burst stays at
             // the same height.
-            randomExplosionSize = new Vector3(UnityEngine.Random.Range(minExplosionSize, maxExplosionSize), 0f, UnityEngine.Random.Range(minExplosionSize, maxExplosionSize));
+            randomExplosionOffset = new Vector3(UnityEngine.Random.Range(minExplosionSize, maxExplosionSize), 0f, UnityEngine.Random.Range(minExplosionSize, maxExplosionSize));
             float size = UnityEngine.Random.Range(minBrushSize, maxBrushSize);
             float rot = UnityEngine.Random.Range(0, 360);
             if (randomRotation)
             {
-                PaintDirtManager.Instance.photonView.RPC("DirtFloor", RpcTarget.AllBuffered, dirtType, pos + randomExplosionSize, rot, size);
+                PaintDirtManager.Instance.photonView.RPC("DirtFloor", RpcTarget.AllBuffered, dirtType, pos + randomExplosionOffset, rot, size);
             }
             else
             {
                 // Without random rotation, splashes take the parent's Y angle, so this path needs
                 // the object to have a parent.
-                PaintDirtManager.Instance.photonView.RPC("DirtFloor", RpcTarget.AllBuffered, dirtType, pos + randomExplosionSize, base.transform.parent.localEulerAngles.y, size);
+                PaintDirtManager.Instance.photonView.RPC("DirtFloor", RpcTarget.AllBuffered, dirtType, pos + randomExplosionOffset, base.transform.parent.localEulerAngles.y, size);
             }
         }
     }
