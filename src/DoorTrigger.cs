@@ -30,8 +30,7 @@ public class DoorTrigger : MonoBehaviour
     {
         if (other.CompareTag("Player"))
         {
-            Character component = other.GetComponent<Character>();
-            nearbyPlayer = component;
+            nearbyPlayer = other.GetComponent<Character>();
         }
     }
 
@@ -39,10 +38,10 @@ public class DoorTrigger : MonoBehaviour
     {
         if (other.CompareTag("Player"))
         {
-            Character component = other.GetComponent<Character>();
+            Character player = other.GetComponent<Character>();
             // The slot is cleared only when the stored player leaves. If two players are inside
             // and the stored one leaves, NearbyPlayer becomes null while the other player remains.
-            if ((bool)nearbyPlayer && nearbyPlayer == component)
+            if (nearbyPlayer && nearbyPlayer == player)
             {
                 nearbyPlayer = null;
             }
