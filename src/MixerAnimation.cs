@@ -104,8 +104,7 @@ public class MixerAnimation : MonoBehaviourPun
 
         // Every client runs this, so each client destroys only the grabbed objects it owns. Each
         // object is then destroyed once across the network.
-        var grabedObject = inputObjects.GetComponentsInChildren<GrabObject>();
-        foreach (GrabObject obj in grabedObject)
+        foreach (GrabObject obj in inputObjects.GetComponentsInChildren<GrabObject>())
         {
             if (obj.photonView.IsMine)
                 PhotonNetwork.Destroy(obj.gameObject);

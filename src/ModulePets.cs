@@ -48,10 +48,9 @@ public class ModulePets : Module
             pet = System.Array.Find(FindObjectsOfType<Pet>(), p => photonView.ViewID.Equals(p.photonView.InstantiationData[0]));
         }
         Pet.pets.Add(pet);
-        Renderer[] arr = pet.characterModel.GetComponentsInChildren<Renderer>();
-        foreach (var item in arr)
+        foreach (Renderer renderer in pet.characterModel.GetComponentsInChildren<Renderer>())
         {
-            item.material = material;
+            renderer.material = material;
         }
 
     }

@@ -126,10 +126,9 @@ public class ShipRoom : MonoBehaviour
         InitializeDirtGrid();
         status = RoomStatus.Safe;
         outlets = new List<PowerOutlet>();
-        PowerOutlet[] auxOutlets = GetComponentsInChildren<PowerOutlet>();
-        foreach (var aux in auxOutlets)
+        foreach (PowerOutlet outlet in GetComponentsInChildren<PowerOutlet>())
         {
-            outlets.Add(aux);
+            outlets.Add(outlet);
         }
 
 
@@ -143,7 +142,7 @@ public class ShipRoom : MonoBehaviour
     {
         if (styleType == RoomStyleType.Corridor && roomCore == null)
         {
-            bool active = true;
+            bool offCamera = true;
             try
             {
                 planes = GeometryUtility.CalculateFrustumPlanes(CameraManager.Instance.camera);
@@ -154,17 +153,17 @@ public class ShipRoom : MonoBehaviour
 
                     if (onCamera)
                     {
-                        active = false;
+                        offCamera = false;
                         break;
                     }
                 }
             }
             catch
             {
-                active = false;
+                offCamera = false;
             }
 
-            if (active)
+            if (offCamera)
             {
                 if (!inactive)
                     SetInactive(true);
@@ -286,11 +285,11 @@ public class ShipRoom : MonoBehaviour
                 if (fogOfWarTimer < 0)
                 {
                     fogOfWarTimer = GameValues.Instance.TimeToSpawnDirtInactiveRoom;
-                    // This counts dirty cells despite the variable name, since a true value marks
+                    // This counts dirty cells, since a true value marks
                     // dirt. The ratio uses float division, so for example 70 of 100 cells gives
                     // 0.7 and the doors get cleaned.
-                    float cleanCells = dirtGrid.Count(kv => kv.Value);
-                    if (cleanCells / dirtGridList.Count > 0.6f)
+                    float dirtyCells = dirtGrid.Count(kv => kv.Value);
+                    if (dirtyCells / dirtGridList.Count > 0.6f)
                     {
                         foreach (var door in spaceshipDoors)
                         {
@@ -353,13 +352,13 @@ public class ShipRoom : MonoBehaviour
     /// Enemies with a positive keepActiveTimer stay active when the room sleeps. When the room
     /// wakes, cockroaches still inside eggs stay hidden.
     /// </summary>
-    public void SetInactive(bool status)
+    public void SetInactive(bool goInactive)
     {
         inactiveTime = 0;
         fogOfWarTimer = 0;
         enemies.RemoveWhere(o => o == null);
 
-        if (status)
+        if (goInactive)
         {
             foreach (var enemy in enemies)
             {
@@ -388,7 +387,7 @@ public class ShipRoom : MonoBehaviour
             }
         }
 
-        inactive = status;
+        inactive = goInactive;
     }
 
 
@@ -465,11 +464,11 @@ public class ShipRoom : MonoBehaviour
             reachableRooms.Add(cRoom);
             roomsToTest.Remove(cRoom);
 
-            foreach (var coreDoors in cRoom.spaceshipDoors)
+            foreach (var door in cRoom.spaceshipDoors)
             {
-                if (!coreDoors.IsDirty && coreDoors.IsOpened)
+                if (!door.IsDirty && door.IsOpened)
                 {
-                    var neighbors = coreDoors.ConnectedRooms;
+                    var neighbors = door.ConnectedRooms;
                     foreach (var neighbor in neighbors)
                     {
                         if (!roomsToTest.Contains(neighbor) && !reachableRooms.Contains(neighbor))
@@ -493,13 +492,13 @@ public class ShipRoom : MonoBehaviour
 
         float dirtCellSize = PaintDirtManager.cellSize;
 
-        float cellSize = ConstructionGrid.cellsize / PaintDirtManager.cellSize;
+        float dirtCellsPerTile = ConstructionGrid.cellsize / PaintDirtManager.cellSize;
 
         foreach (Vector3 floorPosition in floorPos)
         {
-            for (float x = -(cellSize / 2); x <= cellSize / 2; x++)
+            for (float x = -(dirtCellsPerTile / 2); x <= dirtCellsPerTile / 2; x++)
             {
-                for (float y = -(cellSize / 2); y <= cellSize / 2; y++)
+                for (float y = -(dirtCellsPerTile / 2); y <= dirtCellsPerTile / 2; y++)
                 {
                     Vector3 gridPosition = new Vector3(floorPosition.x + x * dirtCellSize, floorPosition.y, floorPosition.z + y * dirtCellSize);
                     var pos = PaintDirtManager.Instance.WorldToDirtGridPos(gridPosition);
@@ -627,9 +626,9 @@ public class ShipRoom : MonoBehaviour
             {
                 ShipRoom cRoom = openSet.Dequeue();
 
-                foreach (var coreDoors in cRoom.spaceshipDoors)
+                foreach (var door in cRoom.spaceshipDoors)
                 {
-                    var neighbors = coreDoors.ConnectedRooms;
+                    var neighbors = door.ConnectedRooms;
                     foreach (var neighbor in neighbors)
                     {
                         if (!openSet.Contains(neighbor) && !distanceFromOtherRooms.ContainsKey(neighbor))
