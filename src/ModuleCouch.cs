@@ -53,7 +53,7 @@ public class ModuleCouch : Module
 
         // The boost effect appears only when a nightstand multiplier applies, and the null check
         // keeps a second start from spawning a duplicate.
-        if (EffiencyImprovement() > 1 && efficiencyFX == null)
+        if (EfficiencyImprovement() > 1 && efficiencyFX == null)
         {
             efficiencyFX = Instantiate(Resources.Load<GameObject>("FX_Passive_RestBoost_Player"), modelReference);
             efficiencyFX.transform.localPosition = Vector3.down;
@@ -204,7 +204,7 @@ public class ModuleCouch : Module
 
     void CheckForPlayerStamina()
     {
-        if (isProcessing && whoIsUsing != null && whoIsUsing != null)
+        if (isProcessing && whoIsUsing != null)
         {
             PlayerStats playerStamina = whoIsUsing.GetComponent<PlayerStats>();
             // Fatigue is changed only on the client that owns the player's PhotonView, so the
@@ -223,15 +223,15 @@ public class ModuleCouch : Module
             case RecoveryAmount.Low:
                 // The amount is rounded after scaling, for example a reduction of 5 with a 1.5
                 // multiplier gives 7.5, which rounds to 8.
-                playerStamina.UpdateFatigue(-Mathf.RoundToInt(GameValues.Instance.LowFatigueReduction * EffiencyImprovement()), false, true);
+                playerStamina.UpdateFatigue(-Mathf.RoundToInt(GameValues.Instance.LowFatigueReduction * EfficiencyImprovement()), false, true);
                 break;
 
             case RecoveryAmount.Medium:
-                playerStamina.UpdateFatigue(-Mathf.RoundToInt(GameValues.Instance.MediumFatigueReduction * EffiencyImprovement()), false, true);
+                playerStamina.UpdateFatigue(-Mathf.RoundToInt(GameValues.Instance.MediumFatigueReduction * EfficiencyImprovement()), false, true);
                 break;
 
             case RecoveryAmount.High:
-                playerStamina.UpdateFatigue(-Mathf.RoundToInt(GameValues.Instance.HighFatigueReduction * EffiencyImprovement()), false, true);
+                playerStamina.UpdateFatigue(-Mathf.RoundToInt(GameValues.Instance.HighFatigueReduction * EfficiencyImprovement()), false, true);
                 break;
         }
     }
@@ -239,7 +239,7 @@ public class ModuleCouch : Module
     /// <summary>
     /// Returns the nightstand multiplier if any nightstand is built in the same room, otherwise 1.
     /// </summary>
-    float EffiencyImprovement()
+    float EfficiencyImprovement()
     {
         if (currentRoom != null)
         {

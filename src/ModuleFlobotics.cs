@@ -77,7 +77,7 @@ public class ModuleFlobotics : Module
         if (PhotonNetwork.IsMasterClient)
         {
             object[] data = new object[] { base.photonView.ViewID };
-            GameObject tempFloomba = PhotonNetwork.InstantiateSceneObject(floombaPrefab.name, storeTransform.position, storeTransform.rotation, 0, data);
+            PhotonNetwork.InstantiateSceneObject(floombaPrefab.name, storeTransform.position, storeTransform.rotation, 0, data);
         }
 
         FMODUnity.RuntimeManager.PlayOneShot("event:/06_Items/04_Cleaner_Robot/Drone_Spawn", transform.position);
