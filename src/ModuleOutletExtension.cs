@@ -53,8 +53,8 @@ public class ModuleOutletExtension : Constructable
     }
 
     /// <summary>
-    /// Neighbour cells are found by stepping 2 world units in each direction, so this assumes cells
-    /// are 2 units wide. Wires are hidden on walls, on doors and outside rooms.
+    /// Neighbour cells are found by stepping one cell width in each direction. Wires are hidden on
+    /// walls, on doors and outside rooms.
     /// </summary>
     void ActivateWires(Cell gridCell)
     {
@@ -68,22 +68,22 @@ public class ModuleOutletExtension : Constructable
             return;
         }
 
-        Cell upCell = ConstructionGrid.WorldToGrid(worldPos + Vector3.forward * 2);
+        Cell upCell = ConstructionGrid.WorldToGrid(worldPos + Vector3.forward * ConstructionGrid.cellsize);
         GridState upState = ConstructionGrid.Instance.GetGridState(constructionTier, upCell);
         bool upWireActive = ((upState == GridState.Outlet || upState == GridState.Occupied) && !RoomManager.Instance.IsWallOrDoor(upCell));
         upWire.gameObject.SetActive(upWireActive);
         
-        Cell downCell = ConstructionGrid.WorldToGrid(worldPos - Vector3.forward * 2);
+        Cell downCell = ConstructionGrid.WorldToGrid(worldPos - Vector3.forward * ConstructionGrid.cellsize);
         GridState downState = ConstructionGrid.Instance.GetGridState(constructionTier, downCell);
         bool downWireActive = ((downState == GridState.Outlet || downState == GridState.Occupied) && !RoomManager.Instance.IsWallOrDoor(downCell));
         downWire.gameObject.SetActive(downWireActive);
         
-        Cell leftCell = ConstructionGrid.WorldToGrid(worldPos + Vector3.left * 2);
+        Cell leftCell = ConstructionGrid.WorldToGrid(worldPos + Vector3.left * ConstructionGrid.cellsize);
         GridState leftState = ConstructionGrid.Instance.GetGridState(constructionTier, leftCell);
         bool leftWireActive = ((leftState == GridState.Outlet || leftState == GridState.Occupied) && !RoomManager.Instance.IsWallOrDoor(leftCell));
         leftWire.gameObject.SetActive(leftWireActive);
         
-        Cell rightCell = ConstructionGrid.WorldToGrid(worldPos - Vector3.left * 2);
+        Cell rightCell = ConstructionGrid.WorldToGrid(worldPos - Vector3.left * ConstructionGrid.cellsize);
         GridState rightState = ConstructionGrid.Instance.GetGridState(constructionTier, rightCell);
         bool rightWireActive = ((rightState == GridState.Outlet || rightState == GridState.Occupied) && !RoomManager.Instance.IsWallOrDoor(rightCell));
         rightWire.gameObject.SetActive(rightWireActive);
