@@ -150,17 +150,17 @@ public class ModuleDoor : Module, IPunObservable
         // entry must be a string that GameObject.Find can resolve.
         if (photonView.InstantiationData != null)
         {
-            var connectedRooms = new List<ShipRoom>();
+            var rooms = new List<ShipRoom>();
             foreach (string id in photonView.InstantiationData)
             {
                 var shipRoom = GameObject.Find(id).GetComponent<ShipRoom>();
-                connectedRooms.Add(shipRoom);
+                rooms.Add(shipRoom);
                 //possible multiple same door
                 shipRoom.spaceshipDoors.Add(this);
                 shipRoom.spaceshipDoors.Add(this);
             }
 
-            ConnectedRooms = connectedRooms.ToArray();
+            ConnectedRooms = rooms.ToArray();
         }
         
         // Registration and slot seeding happen before base.Awake runs.

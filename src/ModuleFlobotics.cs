@@ -45,13 +45,13 @@ public class ModuleFlobotics : Module
     {
         if (!isHologramMode)
         {
-            Floomba floomba = other.GetComponent<Floomba>();
+            Floomba robot = other.GetComponent<Floomba>();
             // Only the linked robot recharges here.
-            if (floomba != null && floomba == this.floomba)
+            if (robot != null && robot == floomba)
             {
-                floomba.IsRecharging = true;
+                robot.IsRecharging = true;
                 isFloombaNear = true;
-                this.floomba.charAnimator.SetBool("isCharging", true);
+                floomba.charAnimator.SetBool("isCharging", true);
             }
         }
     }
@@ -60,13 +60,13 @@ public class ModuleFlobotics : Module
     {
         if (!isHologramMode)
         {
-            Floomba floomba = other.GetComponent<Floomba>();
+            Floomba robot = other.GetComponent<Floomba>();
             // Only the linked robot leaving clears the near flag.
-            if (floomba != null && floomba == this.floomba)
+            if (robot != null && robot == floomba)
             {
-                floomba.IsRecharging = false;
+                robot.IsRecharging = false;
                 isFloombaNear = false;
-                this.floomba.charAnimator.SetBool("isCharging", false);
+                floomba.charAnimator.SetBool("isCharging", false);
             }
         }
     }
