@@ -38,26 +38,26 @@ public class ModuleLamp : Module
             {
                 // Each alien is buffed once on entry and tracked in aliensAffected so the next
                 // frame does not buff it again.
-                EnemyAI temp = enemy.GetComponent<EnemyAI>();
+                EnemyAI alien = enemy.GetComponent<EnemyAI>();
 
-                if (temp != null && !aliensAffected.Contains(temp))
+                if (alien != null && !aliensAffected.Contains(alien))
                 {
-                    temp.taunted = true;
-                    temp.tauntedBy = this;
-                    aliensAffected.Add(temp);
-                    temp.alienBuffSpeed = GameValues.Instance.LampReduceAlienSpeedMultiplier;
+                    alien.taunted = true;
+                    alien.tauntedBy = this;
+                    aliensAffected.Add(alien);
+                    alien.alienBuffSpeed = GameValues.Instance.LampReduceAlienSpeedMultiplier;
                     // Speed is reapplied from alienMoveSpeed after the buff changes, and the same
                     // is done when the buff is cleared.
-                    temp.Agent.speed = temp.alienMoveSpeed;
+                    alien.Agent.speed = alien.alienMoveSpeed;
 
-                    if (!enemiesEffects.ContainsKey(temp))
+                    if (!enemiesEffects.ContainsKey(alien))
                     {
-                        GameObject tempEffect = Instantiate(Resources.Load<GameObject>("FX_Passive_Slow_Alien"), temp.transform);
-                        tempEffect.transform.localPosition = Vector3.zero;
-                        tempEffect.transform.localScale = Vector3.one;
-                        tempEffect.transform.rotation = Quaternion.identity;
+                        GameObject alienEffect = Instantiate(Resources.Load<GameObject>("FX_Passive_Slow_Alien"), alien.transform);
+                        alienEffect.transform.localPosition = Vector3.zero;
+                        alienEffect.transform.localScale = Vector3.one;
+                        alienEffect.transform.rotation = Quaternion.identity;
 
-                        enemiesEffects.Add(temp, tempEffect);
+                        enemiesEffects.Add(alien, alienEffect);
                     }
                 }
             }

@@ -59,11 +59,11 @@ public class ModulePlant : Module
                         {
                             if (!effectsOnPlayers.ContainsKey(character))
                             {
-                                var f = Instantiate(Resources.Load<GameObject>("FX_Passive_RestRegen_Player"), character.transform);
-                                f.transform.localPosition = Vector3.down;
-                                f.transform.localScale = Vector3.one;
-                                f.transform.rotation = Quaternion.identity;                              
-                                effectsOnPlayers.Add(character, f);
+                                var playerEffect = Instantiate(Resources.Load<GameObject>("FX_Passive_RestRegen_Player"), character.transform);
+                                playerEffect.transform.localPosition = Vector3.down;
+                                playerEffect.transform.localScale = Vector3.one;
+                                playerEffect.transform.rotation = Quaternion.identity;                              
+                                effectsOnPlayers.Add(character, playerEffect);
                             }
                         }
                         else if(effectsOnPlayers.ContainsKey(character))
