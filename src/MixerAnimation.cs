@@ -119,7 +119,7 @@ public class MixerAnimation : MonoBehaviourPun
         // 40 loops of 0.2 s shake for up to 8 s. The cancel after liquidDownTimer stops whatever
         // remains.
         LeanTween.moveLocalZ(workstation, 0.005f, 0.2f).setEaseShake().setLoopCount(40);
-        LeanTween.rotateAroundLocal(workstation, new Vector3(0, 0, 1), 0.7f, 0.2f).setEaseShake().setLoopCount(40);
+        LeanTween.rotateAroundLocal(workstation, Vector3.forward, 0.7f, 0.2f).setEaseShake().setLoopCount(40);
 
         LeanTween.scaleY(batteryEnergy, 0.01f, 0);
         LeanTween.color(batteryEnergy, startBatteryEnergyColor, 0);

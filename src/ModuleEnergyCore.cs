@@ -69,7 +69,7 @@ public class ModuleEnergyCore : Module
         {
             foreach (Renderer renderer in renderers)
             {
-                renderer.material.SetColor("_EmissionColor", new Color(1, 1, 1, 1));
+                renderer.material.SetColor("_EmissionColor", Color.white);
             }
             setOnColor = false;
 

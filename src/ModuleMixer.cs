@@ -172,7 +172,7 @@ public class ModuleMixer : Module
     {
         // Unlike OnStartProcessing this has no +1, because by now the last input is already
         // counted.
-        if ((mixerAnimation.inputCount) >= (int)GameValues.Instance.MixerFruitsNeeded)
+        if (mixerAnimation.inputCount >= (int)GameValues.Instance.MixerFruitsNeeded)
         {
             // Only the master client spawns the drink so there is one networked copy. The RPC then
             // stores it on every client.
