@@ -22,7 +22,7 @@ public class Floomba : Character, IPunInstantiateMagicCallback
     public float timer = 0;
 
     private bool _fullCharge;
-    public Floomba.FloombaType type;
+    public FloombaType type;
     [HideInInspector]
     public ModuleTooltipBalloon tooltipBalloon;
     public float turnSpeed = 9f;
@@ -360,8 +360,8 @@ public class Floomba : Character, IPunInstantiateMagicCallback
         object[] instantiationData = photonView.InstantiationData;
         if (instantiationData.Length > 0)
         {
-            PhotonView hextractor = PhotonView.Find((int)instantiationData[0]);
-            ModuleFlobotics module = hextractor.GetComponent<ModuleFlobotics>();
+            PhotonView dockView = PhotonView.Find((int)instantiationData[0]);
+            ModuleFlobotics module = dockView.GetComponent<ModuleFlobotics>();
             homeBase = module;
             module.floomba = this;
         }
