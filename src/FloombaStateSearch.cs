@@ -134,15 +134,15 @@ public class FloombaStateSearch : SimpleStateMachine.State
             if (floomba.type == Floomba.FloombaType.Food)
             {
                 // also, we want fridges and tables to be in a reachable spot, so we create a variable flag with the flags needed
-                Floomba.SearchFlag flag2 = Floomba.SearchFlag.Storing | Floomba.SearchFlag.Powered | Floomba.SearchFlag.Reachable;
+                Floomba.SearchFlag flag = Floomba.SearchFlag.Storing | Floomba.SearchFlag.Powered | Floomba.SearchFlag.Reachable;
 
                 // first, search for a fridge
                 floomba.targetModule = null; //sets target module to null so it doenst repeat the same module over and over if it doesnt find a module with heater/esb
                 // cookModule ends up as a powered, reachable refrigerator or else a table, or
                 // null.
-                if (!(floomba.FindModule<ModuleRefrigerator>(flag2)))
+                if (!(floomba.FindModule<ModuleRefrigerator>(flag)))
                 {
-                    floomba.FindModule<ModuleTable>(flag2);
+                    floomba.FindModule<ModuleTable>(flag);
                 }
 
                 // and after that, find a heater
