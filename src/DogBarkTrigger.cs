@@ -20,6 +20,6 @@ public class DogBarkTrigger : MonoBehaviour
 
     private void PlayBarkSound()
     {
-        AudioManager.PlayOneShot("event:/06_Items/03_Minor_Items/05_Dog/dog_alien", base.transform.position);
+        AudioManager.PlayOneShot("event:/06_Items/03_Minor_Items/05_Dog/dog_alien", transform.position);
     }
 }
