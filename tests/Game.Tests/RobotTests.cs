@@ -7,7 +7,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The cleaning robot in a solo match.
+    /// The cleaning robot (J69-J75) in a solo match.
     /// Modules and items are placed as room objects in the player's room (centre 15,0,15), which a
     /// battery powers.
     /// </summary>
