@@ -16,34 +16,22 @@ public class DebugOverlayUI : MonoBehaviour
     {
         // The text is cleared first so lines do not pile up from frame to frame.
         labelText.text = string.Empty;
-        Text text = labelText;
-        text.text = text.text + "FPS: " + FpsCounter() + "\n";
-        Text text2 = labelText;
-        text2.text = text2.text + "VSync: " + ((QualitySettings.vSyncCount > 0) ? true : false) + "\n";
-        Text text3 = labelText;
-        text3.text = text3.text + "TargetFrame: " + Application.targetFrameRate + "\n";
-        Text text4 = labelText;
-        text4.text = text4.text + "Platform: " + Application.platform + "\n";
-        Text text5 = labelText;
-        text5.text = text5.text + "Local Players: " + MultiplayerManager.instance.localPlayersCount + "\n";
-        Text text6 = labelText;
+        labelText.text += "FPS: " + FpsCounter() + "\n";
+        labelText.text += "VSync: " + (QualitySettings.vSyncCount > 0) + "\n";
+        labelText.text += "TargetFrame: " + Application.targetFrameRate + "\n";
+        labelText.text += "Platform: " + Application.platform + "\n";
+        labelText.text += "Local Players: " + MultiplayerManager.instance.localPlayersCount + "\n";
         // The online count is the total player count minus the local players.
-        text6.text = text6.text + "Online Players: " + (MultiplayerManager.instance.playerCount - MultiplayerManager.instance.localPlayersCount) + "\n";
+        labelText.text += "Online Players: " + (MultiplayerManager.instance.playerCount - MultiplayerManager.instance.localPlayersCount) + "\n";
         labelText.text += "----------------\n";
-        Text text7 = labelText;
-        text7.text = text7.text + "Level Seed: " + Spaceship.Instance.generator.seed + "\n";
-        Text text8 = labelText;
+        labelText.text += "Level Seed: " + Spaceship.Instance.generator.seed + "\n";
         // matchTime is in seconds. For example, 3725 shows as 01:02:05. Days are not shown, so
         // hours past 23 wrap.
-        text8.text = text8.text + "Match Time: " + TimeSpan.FromSeconds(Singleton<LoopManager>.Instance.matchTime).ToString("hh\\:mm\\:ss") + "\n";
-        Text text9 = labelText;
-        text9.text = text9.text + "Room Count: " + Singleton<RoomManager>.Instance.RoomCount + "\n";
-        Text text10 = labelText;
-        text10.text = text10.text + "Room On Count: " + Singleton<RoomManager>.Instance.RoomOnCount + "\n";
-        Text text11 = labelText;
-        text11.text = text11.text + "Alien Count: " + Singleton<SpawnManager>.Instance.Enemies.Count + "\n";
-        Text text12 = labelText;
-        text12.text = text12.text + "Tension Level: " + (Singleton<LoopManager>.Instance.tensionLevel * 100f / 100f).ToString("0.00") + "\n";
+        labelText.text += "Match Time: " + TimeSpan.FromSeconds(Singleton<LoopManager>.Instance.matchTime).ToString("hh\\:mm\\:ss") + "\n";
+        labelText.text += "Room Count: " + Singleton<RoomManager>.Instance.RoomCount + "\n";
+        labelText.text += "Room On Count: " + Singleton<RoomManager>.Instance.RoomOnCount + "\n";
+        labelText.text += "Alien Count: " + Singleton<SpawnManager>.Instance.Enemies.Count + "\n";
+        labelText.text += "Tension Level: " + (Singleton<LoopManager>.Instance.tensionLevel * 100f / 100f).ToString("0.00") + "\n";
         labelText.text += "----------------\n";
         labelText.text += "To hide this debug UI press: \"0\"\n";
         // Left Shift must already be held when N goes down, or the toggle does not fire.
@@ -92,9 +80,9 @@ public class DebugOverlayUI : MonoBehaviour
         {
             if (Input.GetKeyDown(KeyCode.Alpha1))
             {
-                foreach (PlayerCharacter playerCharacter2 in MultiplayerManager.instance.playerCharacters)
+                foreach (PlayerCharacter playerCharacter in MultiplayerManager.instance.playerCharacters)
                 {
-                    playerCharacter2.playerStamina.UpdateDirt(0, true, false);
+                    playerCharacter.playerStamina.UpdateDirt(0, true, false);
                 }
             }
             labelText.text += "<color=#FFAA88>Clean Player Characters: [1]\n</color>";
@@ -107,9 +95,9 @@ public class DebugOverlayUI : MonoBehaviour
         {
             if (Input.GetKeyDown(KeyCode.Alpha2))
             {
-                foreach (PlayerCharacter playerCharacter3 in MultiplayerManager.instance.playerCharacters)
+                foreach (PlayerCharacter playerCharacter in MultiplayerManager.instance.playerCharacters)
                 {
-                    playerCharacter3.playerStamina.UpdateHunger(0, true);
+                    playerCharacter.playerStamina.UpdateHunger(0, true);
                 }
             }
             labelText.text += "<color=#FFAA88>Reset Hunger: [2]\n</color>";
@@ -122,9 +110,9 @@ public class DebugOverlayUI : MonoBehaviour
         {
             if (Input.GetKeyDown(KeyCode.Alpha3))
             {
-                foreach (PlayerCharacter playerCharacter4 in MultiplayerManager.instance.playerCharacters)
+                foreach (PlayerCharacter playerCharacter in MultiplayerManager.instance.playerCharacters)
                 {
-                    playerCharacter4.playerStamina.UpdateHunger(50, false);
+                    playerCharacter.playerStamina.UpdateHunger(50, false);
                 }
             }
             labelText.text += "<color=#FFAA88>Increase Hunger: [3]\n</color>";
@@ -137,9 +125,9 @@ public class DebugOverlayUI : MonoBehaviour
         {
             if (Input.GetKeyDown(KeyCode.Alpha4))
             {
-                foreach (PlayerCharacter playerCharacter5 in MultiplayerManager.instance.playerCharacters)
+                foreach (PlayerCharacter playerCharacter in MultiplayerManager.instance.playerCharacters)
                 {
-                    playerCharacter5.playerStamina.UpdateFatigue(0, true, false);
+                    playerCharacter.playerStamina.UpdateFatigue(0, true, false);
                 }
             }
             labelText.text += "<color=#FFAA88>Reset Fatigue: [4]\n</color>";
@@ -152,9 +140,9 @@ public class DebugOverlayUI : MonoBehaviour
         {
             if (Input.GetKeyDown(KeyCode.Alpha5))
             {
-                foreach (PlayerCharacter playerCharacter6 in MultiplayerManager.instance.playerCharacters)
+                foreach (PlayerCharacter playerCharacter in MultiplayerManager.instance.playerCharacters)
                 {
-                    playerCharacter6.playerStamina.UpdateFatigue(50, false, false);
+                    playerCharacter.playerStamina.UpdateFatigue(50, false, false);
                 }
             }
             labelText.text += "<color=#FFAA88>Increase Fatigue: [5]\n</color>";
@@ -265,27 +253,24 @@ public class DebugOverlayUI : MonoBehaviour
                 Singleton<SpawnManager>.Instance.STOPSPAWNING = !Singleton<SpawnManager>.Instance.STOPSPAWNING;
                 if (Singleton<SpawnManager>.Instance.STOPSPAWNING)
                 {
-                    EnemyAI[] array = UnityEngine.Object.FindObjectsOfType<EnemyAI>();
-                    Egg[] array2 = UnityEngine.Object.FindObjectsOfType<Egg>();
-                    foreach (EnemyAI enemyAI in array)
+                    EnemyAI[] enemies = UnityEngine.Object.FindObjectsOfType<EnemyAI>();
+                    Egg[] eggs = UnityEngine.Object.FindObjectsOfType<Egg>();
+                    foreach (EnemyAI enemyAI in enemies)
                     {
                         UnityEngine.Object.Destroy(enemyAI.gameObject);
                     }
-                    Egg[] array3 = array2;
-                    foreach (Egg egg in array3)
+                    foreach (Egg egg in eggs)
                     {
                         UnityEngine.Object.Destroy(egg.gameObject);
                     }
                 }
             }
-            Text text13 = labelText;
             // The label names the action the next press will perform.
-            text13.text = text13.text + (Singleton<SpawnManager>.Instance.STOPSPAWNING ? "<color=#FFAA88>Start Spawn" : "<color=#FFAA88>Stop Spawn") + ": [F3]\n</color>";
+            labelText.text += (Singleton<SpawnManager>.Instance.STOPSPAWNING ? "<color=#FFAA88>Start Spawn" : "<color=#FFAA88>Stop Spawn") + ": [F3]\n</color>";
         }
         else
         {
-            Text text14 = labelText;
-            text14.text = text14.text + (Singleton<SpawnManager>.Instance.STOPSPAWNING ? "Start Spawn" : "Stop Spawn") + ": [F3]\n";
+            labelText.text += (Singleton<SpawnManager>.Instance.STOPSPAWNING ? "Start Spawn" : "Stop Spawn") + ": [F3]\n";
         }
         if (Input.GetKey(KeyCode.F4))
         {
@@ -304,20 +289,18 @@ public class DebugOverlayUI : MonoBehaviour
         {
             if (Input.GetKeyDown(KeyCode.F5))
             {
-                // Steps grabMode up by one and wraps to None once it passes value 2.
+                // Steps grabMode up by one and wraps to None once it passes Priority.
                 GrabObject.grabMode = (GrabObject.GrabMode)((int)GrabObject.grabMode + 1);
-                if ((int)GrabObject.grabMode > 2)
+                if (GrabObject.grabMode > GrabObject.GrabMode.Priority)
                 {
                     GrabObject.grabMode = GrabObject.GrabMode.None;
                 }
             }
-            Text text15 = labelText;
-            text15.text = text15.text + "<color=#FFAA88>GrabMode " + GrabObject.grabMode.ToString() + ": [F5]\n</color>";
+            labelText.text += "<color=#FFAA88>GrabMode " + GrabObject.grabMode.ToString() + ": [F5]\n</color>";
         }
         else
         {
-            Text text16 = labelText;
-            text16.text = text16.text + "GrabMode " + GrabObject.grabMode.ToString() + ": [F5]\n";
+            labelText.text += "GrabMode " + GrabObject.grabMode.ToString() + ": [F5]\n";
         }
         if (Input.GetKey(KeyCode.F6))
         {
@@ -352,11 +335,11 @@ public class DebugOverlayUI : MonoBehaviour
         {
             if (Input.GetKeyDown(KeyCode.F9))
             {
-                Egg[] array3 = UnityEngine.Object.FindObjectsOfType<Egg>();
-                for (int i = 0; i < array3.Length; i++)
+                Egg[] eggs = UnityEngine.Object.FindObjectsOfType<Egg>();
+                for (int i = 0; i < eggs.Length; i++)
                 {
                     // Every egg's spawnTimer is set to 0.1 at once.
-                    array3[i].spawnTimer = 0.1f;
+                    eggs[i].spawnTimer = 0.1f;
                 }
             }
             labelText.text += "<color=#FFAA88>Advance eggs stage: [F9]\n</color>";
@@ -409,8 +392,8 @@ public class DebugOverlayUI : MonoBehaviour
         // smooths spikes. It starts at 0, so the first reading is a tenth of the real frame time
         // and early fps values read too high.
         deltaTime += (Time.unscaledDeltaTime - deltaTime) * 0.1f;
-        float num = deltaTime * 1000f;
-        float num2 = 1f / deltaTime;
-        return $"{num:0.0} ms ({num2:0.} fps)";
+        float milliseconds = deltaTime * 1000f;
+        float fps = 1f / deltaTime;
+        return $"{milliseconds:0.0} ms ({fps:0.} fps)";
     }
 }
