@@ -166,8 +166,7 @@ public class CompendiumUI : MonoBehaviour
     {
         foreach (Rewired.Player player in Rewired.ReInput.players.AllPlayers)
         {
-            var player1 = player;
-            if (player1.GetButtonDown("NavigateLeft"))
+            if (player.GetButtonDown("NavigateLeft"))
             {
                 return true;
             }
@@ -187,8 +186,7 @@ public class CompendiumUI : MonoBehaviour
     {
         foreach (Rewired.Player player in Rewired.ReInput.players.AllPlayers)
         {
-            var player1 = player;
-            if (player1.GetButtonDown("NavigateRight"))
+            if (player.GetButtonDown("NavigateRight"))
             {
                 return true;
             }
@@ -207,8 +205,7 @@ public class CompendiumUI : MonoBehaviour
     {
         foreach (Rewired.Player player in Rewired.ReInput.players.AllPlayers)
         {
-            var player1 = player;
-            if (player1.GetButtonDown("CategoryLeft"))
+            if (player.GetButtonDown("CategoryLeft"))
             {
                 return true;
             }
@@ -220,8 +217,7 @@ public class CompendiumUI : MonoBehaviour
     {
         foreach (Rewired.Player player in Rewired.ReInput.players.AllPlayers)
         {
-            var player1 = player;
-            if (player1.GetButtonDown("CategoryRight"))
+            if (player.GetButtonDown("CategoryRight"))
             {
                 return true;
             }
@@ -233,8 +229,7 @@ public class CompendiumUI : MonoBehaviour
     {
         foreach (Rewired.Player player in Rewired.ReInput.players.AllPlayers)
         {
-            var player1 = player;
-            if (player1.GetButtonDown("UseItem"))
+            if (player.GetButtonDown("UseItem"))
             {
                 return true;
             }
