@@ -143,8 +143,8 @@ public class LoopManager : Singleton<LoopManager>, IPunObservable, IConnectionCa
 		
 		// Only inactive rooms with a door that opens onto a room some player can reach are seeded,
 		// so the push back lands next to the crew and not deep in the ship.
-		List<ShipRoom> rooms2 = RoomManager.Instance.Rooms.FindAll(r => r.inactive && r.spaceshipDoors.Any(d => reachableRooms.Contains(d.ConnectedRooms[0]) || reachableRooms.Contains(d.ConnectedRooms[1])));
-		foreach (ShipRoom room in rooms2)
+		List<ShipRoom> pushBackRooms = RoomManager.Instance.Rooms.FindAll(r => r.inactive && r.spaceshipDoors.Any(d => reachableRooms.Contains(d.ConnectedRooms[0]) || reachableRooms.Contains(d.ConnectedRooms[1])));
+		foreach (ShipRoom room in pushBackRooms)
 		{
 			// Tops the room up to one more than the player count, less the enemies already there,
 			// plus the whole part of difficultyAdjustment. Example: 2 players, 1 enemy, adjustment
@@ -156,7 +156,7 @@ public class LoopManager : Singleton<LoopManager>, IPunObservable, IConnectionCa
 		}
 		yield return new WaitForSeconds(0.5f);
 
-		foreach (ShipRoom room in rooms2)
+		foreach (ShipRoom room in pushBackRooms)
 		{
 			// pushBackForce doubles as the chance that one plain, hatched enemy in the room is
 			// turned into a mutation egg.
@@ -165,7 +165,7 @@ public class LoopManager : Singleton<LoopManager>, IPunObservable, IConnectionCa
 				var enemies = room.enemies.Where(e => e.mutation == Cockroach.Mutations.None && (e as Cockroach).insideEgg == false);
 				// Rooms with at most one plain hatched enemy are skipped, so at least one plain
 				// enemy remains once another mutates.
-				if (enemies.Count(a => true) <= 1)
+				if (enemies.Count() <= 1)
 					continue;
 				(enemies.ElementAt(UnityEngine.Random.Range(0, enemies.Count())) as Cockroach).MutationEgg();
 				yield return new WaitForSeconds(0.5f);
@@ -456,19 +456,19 @@ public class LoopManager : Singleton<LoopManager>, IPunObservable, IConnectionCa
 
 	public void CheckActivatedRooms()
 	{
-		bool flag = true;
+		bool allCoresOn = true;
 		foreach (ShipRoom shipRoom in RoomManager.Instance.Rooms)
 		{
 			// Rooms without a core do not block victory, and the match is won once every core is
 			// on.
 			if (shipRoom.roomCore != null && !shipRoom.roomCore.isOn)
 			{
-				flag = false;
+				allCoresOn = false;
 				break;
 			}
 		}
 
-		if (flag)
+		if (allCoresOn)
 		{
 			StartCoroutine(GameWonDelay());
 		}
