@@ -12,10 +12,6 @@ namespace SelvoVik.OutOfSpace.UI
     {
         private List<object> interfaces;
 
-        public UIManager()
-        {
-        }
-
         private void Awake()
         {
             base.Awake();
