@@ -258,13 +258,13 @@ public class PlayerSelectUI : MonoBehaviourPun, IConnectionCallbacks, ILobbyCall
     private int warpCancelSoundId;
 
     #region PhotonEvents
-    private readonly byte StartCountdownPhotonEvent = (byte)0;
-    private readonly byte StartGamePhotonEvent = (byte)1;
-    private readonly byte ChangeHeadPhotonEvent = (byte)2;
-    private readonly byte ChangeColorPhotonEvent = (byte)3;
-    private readonly byte ChangeShipSizePhotonEvent = (byte)4;
-    private readonly byte SetReadyPhotonEvent = (byte)5;
-    private readonly byte WeeklyChallengeEvent = (byte)6;
+    private readonly byte StartCountdownPhotonEvent = 0;
+    private readonly byte StartGamePhotonEvent = 1;
+    private readonly byte ChangeHeadPhotonEvent = 2;
+    private readonly byte ChangeColorPhotonEvent = 3;
+    private readonly byte ChangeShipSizePhotonEvent = 4;
+    private readonly byte SetReadyPhotonEvent = 5;
+    private readonly byte WeeklyChallengeEvent = 6;
     #endregion
 
     private bool freezeButtonsState;
@@ -2110,14 +2110,14 @@ public class PlayerSelectUI : MonoBehaviourPun, IConnectionCallbacks, ILobbyCall
                 foreach (PlayerData playerData in players)
                 {
                     string playerId = PhotonNetwork.AuthValues.UserId + "-" + (Singleton<MainMenu>.Instance.controllingPlayer.id + 1);
-                    bool IsHost = playerData.Id == playerId;
-                    if (IsHost)
+                    bool isHost = playerData.Id == playerId;
+                    if (isHost)
                     {
                         playerData.IsHost = true;
-                        foreach (var playertUI in playerUIs)
+                        foreach (var playerUI in playerUIs)
                         {
-                            if (playertUI.PlayerId == playerId) // Player id is (user_id + "-" + controller[id+1])
-                                playertUI.SetHost(true);
+                            if (playerUI.PlayerId == playerId) // Player id is (user_id + "-" + controller[id+1])
+                                playerUI.SetHost(true);
                         }
                     }
                 }
@@ -2196,11 +2196,11 @@ public class PlayerSelectUI : MonoBehaviourPun, IConnectionCallbacks, ILobbyCall
                     PhotonNetwork.RaiseEvent(ChangeHeadPhotonEvent, data, new RaiseEventOptions { Receivers = ReceiverGroup.Others }, new SendOptions { Reliability = true });
                 }
 
-                object[] data3 = new object[] { playerUI.PlayerId, playerUI.isReady };
-                PhotonNetwork.RaiseEvent(SetReadyPhotonEvent, data3, new RaiseEventOptions { Receivers = ReceiverGroup.Others }, new SendOptions { Reliability = true });
+                object[] readyData = new object[] { playerUI.PlayerId, playerUI.isReady };
+                PhotonNetwork.RaiseEvent(SetReadyPhotonEvent, readyData, new RaiseEventOptions { Receivers = ReceiverGroup.Others }, new SendOptions { Reliability = true });
 
-                object[] data4 = new object[] { challengeToggle.isOn };
-                PhotonNetwork.RaiseEvent(WeeklyChallengeEvent, data4, new RaiseEventOptions { Receivers = ReceiverGroup.Others }, new SendOptions { Reliability = true });
+                object[] challengeData = new object[] { challengeToggle.isOn };
+                PhotonNetwork.RaiseEvent(WeeklyChallengeEvent, challengeData, new RaiseEventOptions { Receivers = ReceiverGroup.Others }, new SendOptions { Reliability = true });
             }
 
             PhotonNetwork.CurrentRoom.ClearExpectedUsers();
