@@ -38,8 +38,8 @@ public class AchievementsManager : Singleton<AchievementsManager>
     int masksReceived = 0;
     public bool maskReady = false;
     /// <summary>
-    /// Each AwardType sets the bit at its numeric value, so values must stay below 31; C# masks int
-    /// shift counts to 5 bits, so 32 would wrap onto bit 0.
+    /// Each AwardType sets the bit at its numeric value; C# masks int shift counts to 5 bits, so
+    /// the values past 31 wrap around onto the low bits (see AwardType).
     /// </summary>
     void SendMyAwardMask()
     {
