@@ -33,7 +33,7 @@ public class AchievementUIItem : MonoBehaviour
     /// <summary>
     /// Target for the eased bar fill; Update moves fillAmount toward it every frame.
     /// </summary>
-    float targetFillAmmount;
+    float targetFillAmount;
 
     public void Initialize(Achievement achievement, int awardIndex, bool showCurr = true)
     {
@@ -88,7 +88,7 @@ public class AchievementUIItem : MonoBehaviour
         progressionGO.SetActive(true);
         progressionLabel.text = Mathf.RoundToInt(value) + "/" + achievement.maxValue;
 
-        targetFillAmmount = (value / achievement.maxValue);
+        targetFillAmount = value / achievement.maxValue;
     }
 
     public void UpdateProgressionBarInstant(int value)
@@ -97,13 +97,13 @@ public class AchievementUIItem : MonoBehaviour
         progressionLabel.text = value + "/" + achievement.maxValue;
 
         // The cast avoids integer division; 3/10 gives 0.3 and not 0.
-        targetFillAmmount = (float)value / achievement.maxValue;
-        progressionBar.fillAmount = targetFillAmmount;
+        targetFillAmount = (float)value / achievement.maxValue;
+        progressionBar.fillAmount = targetFillAmount;
     }
 
     void Update()
     {
-        progressionBar.fillAmount = Mathf.Lerp(progressionBar.fillAmount, targetFillAmmount, Time.deltaTime * 3);
+        progressionBar.fillAmount = Mathf.Lerp(progressionBar.fillAmount, targetFillAmount, Time.deltaTime * 3);
     }
 
     /// <summary>
