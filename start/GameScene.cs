@@ -31,15 +31,15 @@ namespace Start
             var loop = Add<LoopManager>("LoopManager", t);
             loop.photonView = loop.gameObject.AddComponent<PhotonView>();
 
-            var camera = Add<CameraManager>("CameraManager", t);
-            camera.camera = Obj("Main Camera", camera.transform).AddComponent<Camera>();
-            camera.camera.tag = "MainCamera";
+            var cameraManager = Add<CameraManager>("CameraManager", t);
+            cameraManager.camera = Obj("Main Camera", cameraManager.transform).AddComponent<Camera>();
+            cameraManager.camera.tag = "MainCamera";
             // The camera effects: shakes, LeftShift's test shake, the scan pulse image effect.
-            camera.camera.gameObject.AddComponent<EZCameraShake.CameraShaker>();
-            camera.camera.gameObject.AddComponent<ShakeOnKeyPress>();
-            camera.camera.gameObject.AddComponent<ScannerEffectSystem>().EffectMaterial = Resources.Load<Material>("Materials/ScannerEffect");
-            camera.virtualCamera = Obj("VirtualCamera", camera.transform).AddComponent<CinemachineVirtualCamera>();
-            camera.targetGroup = Obj("TargetGroup", camera.transform).AddComponent<CinemachineTargetGroup>();
+            cameraManager.camera.gameObject.AddComponent<EZCameraShake.CameraShaker>();
+            cameraManager.camera.gameObject.AddComponent<ShakeOnKeyPress>();
+            cameraManager.camera.gameObject.AddComponent<ScannerEffectSystem>().EffectMaterial = Resources.Load<Material>("Materials/ScannerEffect");
+            cameraManager.virtualCamera = Obj("VirtualCamera", cameraManager.transform).AddComponent<CinemachineVirtualCamera>();
+            cameraManager.targetGroup = Obj("TargetGroup", cameraManager.transform).AddComponent<CinemachineTargetGroup>();
 
             var spawner = Add<PlayerSpawner>("PlayerSpawner", t);
             var offsets = new[] { new Vector3(-1, 0, -1), new Vector3(1, 0, -1), new Vector3(-1, 0, 1), new Vector3(1, 0, 1) };
