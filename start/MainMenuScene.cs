@@ -1,4 +1,3 @@
-using Photon.Pun;
 using Rewired.Integration.UnityUI;
 using UnityEngine;
 using UnityEngine.EventSystems;
