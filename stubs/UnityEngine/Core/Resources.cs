@@ -148,7 +148,7 @@ namespace UnityEngine
             if (t == typeof(object))
                 return v.ValueKind == JsonValueKind.String ? v.GetString() : v.ValueKind == JsonValueKind.Number ? v.GetDouble()
                     : v.ValueKind == JsonValueKind.True || v.ValueKind == JsonValueKind.False ? (object)v.GetBoolean() : v.GetRawText();
-            if (typeof(Object).IsAssignableFrom(t)) return Reference(v.GetString(), t, root, path);
+            if (typeof(Object).IsAssignableFrom(t)) return Reference(v.GetString(), t, root);
             if (v.ValueKind == JsonValueKind.Array)
             {
                 List<JsonElement> items = new List<JsonElement>(v.EnumerateArray());
@@ -198,7 +198,7 @@ namespace UnityEngine
         }
 
         // "#Child/Path" = a part of the same prefab ("#" the root); "@Name" = another asset by Resources path.
-        static Object Reference(string s, Type t, GameObject root, string path)
+        static Object Reference(string s, Type t, GameObject root)
         {
             if (s.StartsWith("@")) return Load(s.Substring(1), t);
             if (!s.StartsWith("#") || root == null) throw new FormatException("a reference must be \"#Child/Path\" or \"@Asset\", not \"" + s + "\"");
