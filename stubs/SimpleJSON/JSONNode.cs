@@ -1,5 +1,4 @@
 // Stand-in for SimpleJSON's JSON and JSONNode: a JSON tree with chained indexers; parsing and writing go through System.Text.Json.
-using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -129,12 +128,9 @@ namespace SimpleJSON
         }
 
         public static implicit operator JSONNode(int value) { return new JSONNode(Kind.Number) { number = value }; }
-        public static implicit operator JSONNode(float value) { return new JSONNode(Kind.Number) { number = value }; }
         public static implicit operator JSONNode(bool value) { return new JSONNode(Kind.Bool) { flag = value }; }
 
         public static implicit operator string(JSONNode node) { return (object)node == null ? null : node.Value; }
-        public static implicit operator int(JSONNode node) { return (object)node == null ? 0 : node.AsInt; }
-        public static implicit operator bool(JSONNode node) { return (object)node != null && node.AsBool; }
 
         bool IsNullish { get { return kind == Kind.Null || kind == Kind.Missing; } }
 

@@ -11,7 +11,7 @@ namespace Photon.Pun
 {
     public static partial class PhotonNetwork
     {
-        private enum State { Disconnected, Connecting, ConnectedToMaster, JoiningLobby, JoinedLobby, Joining, Joined, Leaving, Disconnecting }
+        private enum State { Disconnected, Connecting, ConnectedToMaster, JoiningLobby, JoinedLobby, Joining, Joined, Disconnecting }
 
         private static State state;
         private static bool offlineMode;

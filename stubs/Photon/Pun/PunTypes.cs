@@ -27,12 +27,10 @@ namespace Photon.Pun
     {
         private readonly Player sender;
         private readonly PhotonView view;
-        private readonly int timeInt;
 
         public PhotonMessageInfo(Player player, int timestamp, PhotonView view)
         {
             sender = player;
-            timeInt = timestamp;
             this.view = view;
         }
 

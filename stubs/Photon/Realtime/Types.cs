@@ -5,10 +5,6 @@ namespace Photon.Realtime
 {
     public class AuthenticationValues
     {
-        public AuthenticationValues()
-        {
-        }
-
         public AuthenticationValues(string userId)
         {
             UserId = userId;

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.GameObject: components, active state through the hierarchy, tag, layer, Find, SendMessage.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using StandIn;
 
 namespace UnityEngine
@@ -23,7 +22,6 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -129,7 +127,6 @@ namespace UnityEngine
         }
 
         // ---- Messages ----
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options)

@@ -54,7 +54,6 @@ namespace UnityEngine
     // Stand-in for UnityEngine.ScriptableObject: a data asset (no scene object, no frame messages).
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
         public static ScriptableObject CreateInstance(Type type)
         {
             ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);

@@ -10,7 +10,6 @@ namespace UnityEngine
         internal static int s_frameCount;
         internal static float s_deltaTime;
 
-        public static float time => (float)s_time;
         public static float deltaTime => s_deltaTime;
         public static float unscaledDeltaTime => s_deltaTime;
         public static float fixedDeltaTime => 0.02f;
