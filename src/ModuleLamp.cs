@@ -68,10 +68,7 @@ public class ModuleLamp : Module
                 // An alien is released once its last room differs from the lamp's room.
                 if (enemy != null && enemy.lastRoom != this.currentRoom)
                 {
-                    enemy.alienBuffSpeed = 0;
-                    enemy.Agent.speed = enemy.alienMoveSpeed;
-                    enemy.taunted = false;
-                    enemy.tauntedBy = null;
+                    Release(enemy);
 
                     if (enemiesEffects.ContainsKey(enemy))
                     {
@@ -125,10 +122,7 @@ public class ModuleLamp : Module
             foreach (EnemyAI enemy in enemiesEffects.Keys)
             {
                 // This assumes the keys are still live aliens when the lamp loses power.
-                enemy.alienBuffSpeed = 0;
-                enemy.Agent.speed = enemy.alienMoveSpeed;
-                enemy.taunted = false;
-                enemy.tauntedBy = null;
+                Release(enemy);
             }
 
             // Clear the dictionary
@@ -157,13 +151,19 @@ public class ModuleLamp : Module
 
         foreach (EnemyAI enemy in enemiesEffects.Keys)
         {
-            enemy.alienBuffSpeed = 0;
-            enemy.Agent.speed = enemy.alienMoveSpeed;
-            enemy.taunted = false;
-            enemy.tauntedBy = null;
+            Release(enemy);
         }
 
         enemiesEffects.Clear();
         aliensAffected.Clear();
+    }
+
+    // Gives the alien its full speed back and ends its taunt.
+    void Release(EnemyAI enemy)
+    {
+        enemy.alienBuffSpeed = 0;
+        enemy.Agent.speed = enemy.alienMoveSpeed;
+        enemy.taunted = false;
+        enemy.tauntedBy = null;
     }
 }
