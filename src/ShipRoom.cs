@@ -285,8 +285,8 @@ public class ShipRoom : MonoBehaviour
                 if (fogOfWarTimer < 0)
                 {
                     fogOfWarTimer = GameValues.Instance.TimeToSpawnDirtInactiveRoom;
-                    // A true value marks dirt. The ratio uses float division, so for example 70 of 100 cells gives
-                    // 0.7 and the doors get cleaned.
+                    // A true value marks dirt. The ratio uses float division, so for example 70
+                    // of 100 cells gives 0.7 and the doors get cleaned.
                     float dirtyCells = dirtGrid.Count(kv => kv.Value);
                     if (dirtyCells / dirtGridList.Count > 0.6f)
                     {
